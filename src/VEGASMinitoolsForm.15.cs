@@ -5,6 +5,7 @@ using System.Drawing.Drawing2D;
 using System.IO;
 using System.Windows.Forms;
 using ScriptPortal.Vegas;
+using Region = ScriptPortal.Vegas.Region;
 
 namespace VEGASMinitools
 {

@@ -200,7 +200,7 @@ namespace VEGASMinitools
             return DuplicateEvents_CopyEventToNewTrack_sourceEvent.Copy(DuplicateEvents_CopyEventToNewTrack_destinationTrack, DuplicateEvents_CopyEventToNewTrack_sourceEvent.Start);
         }
         /// <summary>
-        /// The new track is appended by AddAudioTrack or AddVideoTrack. Returns null for a track
+        /// AddVideoTrack puts the new track at the top, AddAudioTrack at the bottom. Returns null for a track
         /// that is neither audio nor video.
         /// </summary>
         internal static Track CreateNewTrackBelowEvent(Project DuplicateEvents_CreateNewTrackBelowEvent_project, Track DuplicateEvents_CreateNewTrackBelowEvent_referenceTrack)

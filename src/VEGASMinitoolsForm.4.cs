@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using System.IO;
 using Microsoft.Win32;
 using ScriptPortal.Vegas;
+using Region = ScriptPortal.Vegas.Region;
 namespace VEGASMinitools {
     public partial class VEGASMinitoolsForm : UserControl {
 

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Windows.Forms;
 using System.Drawing;
 using ScriptPortal.Vegas;
+using Region = ScriptPortal.Vegas.Region;
 using System.Text.RegularExpressions;
 using System.Globalization;
 

@@ -224,12 +224,12 @@ private void SortPortraitEvents(Vegas SortPortraitEvents_vegas)
   // with a null track.
   if (portraitEvents.Count > 0)
   {
-    portraitTrack = SortPortraitEvents_vegas.Project.AddVideoTrack(); // Create at end
+    portraitTrack = SortPortraitEvents_vegas.Project.AddVideoTrack(); // Created at the top
     portraitTrack.Name = "Portrait Events";
   }
   if (squareEvents.Count > 0)
   {
-    squareTrack = SortPortraitEvents_vegas.Project.AddVideoTrack(); // Create at end
+    squareTrack = SortPortraitEvents_vegas.Project.AddVideoTrack(); // Created at the top
     squareTrack.Name = "Square Events";
   }
 
@@ -306,7 +306,7 @@ private void SortPortraitEvents(Vegas SortPortraitEvents_vegas)
 
             if (imageEvents.Count > 0)
             {
-                picturesTrack = SortImageEvents_vegas.Project.AddVideoTrack(); // Create at end
+                picturesTrack = SortImageEvents_vegas.Project.AddVideoTrack(); // Created at the top
                 picturesTrack.Name = "Pictures";
             }
 

@@ -1,0 +1,118 @@
+// Test helper: opens the panel as the editor does (MiniToolsCCM on the stand-in host), clicks its
+// tools and answers the modal dialogs they open, as a user would.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using ScriptPortal.Vegas;
+using VEGASMinitools;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace MiniTools.Tests
+{
+    public sealed class Panel : IDisposable
+    {
+        public readonly Vegas Vegas = new Vegas();
+        public readonly CustomCommand Command;
+        public readonly VEGASMinitoolsForm Form;
+        /// <summary>Each dialog met, as "title: text".</summary>
+        public readonly List<string> Messages = new List<string>();
+
+        public Panel()
+        {
+            var module = new MiniToolsCCM();
+            module.InitializeModule(Vegas);
+            Command = module.GetCustomCommands().Cast<CustomCommand>().Single();
+            Command.RaiseMenuPopup();
+            Command.RaiseInvoked();
+            Form = Application.OpenForms.Cast<Form>().SelectMany(Descendants).OfType<VEGASMinitoolsForm>().Last();
+        }
+
+        public Project Project => Vegas.Project;
+
+        public Button Button(string caption) => Form.Controls.OfType<Button>().Single(b => b.Text == caption);
+
+        /// <summary>
+        /// Clicks a tool's button and answers, in order, each modal dialog that it opens. A dialog
+        /// with no answer left is closed and fails the test.
+        /// </summary>
+        public void Click(string caption, params Action<Form>[] answers)
+        {
+            var queue = new Queue<Action<Form>>(answers);
+            var seen = new HashSet<Form>();
+            Exception error = null;
+            var timer = new Timer { Interval = 20 };
+            timer.Tick += (s, e) =>
+            {
+                var dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal && f.Visible && !seen.Contains(f));
+                if (dialog == null) return;
+                seen.Add(dialog);
+                Messages.Add(Describe(dialog));
+                try
+                {
+                    if (queue.Count == 0) throw new InvalidOperationException("Unanswered dialog: " + Describe(dialog));
+                    queue.Dequeue()(dialog);
+                }
+                catch (Exception ex)
+                {
+                    error = error ?? ex;
+                    dialog.Close();
+                }
+            };
+            timer.Start();
+            try { Button(caption).PerformClick(); }
+            finally { timer.Dispose(); }
+            if (error != null) throw error;
+            Assert.Empty(queue);
+        }
+
+        public bool Said(string text) => Messages.Any(m => m.Contains(text));
+
+        /// <summary>Clicks the dialog's button with this caption (mnemonic marks ignored).</summary>
+        public static Action<Form> Press(string caption) => f => Find<Button>(f, b => b.Text.Replace("&", "") == caption).PerformClick();
+
+        /// <summary>Sets the dialog's first number box, then presses the button.</summary>
+        public static Action<Form> Enter(decimal value, string caption = "OK") => f =>
+        {
+            Find<NumericUpDown>(f).Value = value;
+            Press(caption)(f);
+        };
+
+        /// <summary>Types into the dialog's first text box, then presses the button.</summary>
+        public static Action<Form> Type(string text, string caption = "OK") => f =>
+        {
+            Find<TextBox>(f).Text = text;
+            Press(caption)(f);
+        };
+
+        /// <summary>Answers a file dialog with this full path.</summary>
+        public static Action<Form> File(string path) => f =>
+        {
+            Find<ComboBox>(f, c => c.DropDownStyle == ComboBoxStyle.DropDown && c.GetType() == typeof(ComboBox)).Text = path;
+            Find<Button>(f, b => b.Text == "Save" || b.Text == "Open").PerformClick();
+        };
+
+        public static T Find<T>(Control root, Func<T, bool> match = null) where T : Control =>
+            Descendants(root).OfType<T>().First(c => match == null || match(c));
+
+        public static IEnumerable<Control> Descendants(Control root) =>
+            root.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(Descendants(c)));
+
+        static string Describe(Form f)
+        {
+            // A message box draws its text; the other dialogs show it in labels.
+            var text = f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(f) as string;
+            return f.Text + ": " + (text ?? string.Join(" ", Descendants(f).OfType<Label>().Select(l => l.Text)));
+        }
+
+        public static Timecode S(double seconds) => Timecode.FromSeconds(seconds);
+
+        public void Dispose()
+        {
+            foreach (var f in Application.OpenForms.Cast<Form>().ToList()) f.Close();
+        }
+    }
+}
