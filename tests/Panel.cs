@@ -110,6 +110,25 @@ namespace MiniTools.Tests
 
         public static Timecode S(double seconds) => Timecode.FromSeconds(seconds);
 
+        /// <summary>Pool media with stated streams: a video stream unless width is 0, and audio if asked.</summary>
+        public Media Media(string path, double seconds, int width = 1920, int height = 1080, bool audio = false) =>
+            Project.MediaPool.AddMedia(path, S(seconds), width > 0 ? new VideoStream(width, height, 29.97) : null, audio ? new AudioStream() : null);
+
+        /// <summary>A new (selected) event on the track, playing the media's first stream of the track's kind.</summary>
+        public static T Add<T>(Track track, double start, double length, Media media = null) where T : TrackEvent
+        {
+            TrackEvent e = track is VideoTrack v ? (TrackEvent)v.AddVideoEvent(S(start), S(length)) : ((AudioTrack)track).AddAudioEvent(S(start), S(length));
+            if (media != null && e is VideoEvent ve) ve.AddTake(media.Streams.GetItemByMediaType(MediaType.Video, 0));
+            if (media != null && e is AudioEvent ae) ae.AddTake(media.Streams.GetItemByMediaType(MediaType.Audio, 0));
+            return (T)e;
+        }
+
+        public static double Sec(Timecode t) => Math.Round(t.ToMilliseconds() / 1000, 3);
+
+        /// <summary>The track's events as "start-end" in seconds, e.g. "0-2 5-7.5".</summary>
+        public static string Spans(Track track) =>
+            string.Join(" ", track.Events.Select(e => FormattableString.Invariant($"{Sec(e.Start)}-{Sec(e.End)}")));
+
         public void Dispose()
         {
             foreach (var f in Application.OpenForms.Cast<Form>().ToList()) f.Close();
