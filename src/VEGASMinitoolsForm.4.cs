@@ -156,8 +156,8 @@ namespace VEGASMinitools {
         #region Add overlay transition
         private void addOverlayTransition_Click(object sender, EventArgs e) {
             using (UndoBlock undo = new UndoBlock("Add Overlay Transition")) {
-                AddRegionsAtJoints(vegas);
-                CopyEventInRegions(vegas);
+                if (AddRegionsAtJoints(vegas))
+                    CopyEventInRegions(vegas);
                 vegas.UpdateUI();
             }
         }

@@ -103,16 +103,16 @@ namespace VEGASMinitools
             }
         }
 
-        private void AddRegionsAtJoints(ScriptPortal.Vegas.Vegas AddRegionsAtJoints_vegas)
+        private bool AddRegionsAtJoints(ScriptPortal.Vegas.Vegas AddRegionsAtJoints_vegas)
         {
             try
             {
                 // Get the selected events
                 List<TrackEvent> selectedEvents = GetSelectedEvents(AddRegionsAtJoints_vegas);
-                if (selectedEvents == null)
+                if (selectedEvents == null || selectedEvents.Count == 0)
                 {
                     MessageBox.Show("No Event Selected.", "Oops!", MessageBoxButtons.OK, MessageBoxIcon.Error);
-                    return;
+                    return false;
                 }
 
                 // Sort events by start time
@@ -160,6 +160,7 @@ namespace VEGASMinitools
             {
                 MessageBox.Show("An unexpected error occurred: " + ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
+            return true;
         }
 
         internal static void AddCrossfade(ScriptPortal.Vegas.Vegas AddCrossfade_vegas)
