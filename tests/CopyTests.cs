@@ -56,32 +56,32 @@ namespace MiniTools.Tests
         [Fact]
         public void AddOverlayTransitionCopiesBothClipsIntoTheJointRegion()
         {
-            using (var p = new Panel())
+            Panel Clips(string answer)
             {
-                var t = p.Project.AddVideoTrack();
-                var m = p.Media("a.mp4", 20);
-                Add<VideoEvent>(t, 0, 5, m);
-                Add<VideoEvent>(t, 5, 5, m);
-                p.Click("Add Overlay Transition", Press("No"));
-                Assert.Equal("Region_4.8s_to_5.2s", p.Project.Regions.Single().Label);
-                Assert.Equal(3, p.Project.Tracks.Count);
-                Assert.Equal("4.8-9.8 4.8-9.8", Spans(p.Project.Tracks[1]));
-                Assert.All(p.Project.Tracks[1].Events, e => Assert.True(e.Selected));
-                Assert.All(t.Events, e => Assert.False(e.Selected));
-            }
-            using (var p = new Panel())
-            {
+                var p = new Panel();
                 var t = p.Project.AddVideoTrack();
                 var m = p.Media("a.mp4", 20);
                 Add<VideoEvent>(t, 0, 5, m);
                 Add<VideoEvent>(t, 5, 5, m);
                 p.Project.Markers.Add(new Marker(S(20)));
-                p.Click("Add Overlay Transition", Press("Yes"));
+                p.Click("Add Overlay Transition", Press(answer));
+                return p;
+            }
+            using (var p = Clips("No"))
+            {
+                Assert.Equal("Region_4.8s_to_5.2s", p.Project.Regions.Single().Label);
+                Assert.Equal(3, p.Project.Tracks.Count);
+                Assert.Equal("4.8-9.8 4.8-9.8", Spans(p.Project.Tracks[1]));
+                Assert.All(p.Project.Tracks[1].Events, e => Assert.True(e.Selected));
+                Assert.All(p.Project.Tracks[2].Events, e => Assert.False(e.Selected));
+            }
+            using (var p = Clips("Yes"))
+            {
                 Assert.Equal(0, p.Project.Regions.Count + p.Project.Markers.Count);
                 Assert.Equal(2, p.Project.Tracks.Count);
                 Assert.Equal("4.8-5.2 4.8-5.2", Spans(p.Project.Tracks[0]));
                 Assert.Equal("12.5 12.5", Rates(p.Project.Tracks[0]));
-                Assert.Equal("0-5 5-10", Spans(t));
+                Assert.Equal("0-5 5-10", Spans(p.Project.Tracks[1]));
             }
         }
 
@@ -124,25 +124,24 @@ namespace MiniTools.Tests
         [Fact]
         public void CopyEventIntoRegionsCopiesToEachRegionAndYesFitsTheCopies()
         {
-            using (var p = new Panel())
+            Panel Regions(string answer)
             {
-                var t = p.Project.AddVideoTrack();
-                var e = Add<VideoEvent>(t, 0, 4, p.Media("a.mp4", 20));
+                var p = new Panel();
+                Add<VideoEvent>(p.Project.AddVideoTrack(), 0, 4, p.Media("a.mp4", 20));
                 p.Project.Regions.Add(new Region(S(10), S(6)));
                 p.Project.Regions.Add(new Region(S(20), S(2)));
-                p.Click("Copy Event Into Regions", Press("No"));
+                p.Click("Copy Event Into Regions", Press(answer));
+                return p;
+            }
+            using (var p = Regions("No"))
+            {
                 Assert.Equal("10-14 20-24", Spans(p.Project.Tracks[1]));
-                Assert.True(p.Project.Tracks[1].Events.All(c => c.Selected) && !e.Selected);
+                Assert.True(p.Project.Tracks[1].Events.All(c => c.Selected) && !p.Project.Tracks[2].Events[0].Selected);
                 Assert.Equal(2, p.Project.Regions.Count);
                 Assert.Equal(3, p.Project.Tracks.Count);
             }
-            using (var p = new Panel())
+            using (var p = Regions("Yes"))
             {
-                var t = p.Project.AddVideoTrack();
-                Add<VideoEvent>(t, 0, 4, p.Media("a.mp4", 20));
-                p.Project.Regions.Add(new Region(S(10), S(6)));
-                p.Project.Regions.Add(new Region(S(20), S(2)));
-                p.Click("Copy Event Into Regions", Press("Yes"));
                 Assert.Equal(2, p.Project.Tracks.Count);
                 Assert.Equal("10-16 20-22", Spans(p.Project.Tracks[0]));
                 Assert.Equal("0.667 2", Rates(p.Project.Tracks[0]));
