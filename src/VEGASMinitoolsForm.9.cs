@@ -128,7 +128,7 @@ namespace VEGASMinitools
         void TrimSelectedEvents(Vegas TrimEvents_vegas)
         {
             List<TrackEvent> TrimEvents_selectedEvents = GetSelectedEvents(TrimEvents_vegas);
-            if (TrimEvents_selectedEvents == null)
+            if (TrimEvents_selectedEvents == null || TrimEvents_selectedEvents.Count == 0)
             {
                 MessageBox.Show("No Event Selected.", "Oops!", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;
