@@ -66,7 +66,7 @@ namespace VEGASMinitools
 
                     foreach (TrackEvent evnt in looped)
                     {
-                        Timecode naturalDuration = evnt.ActiveTake.Length;
+                        Timecode naturalDuration = Timecode.FromMilliseconds(evnt.ActiveTake.Length.ToMilliseconds() * (1.0 / evnt.PlaybackRate));
 
                         if (removeLoopConfirm == DialogResult.Yes)
                         {
