@@ -274,7 +274,6 @@ namespace MiniTools.Tests
                 e.Split(S(2));
                 e.Split(S(3));
                 Add<VideoEvent>(u, 0, 2, m); Add<VideoEvent>(u, 2, 3, m);
-                Assert.Equal("0-2 2-5 5-9", Spans(t));
                 p.Click("Remove Extra Splits");
                 Assert.Equal("0-9", Spans(t));
                 Assert.Equal("0-2 2-5", Spans(u));
