@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using ScriptPortal.Vegas;
@@ -13,6 +12,9 @@ namespace MiniTools.Tests
     {
         /// <summary>The events' selection as "1"/"0" each.</summary>
         static string Marks(params TrackEvent[] events) => string.Concat(events.Select(e => e.Selected ? "1" : "0"));
+
+        /// <summary>A file that exists on disk.</summary>
+        static readonly string Online = typeof(SelectionTests).Assembly.Location;
 
         static void Select(params TrackEvent[] events)
         {
@@ -117,29 +119,24 @@ namespace MiniTools.Tests
         {
             using (var p = new Panel())
             {
-                string online = Path.GetTempFileName();
-                try
-                {
-                    var v = p.Project.AddVideoTrack();
-                    var a = p.Project.AddAudioTrack();
-                    var missing = p.Media("/no/such/dir/a.mp4", 5, audio: true);
-                    var a1 = Add<VideoEvent>(v, 0, 1, missing);
-                    var b = Add<VideoEvent>(v, 1, 1, p.Media(online, 5));
-                    var a2 = Add<VideoEvent>(v, 2, 1, missing);
-                    var aa = Add<AudioEvent>(a, 0, 1, missing);
-                    var none = Add<VideoEvent>(v, 3, 1);
-                    var all = new TrackEvent[] { a1, b, a2, aa, none };
+                var v = p.Project.AddVideoTrack();
+                var a = p.Project.AddAudioTrack();
+                var missing = p.Media("/no/such/dir/a.mp4", 5, audio: true);
+                var a1 = Add<VideoEvent>(v, 0, 1, missing);
+                var b = Add<VideoEvent>(v, 1, 1, p.Media(Online, 5));
+                var a2 = Add<VideoEvent>(v, 2, 1, missing);
+                var aa = Add<AudioEvent>(a, 0, 1, missing);
+                var none = Add<VideoEvent>(v, 3, 1);
+                var all = new TrackEvent[] { a1, b, a2, aa, none };
 
-                    Filter(p, "Duplicates", Press("Yes"));
-                    Assert.Equal("10100", Marks(all));
-                    Select(all);
-                    Filter(p, "Duplicates", Press("No"));
-                    Assert.Equal("00100", Marks(all));
-                    Select(all);
-                    Filter(p, "Offline");
-                    Assert.Equal("10110", Marks(all));
-                }
-                finally { System.IO.File.Delete(online); }
+                Filter(p, "Duplicates", Press("Yes"));
+                Assert.Equal("10100", Marks(all));
+                Select(all);
+                Filter(p, "Duplicates", Press("No"));
+                Assert.Equal("00100", Marks(all));
+                Select(all);
+                Filter(p, "Offline");
+                Assert.Equal("10110", Marks(all));
             }
         }
 
@@ -168,24 +165,19 @@ namespace MiniTools.Tests
         {
             using (var p = new Panel())
             {
-                string online = Path.GetTempFileName();
-                try
-                {
-                    var v = p.Project.AddVideoTrack();
-                    var gone = Add<VideoEvent>(v, 0, 1, p.Media("/no/such/dir/a.mp4", 5));
-                    var here = Add<VideoEvent>(v, 1, 1, p.Media(online, 5));
-                    var none = Add<VideoEvent>(v, 2, 1);
-                    gone.Selected = false;
-                    p.Click("Find Offline Events");
-                    Assert.Equal("100", Marks(gone, here, none));
+                var v = p.Project.AddVideoTrack();
+                var gone = Add<VideoEvent>(v, 0, 1, p.Media("/no/such/dir/a.mp4", 5));
+                var here = Add<VideoEvent>(v, 1, 1, p.Media(Online, 5));
+                var none = Add<VideoEvent>(v, 2, 1);
+                gone.Selected = false;
+                p.Click("Find Offline Events");
+                Assert.Equal("100", Marks(gone, here, none));
 
-                    v.Events.Remove(gone);
-                    here.Selected = true;
-                    p.Click("Find Offline Events", Press("OK"));
-                    Assert.True(p.Said("No offline events found on the timeline."));
-                    Assert.Equal("00", Marks(here, none));
-                }
-                finally { System.IO.File.Delete(online); }
+                v.Events.Remove(gone);
+                here.Selected = true;
+                p.Click("Find Offline Events", Press("OK"));
+                Assert.True(p.Said("No offline events found on the timeline."));
+                Assert.Equal("00", Marks(here, none));
             }
         }
 
