@@ -16,14 +16,17 @@ namespace MiniTools.Tests
         /// <summary>A file that exists on disk.</summary>
         static readonly string Online = typeof(SelectionTests).Assembly.Location;
 
-        static void Select(params TrackEvent[] events)
-        {
-            foreach (var e in events) e.Selected = true;
-        }
-
         /// <summary>Clicks Filter Selected Events, picks the filter, then gives the further answers.</summary>
         static void Filter(Panel p, string filter, params Action<Form>[] answers) =>
             p.Click("Filter Selected Events", new[] { Press(filter) }.Concat(answers).ToArray());
+
+        /// <summary>Selects all the events, filters them, and checks their selection.</summary>
+        static void Expect(Panel p, TrackEvent[] all, string marks, string filter, params Action<Form>[] answers)
+        {
+            foreach (var e in all) e.Selected = true;
+            Filter(p, filter, answers);
+            Assert.Equal(marks, Marks(all));
+        }
 
         [Fact]
         public void FilterByResFpsAndLengthKeepsTheMatchesAndPullsInTheirGroup()
@@ -39,23 +42,13 @@ namespace MiniTools.Tests
                 p.Project.TrackEventGroups.Add(group);
                 group.Add(hd);
                 group.Add(member);
-                member.Selected = false;
-                var all = new TrackEvent[] { hd, sd, uhd };
+                var all = new TrackEvent[] { hd, sd, uhd, member };
 
-                Filter(p, "Res", Press("1920x1080"));
-                Assert.Equal("1001", Marks(hd, sd, uhd, member));
-                Select(all);
-                Filter(p, "Res", Type("1280X720", "Use Custom"));
-                Assert.Equal("0100", Marks(hd, sd, uhd, member));
-                Select(all);
-                Filter(p, "FPS", Press("60"));
-                Assert.Equal("0010", Marks(hd, sd, uhd, member));
-                Select(all);
-                Filter(p, "FPS", Type("29.9705", "Use Custom"));
-                Assert.Equal("1001", Marks(hd, sd, uhd, member));
-                Select(all);
-                Filter(p, "Length", Press("00:00:02"));
-                Assert.Equal("0100", Marks(hd, sd, uhd, member));
+                Expect(p, all, "1001", "Res", Press("1920x1080"));
+                Expect(p, all, "0100", "Res", Type("1280X720", "Use Custom"));
+                Expect(p, all, "0010", "FPS", Press("60"));
+                Expect(p, all, "1001", "FPS", Type("29.9705", "Use Custom"));
+                Expect(p, all, "0100", "Length", Press("00:00:02"));
             }
         }
 
@@ -74,14 +67,9 @@ namespace MiniTools.Tests
                 var mp3 = Add<AudioEvent>(a, 1, 1, p.Media("t.mp3", 5, 0, 0, true));
                 var all = new TrackEvent[] { png, jpg, mp4, mov, wav, mp3 };
 
-                Filter(p, "Image", Press(".jpg"));
-                Assert.Equal("010000", Marks(all));
-                Select(all);
-                Filter(p, "Video", Press("All Types (Blank)"));
-                Assert.Equal("001100", Marks(all));
-                Select(all);
-                Filter(p, "Audio", Type(".mp3", "Use Custom"));
-                Assert.Equal("000001", Marks(all));
+                Expect(p, all, "010000", "Image", Press(".jpg"));
+                Expect(p, all, "001100", "Video", Press("All Types (Blank)"));
+                Expect(p, all, "000001", "Audio", Type(".mp3", "Use Custom"));
             }
         }
 
@@ -98,11 +86,8 @@ namespace MiniTools.Tests
                 var other2 = Add<VideoEvent>(p.Project.AddVideoTrack(), 2, 1);
                 var all = new TrackEvent[] { e0, e2, e4, e6, other2 };
 
-                Filter(p, "Odd");
-                Assert.Equal("10100", Marks(all));
-                Select(all);
-                Filter(p, "Even");
-                Assert.Equal("01011", Marks(all));
+                Expect(p, all, "10100", "Odd");
+                Expect(p, all, "01011", "Even");
                 Filter(p, "Invert");
                 Assert.Equal("10100", Marks(all));
 
@@ -129,14 +114,9 @@ namespace MiniTools.Tests
                 var none = Add<VideoEvent>(v, 3, 1);
                 var all = new TrackEvent[] { a1, b, a2, aa, none };
 
-                Filter(p, "Duplicates", Press("Yes"));
-                Assert.Equal("10100", Marks(all));
-                Select(all);
-                Filter(p, "Duplicates", Press("No"));
-                Assert.Equal("00100", Marks(all));
-                Select(all);
-                Filter(p, "Offline");
-                Assert.Equal("10110", Marks(all));
+                Expect(p, all, "10100", "Duplicates", Press("Yes"));
+                Expect(p, all, "00100", "Duplicates", Press("No"));
+                Expect(p, all, "10110", "Offline");
             }
         }
 
