@@ -480,16 +480,18 @@ namespace VEGASMinitools
                 }
 
                 // Loop through the existing regions and invert (find gaps between them)
+                Timecode InvertRegions_furthestEnd = Timecode.FromNanos(0);
                 for (int InvertRegions_i = 0; InvertRegions_i < InvertRegions_regions.Count - 1; InvertRegions_i++)
                 {
                     Region InvertRegions_currentRegion = InvertRegions_regions[InvertRegions_i];
                     Region InvertRegions_nextRegion = InvertRegions_regions[InvertRegions_i + 1];
+                    if (InvertRegions_currentRegion.End > InvertRegions_furthestEnd) InvertRegions_furthestEnd = InvertRegions_currentRegion.End;
 
-                    // Check if there's a gap between the current region and the next one
-                    if (InvertRegions_nextRegion.Position - (InvertRegions_currentRegion.Position + InvertRegions_currentRegion.Length) > Timecode.FromNanos(0))
+                    // Check if there's a gap between the furthest end so far and the next region
+                    if (InvertRegions_nextRegion.Position - InvertRegions_furthestEnd > Timecode.FromNanos(0))
                     {
-                        // Create an empty space region between the current region and the next one
-                        Region InvertRegions_emptySpaceRegion = new Region(InvertRegions_currentRegion.Position + InvertRegions_currentRegion.Length, InvertRegions_nextRegion.Position - (InvertRegions_currentRegion.Position + InvertRegions_currentRegion.Length), "Empty Space");
+                        // Create an empty space region between the furthest end so far and the next region
+                        Region InvertRegions_emptySpaceRegion = new Region(InvertRegions_furthestEnd, InvertRegions_nextRegion.Position - InvertRegions_furthestEnd, "Empty Space");
                         InvertRegions_updatedRegions.Add(InvertRegions_emptySpaceRegion);
                     }
                 }
