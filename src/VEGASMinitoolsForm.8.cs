@@ -535,7 +535,7 @@ private void SortPortraitEvents(Vegas SortPortraitEvents_vegas)
 
                         SnapshotsAtMarkers_SaveSnapshots_vegas.SaveSnapshot(
                             filePath,
-                            ImageFileFormat.PNG,
+                            ImageFileFormat.JPEG,
                             SnapshotsAtMarkers_SaveSnapshots_vegas.Transport.CursorPosition);
 
                         // The counter advances only after a successful save, so a failed marker
