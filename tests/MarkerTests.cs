@@ -23,11 +23,13 @@ namespace MiniTools.Tests
         /// </summary>
         static Action<Form> Tap(string caption) => f => f.BeginInvoke((Action)(() => { Press(caption)(f); f.Close(); }));
 
-        static string TempDir()
+        /// <summary>Runs the test with a new temporary folder, deleted afterwards.</summary>
+        static void InTempDir(Action<string> test)
         {
             string dir = Path.Combine(Path.GetTempPath(), "mt-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
-            return dir;
+            try { test(dir); }
+            finally { Directory.Delete(dir, true); }
         }
 
         static void Loop(Panel p, double start, double length)
@@ -128,39 +130,34 @@ namespace MiniTools.Tests
         }
 
         [Fact]
-        public void RegionLabelsEachButton()
+        public void RegionLabelsEachButton() => InTempDir(dir =>
         {
-            string dir = TempDir();
-            try
+            using (var p = new Panel())
             {
-                using (var p = new Panel())
-                {
-                    string clip = Path.Combine(dir, "clip.mp4"), gone = Path.Combine(dir, "gone.mp4");
-                    System.IO.File.WriteAllText(clip, "");
-                    var t = p.Project.AddVideoTrack();
-                    var u = p.Project.AddVideoTrack();
-                    Add<VideoEvent>(t, 0, 5, p.Media(clip, 10));
-                    Add<VideoEvent>(t, 5, 3, p.Media(gone, 10));
-                    Add<VideoEvent>(t, 9, 3);
-                    Add<VideoEvent>(u, 9, 3);
-                    foreach (var s in new[] { 2, 6, 10, 20 }) p.Project.Regions.Add(new Region(S(s), S(1)));
+                string clip = Path.Combine(dir, "clip.mp4"), gone = Path.Combine(dir, "gone.mp4");
+                System.IO.File.WriteAllText(clip, "");
+                var t = p.Project.AddVideoTrack();
+                var u = p.Project.AddVideoTrack();
+                Add<VideoEvent>(t, 0, 5, p.Media(clip, 10));
+                Add<VideoEvent>(t, 5, 3, p.Media(gone, 10));
+                Add<VideoEvent>(t, 9, 3);
+                Add<VideoEvent>(u, 9, 3);
+                foreach (var s in new[] { 2, 6, 10, 20 }) p.Project.Regions.Add(new Region(S(s), S(1)));
 
-                    p.Click("Region Labels", Tap("Region Counters"));
-                    Assert.Equal("Region-1|Region-2|Region-3|Region-4", Labels(p.Project));
-                    p.Click("Region Labels", Tap("Custome Region Label"), Type("Scene"));
-                    Assert.Equal("Scene-1|Scene-2|Scene-3|Scene-4", Labels(p.Project));
-                    p.Click("Region Labels", Tap("Clear Region Labels"));
-                    Assert.Equal("|||", Labels(p.Project));
+                p.Click("Region Labels", Tap("Region Counters"));
+                Assert.Equal("Region-1|Region-2|Region-3|Region-4", Labels(p.Project));
+                p.Click("Region Labels", Tap("Custome Region Label"), Type("Scene"));
+                Assert.Equal("Scene-1|Scene-2|Scene-3|Scene-4", Labels(p.Project));
+                p.Click("Region Labels", Tap("Clear Region Labels"));
+                Assert.Equal("|||", Labels(p.Project));
 
-                    p.Project.Regions[2].Label = "Mixed";
-                    p.Click("Region Labels", Tap("Filename At Labels"), Press("OK"), Press("OK"));
-                    Assert.Equal("clip||Mixed|Region-4", Labels(p.Project));
-                    Assert.True(p.Said("Warning: File not found: " + gone));
-                    Assert.True(p.Said("Info: Region-3 skipped: Multiple events found."));
-                }
+                p.Project.Regions[2].Label = "Mixed";
+                p.Click("Region Labels", Tap("Filename At Labels"), Press("OK"), Press("OK"));
+                Assert.Equal("clip||Mixed|Region-4", Labels(p.Project));
+                Assert.True(p.Said("Warning: File not found: " + gone));
+                Assert.True(p.Said("Info: Region-3 skipped: Multiple events found."));
             }
-            finally { Directory.Delete(dir, true); }
-        }
+        });
 
         [Fact]
         public void DeleteChosenRegionsDeletesOrKeepsTheTicked()
@@ -220,54 +217,42 @@ namespace MiniTools.Tests
         }
 
         [Fact]
-        public void ExportedCsvImportsBackTheSameMarkersAndRegions()
+        public void ExportedCsvImportsBackTheSameMarkersAndRegions() => InTempDir(dir =>
         {
-            string dir = TempDir();
-            try
+            string csv = Path.Combine(dir, "m.csv");
+            using (var p = new Panel())
             {
-                string csv = Path.Combine(dir, "m.csv");
-                string before;
-                using (var p = new Panel())
-                {
-                    p.Project.Markers.Add(new Marker(S(1.5), "Intro, part 1"));
-                    p.Project.Markers.Add(new Marker(S(3)));
-                    p.Project.Regions.Add(new Region(S(4), S(2.25), "Verse"));
-                    before = Marks(p.Project) + Regions(p.Project) + string.Join("|", p.Project.Markers.Select(m => m.Label)) + Labels(p.Project);
-                    p.Click("Export Markers CSV", File(csv), Press("OK"));
-                    Assert.True(p.Said("Exported 2 markers and 1 regions."));
-                }
-                var lines = System.IO.File.ReadAllLines(csv);
-                Assert.Equal("Type,Position,Length,Name", lines[0]);
-                Assert.Equal("Region,00:00:04.000000000,00:00:02.250000000,\"Verse\"", lines[3]);
-                using (var p = new Panel())
-                {
-                    p.Click("Import Markers CSV", File(csv), Press("OK"));
-                    Assert.True(p.Said("Successfully imported 2 markers and 1 regions."));
-                    Assert.Equal(before, Marks(p.Project) + Regions(p.Project) + string.Join("|", p.Project.Markers.Select(m => m.Label)) + Labels(p.Project));
-                }
+                p.Project.Markers.Add(new Marker(S(1.5), "Intro, part 1"));
+                p.Project.Markers.Add(new Marker(S(3)));
+                p.Project.Regions.Add(new Region(S(4), S(2.25), "Verse"));
+                p.Click("Export Markers CSV", File(csv), Press("OK"));
+                Assert.True(p.Said("Exported 2 markers and 1 regions."));
             }
-            finally { Directory.Delete(dir, true); }
-        }
+            var lines = System.IO.File.ReadAllLines(csv);
+            Assert.Equal("Type,Position,Length,Name", lines[0]);
+            Assert.Equal("Region,00:00:04.000000000,00:00:02.250000000,\"Verse\"", lines[3]);
+            using (var p = new Panel())
+            {
+                p.Click("Import Markers CSV", File(csv), Press("OK"));
+                Assert.True(p.Said("Successfully imported 2 markers and 1 regions."));
+                Assert.Equal("1.5 3 / 4-6.25 / Intro, part 1| / Verse", $"{Marks(p.Project)} / {Regions(p.Project)} / {string.Join("|", p.Project.Markers.Select(m => m.Label))} / {Labels(p.Project)}");
+            }
+        });
 
         [Fact]
-        public void ExportWithNothingAndImportOfABadRowAreReported()
+        public void ExportWithNothingAndImportOfABadRowAreReported() => InTempDir(dir =>
         {
-            string dir = TempDir();
-            try
+            string csv = Path.Combine(dir, "bad.csv");
+            System.IO.File.WriteAllText(csv, "Marker,00:00:01.000000000,00:00:00:00,\"A\"\nMarker,soon,00:00:00:00,\"B\"\n");
+            using (var p = new Panel())
             {
-                string csv = Path.Combine(dir, "bad.csv");
-                System.IO.File.WriteAllText(csv, "Marker,00:00:01.000000000,00:00:00:00,\"A\"\nMarker,soon,00:00:00:00,\"B\"\n");
-                using (var p = new Panel())
-                {
-                    p.Click("Export Markers CSV", Press("OK"));
-                    Assert.True(p.Said("No markers or regions found in the project."));
-                    p.Click("Import Markers CSV", File(csv), Press("OK"));
-                    Assert.True(p.Said("Error: Error importing file: "));
-                    Assert.Equal("1", Marks(p.Project));
-                }
+                p.Click("Export Markers CSV", Press("OK"));
+                Assert.True(p.Said("No markers or regions found in the project."));
+                p.Click("Import Markers CSV", File(csv), Press("OK"));
+                Assert.True(p.Said("Error: Error importing file: "));
+                Assert.Equal("1", Marks(p.Project));
             }
-            finally { Directory.Delete(dir, true); }
-        }
+        });
 
         [Fact]
         public void SplitAtMarkersCutsSelectedVideoEventsAtEachMarker()
@@ -353,37 +338,32 @@ namespace MiniTools.Tests
         }
 
         [Fact]
-        public void SnapshotsAtMarkersWritesJpegsBesideTheProjectAndImportsThem()
+        public void SnapshotsAtMarkersWritesJpegsBesideTheProjectAndImportsThem() => InTempDir(dir =>
         {
-            string dir = TempDir();
-            try
+            using (var p = new Panel())
             {
-                using (var p = new Panel())
-                {
-                    p.Project.SaveProject(Path.Combine(dir, "p.veg"));
-                    Add<VideoEvent>(p.Project.AddVideoTrack(), 0, 10);
-                    p.Project.Markers.Add(new Marker(S(2)));
-                    p.Project.Markers.Add(new Marker(S(5)));
-                    p.Vegas.Transport.CursorPosition = S(7);
-                    string snaps = Path.Combine(dir, "Snapshots");
+                p.Project.SaveProject(Path.Combine(dir, "p.veg"));
+                Add<VideoEvent>(p.Project.AddVideoTrack(), 0, 10);
+                p.Project.Markers.Add(new Marker(S(2)));
+                p.Project.Markers.Add(new Marker(S(5)));
+                p.Vegas.Transport.CursorPosition = S(7);
+                string snaps = Path.Combine(dir, "Snapshots");
 
-                    p.Click("Snapshots At Markers", Press("OK"), Press("No"));
-                    Assert.Equal(new[] { "Snapshot-1.jpg", "Snapshot-2.jpg" }, Directory.GetFiles(snaps).Select(Path.GetFileName).OrderBy(x => x));
-                    var bytes = System.IO.File.ReadAllBytes(Path.Combine(snaps, "Snapshot-1.jpg"));
-                    Assert.Equal(new byte[] { 0xFF, 0xD8 }, bytes.Take(2));
-                    Assert.Equal(7, Sec(p.Vegas.Transport.CursorPosition));
-                    Assert.False(p.Project.Preview.FullSize);
-                    Assert.Equal(0, p.Project.MediaPool.Count);
+                p.Click("Snapshots At Markers", Press("OK"), Press("No"));
+                Assert.Equal(new[] { "Snapshot-1.jpg", "Snapshot-2.jpg" }, Directory.GetFiles(snaps).Select(Path.GetFileName).OrderBy(x => x));
+                var bytes = System.IO.File.ReadAllBytes(Path.Combine(snaps, "Snapshot-1.jpg"));
+                Assert.Equal(new byte[] { 0xFF, 0xD8 }, bytes.Take(2));
+                Assert.Equal(7, Sec(p.Vegas.Transport.CursorPosition));
+                Assert.False(p.Project.Preview.FullSize);
+                Assert.Equal(0, p.Project.MediaPool.Count);
 
-                    p.Click("Snapshots At Markers", Press("OK"), Press("Yes"), Press("OK"));
-                    Assert.Equal(4, Directory.GetFiles(snaps, "Snapshot-*.jpg").Length);
-                    var bin = p.Project.MediaPool.RootMediaBin.OfType<MediaBin>().Single(b => b.Name == "Snapshots");
-                    Assert.Equal(4, bin.Count());
-                    Assert.Equal(4, p.Project.MediaPool.Count);
-                }
+                p.Click("Snapshots At Markers", Press("OK"), Press("Yes"), Press("OK"));
+                Assert.Equal(4, Directory.GetFiles(snaps, "Snapshot-*.jpg").Length);
+                var bin = p.Project.MediaPool.RootMediaBin.OfType<MediaBin>().Single(b => b.Name == "Snapshots");
+                Assert.Equal(4, bin.Count());
+                Assert.Equal(4, p.Project.MediaPool.Count);
             }
-            finally { Directory.Delete(dir, true); }
-        }
+        });
 
         [Fact]
         public void SnapshotsAtMarkersNeedMarkersASelectionAndASavedProject()
