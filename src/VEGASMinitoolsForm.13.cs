@@ -730,7 +730,7 @@ namespace VEGASMinitools
                 // Stopping at the first adjustment track keeps events on their side of the
                 // barrier, even if a clean track lies beyond it.
                 if (IsAdjustmentBarrier(t)) return null;    // cannot cross barrier
-                if (IsClean(t)) return t;
+                if (IsClean(t) && t.MediaType == all[SmartTrackCondense_ProcessZone_FindUpperCleanTrack_fromIndex + 1].MediaType) return t;   // same kind as the source, just below fromIndex
             }
             return null;
         }
