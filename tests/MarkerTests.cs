@@ -18,10 +18,9 @@ namespace MiniTools.Tests
         static string Labels(Project p) => string.Join("|", p.Regions.Select(r => r.Label));
 
         /// <summary>
-        /// Presses a button of a dialog that stays open, then closes it; posted, so that the
-        /// dialogs the button opens get the next answers.
+        /// Presses a button of a dialog that stays open, then closes it.
         /// </summary>
-        static Action<Form> Tap(string caption) => f => f.BeginInvoke((Action)(() => { Press(caption)(f); f.Close(); }));
+        static Action<Form> Tap(string caption) => f => { Press(caption)(f); f.Close(); };
 
         /// <summary>Runs the test with a new temporary folder, deleted afterwards.</summary>
         static void InTempDir(Action<string> test)

@@ -51,16 +51,22 @@ namespace MiniTools.Tests
                 if (dialog == null) return;
                 seen.Add(dialog);
                 Messages.Add(Describe(dialog));
-                try
+                var answer = queue.Count > 0 ? queue.Dequeue() : null;
+                // The answer runs once this tick is over: the timer does not tick again while it
+                // runs, and the dialogs the answer opens need their own answers.
+                dialog.BeginInvoke((Action)(() =>
                 {
-                    if (queue.Count == 0) throw new InvalidOperationException("Unanswered dialog: " + Describe(dialog));
-                    queue.Dequeue()(dialog);
-                }
-                catch (Exception ex)
-                {
-                    error = error ?? ex;
-                    dialog.Close();
-                }
+                    try
+                    {
+                        if (answer == null) throw new InvalidOperationException("Unanswered dialog: " + Describe(dialog));
+                        answer(dialog);
+                    }
+                    catch (Exception ex)
+                    {
+                        error = error ?? ex;
+                        dialog.Close();
+                    }
+                }));
             };
             timer.Start();
             try { Button(caption).PerformClick(); }

@@ -308,9 +308,7 @@ namespace MiniTools.Tests
             SysFile.WriteAllText(Path.Combine(dir, "b.png"), "b");
             using (var p = new Panel())
             {
-                // The steps run after the answer returns, so that the panel's watch can answer the
-                // open dialogs that Load Files shows.
-                p.Click("Mostly Used Files", f => f.BeginInvoke((Action)(() =>
+                p.Click("Mostly Used Files", f =>
                 {
                     var list = Find<CheckedListBox>(f);
                     Press("Load Files")(f);
@@ -319,7 +317,7 @@ namespace MiniTools.Tests
                     Press("Remove Files")(f);
                     list.SetItemChecked(list.Items.IndexOf("a.wav"), true);
                     Press("I M P O R T")(f);
-                })), File(Path.Combine(dir, "a.wav")), File(Path.Combine(dir, "b.png")));
+                }, File(Path.Combine(dir, "a.wav")), File(Path.Combine(dir, "b.png")));
                 Assert.Equal(new[] { "a.wav" }, Directory.GetFiles(lib).Select(Path.GetFileName));
                 Assert.Equal(Path.Combine(lib, "a.wav"), p.Project.MediaPool.Single().FilePath);
             }
