@@ -13,23 +13,12 @@ namespace MiniTools.Tests
     {
         static string Marks(Project p) => string.Join(" ", p.Markers.Select(m => Invariant($"{Sec(m.Position)}")));
 
-        static string Regions(Project p) => string.Join(" ", p.Regions.Select(r => Invariant($"{Sec(r.Position)}-{Sec(r.End)}")));
-
         static string Labels(Project p) => string.Join("|", p.Regions.Select(r => r.Label));
 
         /// <summary>
         /// Presses a button of a dialog that stays open, then closes it.
         /// </summary>
         static Action<Form> Tap(string caption) => f => { Press(caption)(f); f.Close(); };
-
-        /// <summary>Runs the test with a new temporary folder, deleted afterwards.</summary>
-        static void InTempDir(Action<string> test)
-        {
-            string dir = Path.Combine(Path.GetTempPath(), "mt-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
-            try { test(dir); }
-            finally { Directory.Delete(dir, true); }
-        }
 
         static void Loop(Panel p, double start, double length)
         {
@@ -129,8 +118,9 @@ namespace MiniTools.Tests
         }
 
         [Fact]
-        public void RegionLabelsEachButton() => InTempDir(dir =>
+        public void RegionLabelsEachButton()
         {
+            string dir = Folder();
             using (var p = new Panel())
             {
                 string clip = Path.Combine(dir, "clip.mp4"), gone = Path.Combine(dir, "gone.mp4");
@@ -156,7 +146,7 @@ namespace MiniTools.Tests
                 Assert.True(p.Said("Warning: File not found: " + gone));
                 Assert.True(p.Said("Info: Region-3 skipped: Multiple events found."));
             }
-        });
+        }
 
         [Fact]
         public void DeleteChosenRegionsDeletesOrKeepsTheTicked()
@@ -216,8 +206,9 @@ namespace MiniTools.Tests
         }
 
         [Fact]
-        public void ExportedCsvImportsBackTheSameMarkersAndRegions() => InTempDir(dir =>
+        public void ExportedCsvImportsBackTheSameMarkersAndRegions()
         {
+            string dir = Folder();
             string csv = Path.Combine(dir, "m.csv");
             using (var p = new Panel())
             {
@@ -236,11 +227,12 @@ namespace MiniTools.Tests
                 Assert.True(p.Said("Successfully imported 2 markers and 1 regions."));
                 Assert.Equal("1.5 3 / 4-6.25 / Intro, part 1| / Verse", $"{Marks(p.Project)} / {Regions(p.Project)} / {string.Join("|", p.Project.Markers.Select(m => m.Label))} / {Labels(p.Project)}");
             }
-        });
+        }
 
         [Fact]
-        public void ExportWithNothingAndImportOfABadRowAreReported() => InTempDir(dir =>
+        public void ExportWithNothingAndImportOfABadRowAreReported()
         {
+            string dir = Folder();
             string csv = Path.Combine(dir, "bad.csv");
             System.IO.File.WriteAllText(csv, "Marker,00:00:01.000000000,00:00:00:00,\"A\"\nMarker,soon,00:00:00:00,\"B\"\n");
             using (var p = new Panel())
@@ -251,7 +243,7 @@ namespace MiniTools.Tests
                 Assert.True(p.Said("Error: Error importing file: "));
                 Assert.Equal("1", Marks(p.Project));
             }
-        });
+        }
 
         [Fact]
         public void SplitAtMarkersCutsSelectedVideoEventsAtEachMarker()
@@ -337,8 +329,9 @@ namespace MiniTools.Tests
         }
 
         [Fact]
-        public void SnapshotsAtMarkersWritesJpegsBesideTheProjectAndImportsThem() => InTempDir(dir =>
+        public void SnapshotsAtMarkersWritesJpegsBesideTheProjectAndImportsThem()
         {
+            string dir = Folder();
             using (var p = new Panel())
             {
                 p.Project.SaveProject(Path.Combine(dir, "p.veg"));
@@ -362,7 +355,7 @@ namespace MiniTools.Tests
                 Assert.Equal(4, bin.Count());
                 Assert.Equal(4, p.Project.MediaPool.Count);
             }
-        });
+        }
 
         [Fact]
         public void SnapshotsAtMarkersNeedMarkersASelectionAndASavedProject()

@@ -2,6 +2,7 @@
 // tools and answers the modal dialogs they open, as a user would.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -128,6 +129,12 @@ namespace MiniTools.Tests
             if (media != null && e is AudioEvent ae) ae.AddTake(media.Streams.GetItemByMediaType(MediaType.Audio, 0));
             return (T)e;
         }
+
+        /// <summary>A new empty folder under the system's temporary folder.</summary>
+        public static string Folder() => Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "mt-" + Guid.NewGuid().ToString("N"))).FullName;
+
+        public static string Regions(Project p) =>
+            string.Join(" ", p.Regions.Select(r => FormattableString.Invariant($"{Sec(r.Position)}-{Sec(r.End)}")));
 
         public static double Sec(Timecode t) => Math.Round(t.ToMilliseconds() / 1000, 3);
 

@@ -10,9 +10,6 @@ namespace MiniTools.Tests
 {
     public class TimingTests
     {
-        static string Regions(Project p) =>
-            string.Join(" ", p.Regions.Select(r => FormattableString.Invariant($"{Sec(r.Position)}-{Sec(r.End)}")));
-
         static Action<Form> Close => f => f.Close();
 
         [Fact]

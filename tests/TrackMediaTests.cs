@@ -15,13 +15,6 @@ namespace MiniTools.Tests
     {
         static VideoTrack V(Panel p) { var t = new VideoTrack(99); p.Project.Tracks.Add(t); return t; }
 
-        static string Temp()
-        {
-            string dir = Path.Combine(Path.GetTempPath(), "tm-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
-            return dir;
-        }
-
         static string Png(string dir, string name, int w, int h)
         {
             string path = Path.Combine(dir, name);
@@ -281,7 +274,7 @@ namespace MiniTools.Tests
         {
             using (var p = new Panel())
             {
-                string dir = Temp(), src = Path.Combine(dir, "src");
+                string dir = Folder(), src = Path.Combine(dir, "src");
                 Directory.CreateDirectory(src);
                 SysFile.WriteAllText(Path.Combine(src, "a.mp4"), "clip");
                 var e = Add<VideoEvent>(V(p), 0, 5, p.Media(Path.Combine(src, "a.mp4"), 5));
@@ -303,7 +296,7 @@ namespace MiniTools.Tests
             Assert.Equal(Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../home")), home);
             string lib = Path.Combine(home, "Documents", "VEGAS", "Mostly Used Files");
             if (Directory.Exists(lib)) Directory.Delete(lib, true);
-            string dir = Temp();
+            string dir = Folder();
             SysFile.WriteAllText(Path.Combine(dir, "a.wav"), "a");
             SysFile.WriteAllText(Path.Combine(dir, "b.png"), "b");
             using (var p = new Panel())
@@ -328,7 +321,7 @@ namespace MiniTools.Tests
         {
             // Mono's shell open runs an executable file itself, so each nested project here is a
             // script that logs its being opened.
-            string dir = Temp(), log = Path.Combine(dir, "opened");
+            string dir = Folder(), log = Path.Combine(dir, "opened");
             using (var p = new Panel())
             {
                 foreach (string name in new[] { "a.veg", "b.VEG", "c.mp4" })
@@ -350,7 +343,7 @@ namespace MiniTools.Tests
         {
             using (var p = new Panel())
             {
-                string dir = Temp();
+                string dir = Folder();
                 Add<VideoEvent>(V(p), 0, 5, p.Media("a.png", 5));
                 Add<AudioEvent>(p.Project.AddAudioTrack(), 0, 65, p.Media("b.wav", 65, 0, audio: true)).Selected = false;
                 p.Project.Markers.Add(new Marker(S(1)));
@@ -370,7 +363,7 @@ namespace MiniTools.Tests
         {
             using (var p = new Panel())
             {
-                string dir = Temp();
+                string dir = Folder();
                 var big = p.Project.MediaPool.AddMedia(Png(dir, "big.png", 1000, 2000));
                 p.Project.MediaPool.AddMedia(Png(dir, "small.png", 500, 1000));
                 var e = Add<VideoEvent>(V(p), 0, 5, big);
@@ -414,7 +407,7 @@ namespace MiniTools.Tests
                     Press("OK")(f);
                 }, Press("OK"));
                 p.Click("Delete Events By Length", Press("Cancel"), Press("OK"));
-                string dir = Temp();
+                string dir = Folder();
                 p.Project.SaveProject(Path.Combine(dir, "Edit.veg"));
                 p.Click("Collect Project Media", Press("OK"));
                 p.Project.Tracks.Remove(p.Project.Tracks[0]);
