@@ -277,10 +277,13 @@ namespace MiniTools.Tests
                 string dir = Folder(), src = Path.Combine(dir, "src");
                 Directory.CreateDirectory(src);
                 SysFile.WriteAllText(Path.Combine(src, "a.mp4"), "clip");
+                SysFile.WriteAllText(Path.Combine(src, "nested.veg"), "nested");
                 var e = Add<VideoEvent>(V(p), 0, 5, p.Media(Path.Combine(src, "a.mp4"), 5));
+                var n = Add<VideoEvent>(V(p), 5, 5, p.Project.MediaPool.AddMedia(Path.Combine(src, "nested.veg")));
                 p.Project.SaveProject(Path.Combine(dir, "Edit.veg"));
-                p.Click("Collect Project Media", Press("Yes"));
+                p.Click("Collect Project Media", Press("Yes"), Press("OK"));
                 string copy = Path.Combine(dir, "Used Media [ Edit ]", "a.mp4");
+                Assert.Equal(Path.Combine(dir, "Used Media [ Edit ]", "nested.veg"), n.ActiveTake.MediaPath);
                 Assert.True(SysFile.Exists(Path.Combine(dir, "Other Backups", "Edit_Collect Media_BAK_1.veg")));
                 Assert.Equal("clip", SysFile.ReadAllText(copy));
                 Assert.Equal(copy, e.ActiveTake.MediaPath);

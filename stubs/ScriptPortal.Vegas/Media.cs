@@ -177,7 +177,7 @@ namespace ScriptPortal.Vegas
     public class MediaPool : ItemList<Media>
     {
         private static readonly string[] ImageExtensions = { ".png", ".jpg", ".jpeg", ".bmp", ".gif", ".tif", ".tiff" };
-        private static readonly string[] VideoExtensions = { ".mp4", ".mov", ".avi", ".wmv", ".mxf" };
+        private static readonly string[] VideoExtensions = { ".mp4", ".mov", ".avi", ".wmv", ".mxf", ".veg" };
         private static readonly string[] AudioExtensions = { ".wav", ".mp3", ".flac", ".ogg", ".m4a" };
 
         private readonly Project project;
