@@ -145,6 +145,10 @@ namespace VEGASMinitools
                     throw new ArgumentNullException("AddMarkersToSelection_vegas", "Vegas object cannot be null.");
                 }
 
+                // The project's own regions are set aside while the selection region is the only
+                // one, and put back once it is cleared.
+                List<Region> userRegions = new List<Region>(AddMarkersToSelection_vegas.Project.Regions);
+
                 // Attempt to add regions to selection
                 try
                 {
@@ -170,10 +174,10 @@ namespace VEGASMinitools
                 // Clear the regions list
                 try
                 {
-                    // Every region in the project is cleared after markers are added, not just the
-                    // ones AddRegionToSelection made. Any labelled regions already in the project
-                    // are lost too.
+                    // Every region in the project is cleared after markers are added, then the
+                    // regions that were there before AddRegionToSelection are put back.
                     AddMarkersToSelection_vegas.Project.Regions.Clear();
+                    foreach (Region userRegion in userRegions) AddMarkersToSelection_vegas.Project.Regions.Add(userRegion);
                 }
                 catch (Exception ex)
                 {
@@ -460,10 +464,13 @@ namespace VEGASMinitools
         
         void AddMidPointMarkers(Vegas AddMidPointMarker_vegas)
         {
+            List<Region> AddMidPointMarker_userRegions = new List<Region>(AddMidPointMarker_vegas.Project.Regions);
             AddRegionToSelection(AddMidPointMarker_vegas);
             // The order matters here. AddRegionToSelection has to fill Project.Regions before the
-            // midpoint pass reads them, and that pass then empties the whole region list.
+            // midpoint pass reads them, and that pass then empties the whole region list, so the
+            // regions the project had before are put back after it.
             AddMidpointMarkersToRegions(AddMidPointMarker_vegas);
+            foreach (Region AddMidPointMarker_region in AddMidPointMarker_userRegions) AddMidPointMarker_vegas.Project.Regions.Add(AddMidPointMarker_region);
         }
         
         internal static void AddMidpointMarkersToRegions(Vegas AddMidPointMarker_AddMidpointMarkersToRegions_vegas)

@@ -27,7 +27,7 @@ namespace MiniTools.Tests
         }
 
         [Fact]
-        public void MarkersInTimeSelectionEveryDistanceAndRegionsRemoved()
+        public void MarkersInTimeSelectionEveryDistanceKeepsOtherRegions()
         {
             using (var p = new Panel())
             {
@@ -35,7 +35,7 @@ namespace MiniTools.Tests
                 Loop(p, 10, 10);
                 p.Click("Markers In Time Selection", Enter(3));
                 Assert.Equal("10 13 16 19", Marks(p.Project));
-                Assert.Equal(0, p.Project.Regions.Count);
+                Assert.Equal("0-5 Old", Regions(p.Project) + " " + Labels(p.Project));
             }
         }
 
@@ -97,7 +97,7 @@ namespace MiniTools.Tests
                 p.Click("Midpoint Marker");
                 Assert.Equal("11.5", Marks(p.Project));
                 Assert.Equal("M I D P O I N T", p.Project.Markers[0].Label);
-                Assert.Equal(0, p.Project.Regions.Count);
+                Assert.Equal("0-5", Regions(p.Project));
             }
         }
 
