@@ -584,6 +584,9 @@ namespace VEGASMinitools
                     return;
                 }
 
+                // The markers the project had before are kept apart from the ones made from regions.
+                List<Marker> userMarkers = vegas.Project.Markers.ToList();
+
                 try
                 {
                     RegionsToMarkers(vegas);
@@ -627,14 +630,14 @@ namespace VEGASMinitools
                     return;
                 }
 
-                // Answering Yes clears all regions and also all markers, both the ones made from
-                // regions and any that were already in the project.
+                // Answering Yes clears all regions and the markers made from regions; markers that
+                // were already in the project stay.
                 if (dialogResult == DialogResult.Yes)
                 {
                     try
                     {
                         vegas.Project.Regions.Clear();
-                        vegas.Project.Markers.Clear();
+                        foreach (Marker marker in vegas.Project.Markers.ToList()) if (!userMarkers.Contains(marker)) vegas.Project.Markers.Remove(marker);
                         vegas.UpdateUI();
                     }
                     catch (Exception ex)

@@ -280,7 +280,7 @@ namespace MiniTools.Tests
         }
 
         [Fact]
-        public void SplitAtRegionsMarksEdgesSplitsAndYesAlsoClearsMarkers()
+        public void SplitAtRegionsMarksEdgesSplitsAndYesClearsTheRegionMarkers()
         {
             foreach (var answer in new[] { "No", "Yes" })
                 using (var p = new Panel())
@@ -288,11 +288,12 @@ namespace MiniTools.Tests
                     var t = p.Project.AddVideoTrack();
                     Add<VideoEvent>(t, 0, 10);
                     p.Project.Regions.Add(new Region(S(3), S(3), "R"));
+                    p.Project.Markers.Add(new Marker(S(8), "Mine"));
                     p.Click("Split At Regions", Press(answer));
-                    Assert.Equal("0-3 3-6 6-10", Spans(t));
+                    Assert.Equal("0-3 3-6 6-8 8-10", Spans(t));
                     Assert.Equal(0, p.Project.Regions.Count);
                     Assert.True(p.Said("Confirmation: Do You Want To Remove Regions Now?"));
-                    Assert.Equal(answer == "No" ? "3 6 R (Start) R (End)" : " ", Marks(p.Project) + " " + string.Join(" ", p.Project.Markers.Select(m => m.Label)));
+                    Assert.Equal(answer == "No" ? "3 6 8 R (Start) R (End) Mine" : "8 Mine", Marks(p.Project) + " " + string.Join(" ", p.Project.Markers.Select(m => m.Label)));
                 }
         }
 
