@@ -572,6 +572,7 @@ private void SortPortraitEvents(Vegas SortPortraitEvents_vegas)
                     throw new ArgumentNullException("RegionsToMarkers_vegas", "Vegas object cannot be null.");
                 }
             
+                List<ScriptPortal.Vegas.Region> convertedRegions = new List<ScriptPortal.Vegas.Region>();
                 foreach (ScriptPortal.Vegas.Region region in RegionsToMarkers_vegas.Project.Regions)
                 {
                     try
@@ -583,6 +584,7 @@ private void SortPortraitEvents(Vegas SortPortraitEvents_vegas)
                         // lasting 3s gives markers at 5s and 8s.
                         Marker markerEnd = new Marker(region.Position + region.Length, region.Label + " (End)");
                         RegionsToMarkers_vegas.Project.Markers.Add(markerEnd);
+                        convertedRegions.Add(region);
                     }
                     catch (Exception ex)
                     {
@@ -592,9 +594,9 @@ private void SortPortraitEvents(Vegas SortPortraitEvents_vegas)
                 
                 try
                 {
-                    // All regions are cleared after the loop, even when adding markers for some of
-                    // them failed.
-                    RegionsToMarkers_vegas.Project.Regions.Clear();
+                    // Only the regions whose markers were both added are removed after the loop; a
+                    // region whose markers failed stays.
+                    foreach (ScriptPortal.Vegas.Region region in convertedRegions) RegionsToMarkers_vegas.Project.Regions.Remove(region);
                 }
                 catch (Exception ex)
                 {
