@@ -876,9 +876,9 @@ namespace VEGASMinitools
 
                 foreach (Track track in vegas.Project.Tracks)
                 {
-                    // Events are enumerated while Split is called on them, so the shape of the
-                    // track's event list changes during this loop.
-                    foreach (TrackEvent e in track.Events)
+                    // Split adds events to the track, so a copy of its event list is enumerated;
+                    // the new pieces are not visited.
+                    foreach (TrackEvent e in new List<TrackEvent>(track.Events))
                     {
                         if (e.Selected)
                         {
