@@ -115,8 +115,8 @@ namespace VEGASMinitools
                     return false;
                 }
 
-                // Sort events by start time
-                selectedEvents.Sort((AddRegionsAtJoints_e1, AddRegionsAtJoints_e2) => AddRegionsAtJoints_e1.Start.CompareTo(AddRegionsAtJoints_e2.Start));
+                // Sort events by track, then by start time
+                selectedEvents.Sort((AddRegionsAtJoints_e1, AddRegionsAtJoints_e2) => AddRegionsAtJoints_e1.Track.Index != AddRegionsAtJoints_e2.Track.Index ? AddRegionsAtJoints_e1.Track.Index.CompareTo(AddRegionsAtJoints_e2.Track.Index) : AddRegionsAtJoints_e1.Start.CompareTo(AddRegionsAtJoints_e2.Start));
 
                 Timecode previousEventEnd = Timecode.FromSeconds(0);
                 int previousTrack = -1;

@@ -83,6 +83,14 @@ namespace MiniTools.Tests
                 Assert.Equal("12.5 12.5", Rates(p.Project.Tracks[0]));
                 Assert.Equal("0-5 5-10", Spans(p.Project.Tracks[1]));
             }
+            using (var p = new Panel())
+            {
+                var t = p.Project.AddVideoTrack();
+                var u = p.Project.AddVideoTrack();
+                Add<VideoEvent>(t, 0, 5); Add<VideoEvent>(u, 1, 5); Add<VideoEvent>(t, 5, 5); Add<VideoEvent>(u, 6, 5);
+                p.Click("Add Overlay Transition", Press("No"));
+                Assert.Equal("4.8-5.2 5.8-6.2", Regions(p.Project));
+            }
         }
 
         [Fact]
