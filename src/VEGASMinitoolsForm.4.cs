@@ -322,8 +322,8 @@ namespace VEGASMinitools {
 
         /// <summary>
         /// Pads a typed timecode to four two-digit fields joined by colons; dots count as colons.
-        /// Example: "1.5" becomes "00:01:05:00". A three-part input keeps only its first two parts,
-        /// so "1:2:3" also gives "00:01:02:00". Any other part count shows a message and returns
+        /// Example: "1.5" becomes "00:01:05:00". A three-part input is read as minutes, seconds and
+        /// frames, so "1:2:3" gives "00:01:02:03". Any other part count shows a message and returns
         /// null, so callers must check for null.
         /// </summary>
         private string EnsureFourPairs(string timecode) {
@@ -335,7 +335,7 @@ namespace VEGASMinitools {
                 return "00:" + asdf[0].PadLeft(2, '0') + ":" + asdf[1].PadLeft(2, '0') + ":00";
             }
             else if (asdf.Length == 3) {
-                return "00:" + asdf[0].PadLeft(2, '0') + ":" + asdf[1].PadLeft(2, '0') + ":00";
+                return "00:" + asdf[0].PadLeft(2, '0') + ":" + asdf[1].PadLeft(2, '0') + ":" + asdf[2].PadLeft(2, '0');
             }
             else if (asdf.Length == 4) {
                 return asdf[0].PadLeft(2, '0') + ":" + asdf[1].PadLeft(2, '0') + ":" + asdf[2].PadLeft(2, '0') + ":" + asdf[3].PadLeft(2, '0');

@@ -186,7 +186,7 @@ namespace MiniTools.Tests
             {
                 string n = Environment.NewLine;
                 p.Click("Create Regions on Timecodes", Type("0:10 - 0:25" + n + "10 to 20" + n + "1:00-1:30:15" + n + "2:00 - 2:00"), Press("OK"));
-                Assert.Equal("10-25 60-90 120-120", Regions(p.Project));
+                Assert.Equal("10-25 60-90.501 120-120", Regions(p.Project));
                 Assert.Equal(": Line format is incorrect: 10 to 20\nExpected format: MM:SS or MM:SS:XX", p.Messages[1]);
             }
         }
