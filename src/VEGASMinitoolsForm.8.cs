@@ -377,7 +377,7 @@ private void SortPortraitEvents(Vegas SortPortraitEvents_vegas)
                     }
                 }
             
-                SaveSnapshots(SnapshotsAtMarkers_vegas);
+                if (!SaveSnapshots(SnapshotsAtMarkers_vegas)) return;
                 DialogResult snap = MessageBox.Show("Snapshots saved successfully. Do you want to import them into the project?", "Import Snapshots", MessageBoxButtons.YesNo, MessageBoxIcon.Question);
                 if (snap == DialogResult.Yes)
                 {
@@ -474,7 +474,7 @@ private void SortPortraitEvents(Vegas SortPortraitEvents_vegas)
             }
         }
 
-        internal static void SaveSnapshots(Vegas SnapshotsAtMarkers_SaveSnapshots_vegas)
+        internal static bool SaveSnapshots(Vegas SnapshotsAtMarkers_SaveSnapshots_vegas)
         {
             try
             {
@@ -497,7 +497,7 @@ private void SortPortraitEvents(Vegas SortPortraitEvents_vegas)
                     SnapshotsAtMarkers_SaveSnapshots_vegas.Project.Preview.RenderQuality = initialRenderQuality;
                     SnapshotsAtMarkers_SaveSnapshots_vegas.Project.Preview.FullSize = initialFullSize;
                     MessageBox.Show("Please save your project before taking snapshots.", "Project Not Saved", MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                    return; 
+                    return false; 
                 }
                 
                 string snapshotsFolder = System.IO.Path.Combine(projectDirectory, "Snapshots");
@@ -517,7 +517,7 @@ private void SortPortraitEvents(Vegas SortPortraitEvents_vegas)
                     SnapshotsAtMarkers_SaveSnapshots_vegas.Project.Preview.RenderQuality = initialRenderQuality;
                     SnapshotsAtMarkers_SaveSnapshots_vegas.Project.Preview.FullSize = initialFullSize;
                     MessageBox.Show("No markers found in project.", "Nothing to Snapshot", MessageBoxButtons.OK, MessageBoxIcon.Information);
-                    return; 
+                    return false; 
                 }
                 SnapshotsAtMarkers_SaveSnapshots_vegas.UpdateUI();
                 
@@ -557,10 +557,12 @@ private void SortPortraitEvents(Vegas SortPortraitEvents_vegas)
                 SnapshotsAtMarkers_SaveSnapshots_vegas.UpdateUI();
                 
                 MessageBox.Show("Snapshots saved successfully!", "Done", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                return true;
             }
             catch (Exception ex)
             {
                 MessageBox.Show("Error saving snapshots: " + ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return false;
             }
         }
         internal static void RegionsToMarkers(Vegas RegionsToMarkers_vegas)

@@ -370,7 +370,7 @@ namespace MiniTools.Tests
                 p.Click("Snapshots At Markers", Press("OK"));
                 e.Selected = true;
                 p.Click("Snapshots At Markers", Press("No"));
-                p.Click("Snapshots At Markers", Press("Yes"), Press("Cancel"), Press("OK"), Press("No"));
+                p.Click("Snapshots At Markers", Press("Yes"), Press("Cancel"), Press("OK"));
                 Assert.Equal("Oops!: There should be at least 1 marker.", p.Messages[0]);
                 Assert.Equal("Oops!: There should be at least 1 selected event.", p.Messages[1]);
                 Assert.Equal("Save Project: The project is not saved. Do you want to save it now?", p.Messages[2]);
