@@ -476,13 +476,12 @@ private void SortPortraitEvents(Vegas SortPortraitEvents_vegas)
 
         internal static bool SaveSnapshots(Vegas SnapshotsAtMarkers_SaveSnapshots_vegas)
         {
+            // Save initial preview settings and the starting cursor position
+            VideoRenderQuality initialRenderQuality = SnapshotsAtMarkers_SaveSnapshots_vegas.Project.Preview.RenderQuality;
+            bool initialFullSize = SnapshotsAtMarkers_SaveSnapshots_vegas.Project.Preview.FullSize;
+            Timecode initialCursorPosition = SnapshotsAtMarkers_SaveSnapshots_vegas.Transport.CursorPosition;
             try
             {
-                // Save initial preview settings and the starting cursor position
-                VideoRenderQuality initialRenderQuality = SnapshotsAtMarkers_SaveSnapshots_vegas.Project.Preview.RenderQuality;
-                bool initialFullSize = SnapshotsAtMarkers_SaveSnapshots_vegas.Project.Preview.FullSize;
-                Timecode initialCursorPosition = SnapshotsAtMarkers_SaveSnapshots_vegas.Transport.CursorPosition;
-
                 // Set high preview quality
                 SnapshotsAtMarkers_SaveSnapshots_vegas.Project.Preview.RenderQuality = VideoRenderQuality.Best;
                 SnapshotsAtMarkers_SaveSnapshots_vegas.Project.Preview.FullSize = true; 
@@ -561,6 +560,8 @@ private void SortPortraitEvents(Vegas SortPortraitEvents_vegas)
             }
             catch (Exception ex)
             {
+                SnapshotsAtMarkers_SaveSnapshots_vegas.Project.Preview.RenderQuality = initialRenderQuality;
+                SnapshotsAtMarkers_SaveSnapshots_vegas.Project.Preview.FullSize = initialFullSize;
                 MessageBox.Show("Error saving snapshots: " + ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return false;
             }
