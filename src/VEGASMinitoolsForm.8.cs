@@ -502,9 +502,10 @@ private void SortPortraitEvents(Vegas SortPortraitEvents_vegas)
                 string snapshotsFolder = System.IO.Path.Combine(projectDirectory, "Snapshots");
                 if (!Directory.Exists(snapshotsFolder)) Directory.CreateDirectory(snapshotsFolder);
 
-                // Numbering continues after the existing snapshot files instead of overwriting
-                // them. For example, with 3 files present, the next one saved is Snapshot-4.jpg.
-                int snapshotCounter = Directory.GetFiles(snapshotsFolder, "Snapshot-*.jpg").Length + 1;
+                // Numbering continues after the highest existing snapshot number instead of
+                // overwriting them. For example, with Snapshot-1.jpg and Snapshot-3.jpg present,
+                // the next one saved is Snapshot-4.jpg.
+                int snapshotCounter = Directory.GetFiles(snapshotsFolder, "Snapshot-*.jpg").Select(f => int.TryParse(Path.GetFileNameWithoutExtension(f).Substring("Snapshot-".Length), out int n) ? n : 0).DefaultIfEmpty().Max() + 1;
 
                 MarkerList markers = SnapshotsAtMarkers_SaveSnapshots_vegas.Project.Markers;
                 
