@@ -409,7 +409,7 @@ namespace VEGASMinitools
         {
             try
             {
-                Form RegionLabel_AddCustomLabels_form = new Form();
+                using Form RegionLabel_AddCustomLabels_form = new Form();
                 Label RegionLabel_AddCustomLabels_label = new Label();
                 TextBox RegionLabel_AddCustomLabels_textBox = new TextBox();
                 Button RegionLabel_AddCustomLabels_buttonOk = new Button();
