@@ -41,8 +41,9 @@ public class MiniToolsCCM : ICustomCommandModule
     }
     void HandlePICmdInvoked(object sender, EventArgs args)
     {
-        // A fresh dock is built on every invocation; AutoLoadCommand ties it back to this menu
-        // command so the saved panel state can reopen it.
+        // An open panel is brought to the front; otherwise a fresh dock is built. AutoLoadCommand
+        // ties it back to this menu command so the saved panel state can reopen it.
+        if (vegas.ActivateDockView("MiniToolsInternal")) return;
         var toolsDock = new VEGASMinitools.MiniToolsDock(vegas);
         toolsDock.AutoLoadCommand = CCM;
         toolsDock.PersistDockWindowState = true;

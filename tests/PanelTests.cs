@@ -31,6 +31,8 @@ namespace MiniTools.Tests
             command.RaiseMenuPopup();
             Assert.True(command.Checked);
             Assert.True(vegas.FindDockView("MiniToolsInternal"));
+            command.RaiseInvoked();
+            Assert.Single(Application.OpenForms.Cast<Form>().SelectMany(Descendants).OfType<VEGASMinitools.MiniToolsDock>());
             foreach (var f in Application.OpenForms.Cast<Form>().ToList()) f.Close();
             Assert.False(vegas.FindDockView("MiniToolsInternal"));
 

@@ -110,6 +110,14 @@ namespace ScriptPortal.Vegas
             window.Show();
         }
 
+        /// <summary>Brings the open dock window with that internal name to the front; false if none is open.</summary>
+        public bool ActivateDockView(string internalName)
+        {
+            DockableControl dock = openDocks.Find(d => d.InternalName == internalName);
+            dock?.FindForm().Activate();
+            return dock != null;
+        }
+
         /// <summary>True while a dock window with that internal name is open.</summary>
         public bool FindDockView(string internalName)
         {
