@@ -46,9 +46,9 @@ namespace VEGASMinitools
                     // Get project frame rate and resolution
                     System.Text.StringBuilder MyProjectInfo_infoBuilder = new System.Text.StringBuilder();
                     MyProjectInfo_infoBuilder.AppendLine(Path.GetFileName(MyProjectInfo_vegas.Project.FilePath));
-                    // This reads the creation time of the project file on disk, so it fails if the
-                    // project has not been saved yet. The error is then caught and shown below.
-                    MyProjectInfo_infoBuilder.AppendLine(File.GetCreationTime(MyProjectInfo_vegas.Project.FilePath).ToString());
+                    // This reads the creation time of the project file on disk, so it is left out
+                    // while the project has not been saved yet and has no file path.
+                    if (!string.IsNullOrEmpty(MyProjectInfo_vegas.Project.FilePath)) MyProjectInfo_infoBuilder.AppendLine(File.GetCreationTime(MyProjectInfo_vegas.Project.FilePath).ToString());
                     // The string already contains leading "\n" characters, and AppendLine adds
                     // another break after them, which leaves blank lines between the groups.
                     MyProjectInfo_infoBuilder.AppendLine(string.Format("\n{0}\n@ {1} fps", MyProjectInfo_projectResolution,

@@ -342,7 +342,7 @@ namespace MiniTools.Tests
         }
 
         [Fact]
-        public void ProjectInfoSummarisesTheSavedProject()
+        public void ProjectInfoSummarisesTheProjectSavedOrNot()
         {
             using (var p = new Panel())
             {
@@ -350,9 +350,11 @@ namespace MiniTools.Tests
                 Add<VideoEvent>(V(p), 0, 5, p.Media("a.png", 5));
                 Add<AudioEvent>(p.Project.AddAudioTrack(), 0, 65, p.Media("b.wav", 65, 0, audio: true)).Selected = false;
                 p.Project.Markers.Add(new Marker(S(1)));
+                p.Click("Project Info", Press("OK"));
+                Assert.Contains("Video Tracks: 1", p.Messages.Single());
                 p.Project.SaveProject(Path.Combine(dir, "Edit.veg"));
                 p.Click("Project Info", Press("OK"));
-                string info = p.Messages.Single();
+                string info = p.Messages.Last();
                 Assert.StartsWith("Project Information: Edit.veg", info);
                 foreach (string s in new[] { "1920 x 1080", "@ 29.97 fps", "Duration: 0:1:5", "Video Tracks: 1", "Audio Tracks: 1",
                     "Video Events: 1\nSelected: 1", "Audio Events: 1\nSelected: 0", "Images Events: 1\nSelected: 1", "Markers: 1",
@@ -400,7 +402,6 @@ namespace MiniTools.Tests
                 p.Click("Delete Events By Length", Press("OK"));
                 p.Click("Batch Rename Events", Press("OK"));
                 p.Click("Open Nested Projects", Press("OK"));
-                p.Click("Project Info", Press("OK"));
                 p.Click("Collect Project Media", Press("OK"));
                 p.Click("Clean Unused Media", Press("OK"));
                 Add<VideoEvent>(V(p), 0, 1);
@@ -422,7 +423,6 @@ namespace MiniTools.Tests
                     "Error: No events selected.",
                     "Rename Events: No events selected. Please select at least one event to rename.",
                     "Info: No Nested Project Found?",
-                    "Error: An error occurred: ",
                     "Project Not Saved: Please save the project before collecting media.",
                     "Clean Unused Media: No unused media files found in the project pool.",
                     "Delete Hidden Events Options: ",
@@ -431,7 +431,7 @@ namespace MiniTools.Tests
                     "Error: Invalid delete seconds value.",
                     "Nothing To Collect: Project contains no media in the Media Pool.",
                     "Nothing To Collect: Project contains no events on the timeline.",
-                }, p.Messages.Select(m => m.StartsWith("Error: An error occurred") ? "Error: An error occurred: " : m));
+                }, p.Messages);
             }
         }
     }
