@@ -247,7 +247,7 @@ namespace VEGASMinitools
         {
             List<TrackEvent> selectedEvents = GetSelectedEvents(MoveSelectedEventsPvt_vegas);
             string num = "0.3";
-            double num1 = Convert.ToDouble(num);
+            double num1 = Convert.ToDouble(num, System.Globalization.CultureInfo.InvariantCulture);
 
             if (num1 == 0) { return; }
             double seconds = num1 * 1.0;

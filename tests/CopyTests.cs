@@ -186,6 +186,7 @@ namespace MiniTools.Tests
         [Fact]
         public void SubtitleEffectPutsDelayedCopiesOnANewTrackAbove()
         {
+            using (Culture("de-DE"))
             using (var p = new Panel())
             {
                 var t = p.Project.AddVideoTrack();

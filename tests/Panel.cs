@@ -117,6 +117,21 @@ namespace MiniTools.Tests
 
         public static Timecode S(double seconds) => Timecode.FromSeconds(seconds);
 
+        /// <summary>Runs under this culture (e.g. "de-DE", with its decimal comma) until disposed.</summary>
+        public static IDisposable Culture(string name)
+        {
+            var old = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo(name);
+            return new Restore(() => System.Threading.Thread.CurrentThread.CurrentCulture = old);
+        }
+
+        sealed class Restore : IDisposable
+        {
+            readonly Action undo;
+            public Restore(Action undo) { this.undo = undo; }
+            public void Dispose() => undo();
+        }
+
         /// <summary>Pool media with stated streams: a video stream unless width is 0, and audio if asked.</summary>
         public Media Media(string path, double seconds, int width = 1920, int height = 1080, bool audio = false) =>
             Project.MediaPool.AddMedia(path, S(seconds), width > 0 ? new VideoStream(width, height, 29.97) : null, audio ? new AudioStream() : null);
