@@ -601,7 +601,9 @@ namespace VEGASMinitools
                         case "fps":
                             string fpsValue = ShowValueSelectionDialog("FPS Settings", new[] { "23.976", "24", "25", "29.97", "30", "60" }, "60");
                             if (string.IsNullOrEmpty(fpsValue)) return;
-                            if (double.TryParse(fpsValue, out double fr))
+                            // Quick values are invariant text; typed text may also use the
+                            // system's decimal separator.
+                            if (double.TryParse(fpsValue, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out double fr) || double.TryParse(fpsValue, out fr))
                             {
                                 foreach (var evt in selectedEvents)
                                 {

@@ -49,6 +49,7 @@ namespace MiniTools.Tests
                 Expect(p, all, "0010", "FPS", Press("60"));
                 Expect(p, all, "1001", "FPS", Type("29.9705", "Use Custom"));
                 Expect(p, all, "0100", "Length", Press("00:00:02"));
+                using (Culture("de-DE")) Expect(p, all, "1001", "FPS", Press("29.97"));
             }
         }
 
