@@ -66,12 +66,13 @@ namespace VEGASMinitools
 
                     Label RepeatEvents_GetUserInput_PromptUser_promptLabel = new Label() { Text = RepeatEvents_GetUserInput_PromptUser_prompt, Width = 200 };
 
-                    // Value is assigned before Minimum, so it is checked against the control's
-                    // default range at that point.
+                    // Maximum is raised before Value is assigned, so a default above the
+                    // control's default 100 fits; an empty default shows the minimum, 1.
                     NumericUpDown RepeatEvents_GetUserInput_PromptUser_numericUpDown = new NumericUpDown()
                     {
                         Width = 120,
-                        Value = int.Parse(RepeatEvents_GetUserInput_PromptUser_defaultValue),
+                        Maximum = int.MaxValue,
+                        Value = RepeatEvents_GetUserInput_PromptUser_defaultValue == "" ? 1 : int.Parse(RepeatEvents_GetUserInput_PromptUser_defaultValue),
                         Minimum = 1
                     };
 
