@@ -363,7 +363,7 @@ namespace VEGASMinitools
 				if (groups.Count > 0)
 				{
 					// Start placing groups based on their sorted order
-					Timecode start = groups[0][0].Start; // Track the start of the first group
+					Timecode start = groups[0].Min(e => e.Start); // Track the start of the first group
 
 					foreach (List<TrackEvent> group in groups)
 					{

@@ -51,6 +51,24 @@ namespace MiniTools.Tests
         }
 
         [Fact]
+        public void CloseGapsGroupedKeepsTheFirstGroupInPlaceWhateverItsMemberOrder()
+        {
+            using (var p = new Panel())
+            {
+                var t1 = p.Project.AddVideoTrack();
+                var t2 = p.Project.AddVideoTrack();
+                var g = new TrackEventGroup();
+                p.Project.TrackEventGroups.Add(g);
+                g.Add(Add<VideoEvent>(t1, 5, 1));
+                g.Add(Add<VideoEvent>(t2, 3, 1));
+                Add<VideoEvent>(t1, 10, 2);
+                p.Click("Close Gaps (Grouped)");
+                Assert.Equal("5-6 6-8", Spans(t1));
+                Assert.Equal("3-4", Spans(t2));
+            }
+        }
+
+        [Fact]
         public void AddGapsSpacesSelectedEventsByTheChosenGap()
         {
             using (var p = new Panel())
