@@ -350,13 +350,13 @@ namespace VEGASMinitools
 					}
 				}
 
-				// Sort the groups by start time (using the start time of the first event in each group)
+				// Sort the groups by start time (using the earliest start in each group)
 				groups.Sort(delegate (List<TrackEvent> a, List<TrackEvent> b)
 				{
-					// Ordering uses the first event in each list, which for a group is the group's
-					// own enumeration order and not necessarily its earliest event. The earliest
-					// start is computed separately below for the move itself.
-					return a[0].Start.CompareTo(b[0].Start);
+					// Ordering uses the earliest event in each list, not the first one, which for a
+					// group is the group's own enumeration order. The earliest start is computed
+					// again below for the move itself.
+					return a.Min(e => e.Start).CompareTo(b.Min(e => e.Start));
 				});
 
 				// With no selected events nothing is sorted or moved.
