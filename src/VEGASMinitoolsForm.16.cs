@@ -73,7 +73,7 @@ namespace VEGASMinitools
                     else
                     {
                         // For video events, extend the event and adjust the playback rate accordingly
-                        double originalRate = trackEvent.Length.ToMilliseconds() / eventLengthInMs;
+                        double originalRate = trackEvent.PlaybackRate * trackEvent.Length.ToMilliseconds() / eventLengthInMs;
                         // The ratio must be read before Length is assigned, because afterwards the
                         // old length is gone.
                         trackEvent.Length = Timecode.FromMilliseconds(eventLengthInMs);
@@ -83,7 +83,7 @@ namespace VEGASMinitools
                 else if (containingMarker != null)
                 {
                     // The inner marker lies between Start and End, so this length is always
-                    // shorter than the current one and the video rate computed below is above 1.
+                    // shorter than the current one and the video rate computed below rises.
                     double eventLengthInMs = containingMarker.Position.ToMilliseconds() - trackEvent.Start.ToMilliseconds();
 
                     if (IsImageOrAudioEvent(trackEvent))
@@ -94,7 +94,7 @@ namespace VEGASMinitools
                     else
                     {
                         // For video events, extend the event and adjust the playback rate accordingly
-                        double originalRate = trackEvent.Length.ToMilliseconds() / eventLengthInMs;
+                        double originalRate = trackEvent.PlaybackRate * trackEvent.Length.ToMilliseconds() / eventLengthInMs;
                         trackEvent.Length = Timecode.FromMilliseconds(eventLengthInMs);
                         trackEvent.PlaybackRate = originalRate;
                     }

@@ -124,10 +124,10 @@ namespace MiniTools.Tests
         [Fact]
         public void CopyEventIntoRegionsCopiesToEachRegionAndYesFitsTheCopies()
         {
-            Panel Regions(string answer)
+            Panel Regions(string answer, double rate = 1)
             {
                 var p = new Panel();
-                Add<VideoEvent>(p.Project.AddVideoTrack(), 0, 4, p.Media("a.mp4", 20));
+                Add<VideoEvent>(p.Project.AddVideoTrack(), 0, 4, p.Media("a.mp4", 20)).PlaybackRate = rate;
                 p.Project.Regions.Add(new Region(S(10), S(6)));
                 p.Project.Regions.Add(new Region(S(20), S(2)));
                 p.Click("Copy Event Into Regions", Press(answer));
@@ -147,6 +147,8 @@ namespace MiniTools.Tests
                 Assert.Equal("0.667 2", Rates(p.Project.Tracks[0]));
                 Assert.Equal(0, p.Project.Regions.Count + p.Project.Markers.Count);
             }
+            using (var p = Regions("Yes", 2))
+                Assert.Equal("1.333 4", Rates(p.Project.Tracks[0]));
         }
 
         [Fact]
