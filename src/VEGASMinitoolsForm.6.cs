@@ -390,7 +390,7 @@ namespace VEGASMinitools
                                 }
 
                                 // Calculate the required PlaybackRate to achieve the target duration.
-                                double ChangeEventDuration_requiredPlaybackRate = (double)ChangeEventDuration_originalDuration.Nanos / ChangeEventDuration_targetDuration.Nanos;
+                                double ChangeEventDuration_requiredPlaybackRate = ChangeEventDuration_ev.PlaybackRate * ChangeEventDuration_originalDuration.Nanos / ChangeEventDuration_targetDuration.Nanos;
 
                                 // --- Apply Elastique mode to audio events before setting PlaybackRate ---
                                 if (ChangeEventDuration_ev.IsAudio())

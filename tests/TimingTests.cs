@@ -186,6 +186,8 @@ namespace MiniTools.Tests
                 Assert.Equal("0-10", Spans(t));
                 Assert.True(p.Said("Warning: Media Stretched"));
                 Assert.True(p.Said("1 events' length successfully adjusted via speed change."));
+                p.Click("Change Event Duration", Type("5", "Ok"), Press("OK"));
+                Assert.Equal(1, e.PlaybackRate);
             }
         }
 
