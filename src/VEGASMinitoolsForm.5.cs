@@ -62,7 +62,7 @@ namespace VEGASMinitools
                     // background while their children are themed separately.
                     ApplyDarkThemeToControls(groupBox.Controls);
                 }
-                else if (control is Panel panel)
+                else if (control is Panel panel && !(control is TabPage))
                 {
                     panel.BackColor = Color.FromArgb(45, 45, 45);
                     ApplyDarkThemeToControls(panel.Controls);
