@@ -626,7 +626,7 @@ namespace VEGASMinitools
                     // listed.
                     var MostlyUsedFiles_files = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Where(System.IO.Directory.GetFiles(MostlyUsedFiles_folderPath), MostlyUsedFiles_file => System.Linq.Enumerable.Contains(MostlyUsedFiles_supportedExtensions, System.IO.Path.GetExtension(MostlyUsedFiles_file).ToLower())));
 
-                    var MostlyUsedFiles_form = new System.Windows.Forms.Form
+                    using var MostlyUsedFiles_form = new System.Windows.Forms.Form
                     {
                         Text = "Mostly Used Files",
                         Width = 300,
