@@ -560,7 +560,7 @@ namespace VEGASMinitools {
         /// the custom box text. It returns null only when the dialog is cancelled or closed.
         /// </summary>
         private string ShowMediaFormatDialog(string title, string[] quickTypes) {
-            Form form = new Form();
+            using Form form = new Form();
             form.Text = title;
             form.Width = 300;
             form.FormBorderStyle = FormBorderStyle.FixedDialog;
