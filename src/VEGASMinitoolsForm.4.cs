@@ -653,7 +653,7 @@ namespace VEGASMinitools {
         /// with no checking.
         /// </summary>
         private string ShowValueSelectionDialog(string title, string[] quickValues, string defaultCustom) {
-            Form form = new Form();
+            using Form form = new Form();
             form.Text = title;
             form.Width = 300;
             form.FormBorderStyle = FormBorderStyle.FixedDialog;
