@@ -268,7 +268,7 @@ namespace VEGASMinitools
             /// </summary>
             public static double? ShowDialog(string text, string caption)
             {
-                Form prompt = new Form()
+                using Form prompt = new Form()
                 {
                     FormBorderStyle = FormBorderStyle.FixedDialog,
                     Text = caption,
