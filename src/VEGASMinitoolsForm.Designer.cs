@@ -263,7 +263,7 @@ namespace VEGASMinitools
         internal static double PromptForOverlapAmount()
         {
             double AddCrossfade_PromptForOverlapAmount_amount = -1;
-            Form AddCrossfade_PromptForOverlapAmount_prompt = new Form()
+            using Form AddCrossfade_PromptForOverlapAmount_prompt = new Form()
             {
                 Width = 210,
                 Height = 130,
@@ -460,7 +460,7 @@ namespace VEGASMinitools
         {
             try
             {
-                Form ExtendSelectedEvents_form = new Form();
+                using Form ExtendSelectedEvents_form = new Form();
                 ExtendSelectedEvents_form.Text = "Extend Selected Events";
                 ExtendSelectedEvents_form.StartPosition = FormStartPosition.CenterScreen;
                 ExtendSelectedEvents_form.FormBorderStyle = FormBorderStyle.FixedDialog;
