@@ -591,7 +591,7 @@ namespace VEGASMinitools
 
                             foreach (Marker ExtendSelectedEvents_marker in ExtendSelectedEvents_vegas.Project.Markers)
                             {
-                                if (ExtendSelectedEvents_marker.Position > ExtendSelectedEvents_evnt.Start)
+                                if (ExtendSelectedEvents_marker.Position > ExtendSelectedEvents_evnt.End)
                                 {
                                     targetTime = ExtendSelectedEvents_marker.Position;
                                     ExtendSelectedEvents_markerFound = true;

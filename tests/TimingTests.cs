@@ -161,7 +161,7 @@ namespace MiniTools.Tests
                 p.Project.Video.FrameRate = 25;
                 Add<VideoEvent>(t, 0, 3);
             }, "Custom Timecode", 0, 0, 6, 5));
-            Assert.Equal("0-3 4-7 / 2 7", Extend((p, t) =>
+            Assert.Equal("0-7 4-7 / 2 7", Extend((p, t) =>
             {
                 Add<VideoEvent>(t, 0, 3); Add<VideoEvent>(t, 4, 1);
                 p.Project.Markers.Add(new Marker(S(7)));
