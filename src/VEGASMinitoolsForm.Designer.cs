@@ -490,7 +490,7 @@ namespace VEGASMinitools
                 NumericUpDown ExtendSelectedEvents_numH = new NumericUpDown() { Location = new Point(75, 170), Width = 50, Minimum = 0, Maximum = 99, Enabled = false };
                 NumericUpDown ExtendSelectedEvents_numM = new NumericUpDown() { Location = new Point(145, 170), Width = 50, Minimum = 0, Maximum = 59, Enabled = false };
                 NumericUpDown ExtendSelectedEvents_numS = new NumericUpDown() { Location = new Point(215, 170), Width = 50, Minimum = 0, Maximum = 59, Enabled = false };
-                NumericUpDown ExtendSelectedEvents_numF = new NumericUpDown() { Location = new Point(285, 170), Width = 50, Minimum = 0, Maximum = 59, Enabled = false };
+                NumericUpDown ExtendSelectedEvents_numF = new NumericUpDown() { Location = new Point(285, 170), Width = 50, Minimum = 0, Maximum = Math.Max(59, (int)Math.Ceiling(ExtendSelectedEvents_vegas.Project.Video.FrameRate) - 1), Enabled = false };
                 ExtendSelectedEvents_form.Controls.Add(ExtendSelectedEvents_lblH);
                 ExtendSelectedEvents_form.Controls.Add(ExtendSelectedEvents_lblM);
                 ExtendSelectedEvents_form.Controls.Add(ExtendSelectedEvents_lblS);
