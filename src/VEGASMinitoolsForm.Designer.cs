@@ -263,7 +263,7 @@ namespace VEGASMinitools
         internal static double PromptForOverlapAmount()
         {
             double AddCrossfade_PromptForOverlapAmount_amount = -1;
-            Form AddCrossfade_PromptForOverlapAmount_prompt = new Form()
+            using Form AddCrossfade_PromptForOverlapAmount_prompt = new Form()
             {
                 Width = 210,
                 Height = 130,
@@ -460,7 +460,7 @@ namespace VEGASMinitools
         {
             try
             {
-                Form ExtendSelectedEvents_form = new Form();
+                using Form ExtendSelectedEvents_form = new Form();
                 ExtendSelectedEvents_form.Text = "Extend Selected Events";
                 ExtendSelectedEvents_form.StartPosition = FormStartPosition.CenterScreen;
                 ExtendSelectedEvents_form.FormBorderStyle = FormBorderStyle.FixedDialog;
@@ -490,7 +490,7 @@ namespace VEGASMinitools
                 NumericUpDown ExtendSelectedEvents_numH = new NumericUpDown() { Location = new Point(75, 170), Width = 50, Minimum = 0, Maximum = 99, Enabled = false };
                 NumericUpDown ExtendSelectedEvents_numM = new NumericUpDown() { Location = new Point(145, 170), Width = 50, Minimum = 0, Maximum = 59, Enabled = false };
                 NumericUpDown ExtendSelectedEvents_numS = new NumericUpDown() { Location = new Point(215, 170), Width = 50, Minimum = 0, Maximum = 59, Enabled = false };
-                NumericUpDown ExtendSelectedEvents_numF = new NumericUpDown() { Location = new Point(285, 170), Width = 50, Minimum = 0, Maximum = 59, Enabled = false };
+                NumericUpDown ExtendSelectedEvents_numF = new NumericUpDown() { Location = new Point(285, 170), Width = 50, Minimum = 0, Maximum = Math.Max(59, (int)Math.Ceiling(ExtendSelectedEvents_vegas.Project.Video.FrameRate) - 1), Enabled = false };
                 ExtendSelectedEvents_form.Controls.Add(ExtendSelectedEvents_lblH);
                 ExtendSelectedEvents_form.Controls.Add(ExtendSelectedEvents_lblM);
                 ExtendSelectedEvents_form.Controls.Add(ExtendSelectedEvents_lblS);
@@ -591,7 +591,7 @@ namespace VEGASMinitools
 
                             foreach (Marker ExtendSelectedEvents_marker in ExtendSelectedEvents_vegas.Project.Markers)
                             {
-                                if (ExtendSelectedEvents_marker.Position > ExtendSelectedEvents_evnt.Start)
+                                if (ExtendSelectedEvents_marker.Position > ExtendSelectedEvents_evnt.End)
                                 {
                                     targetTime = ExtendSelectedEvents_marker.Position;
                                     ExtendSelectedEvents_markerFound = true;

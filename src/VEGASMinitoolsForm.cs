@@ -350,20 +350,20 @@ namespace VEGASMinitools
 					}
 				}
 
-				// Sort the groups by start time (using the start time of the first event in each group)
+				// Sort the groups by start time (using the earliest start in each group)
 				groups.Sort(delegate (List<TrackEvent> a, List<TrackEvent> b)
 				{
-					// Ordering uses the first event in each list, which for a group is the group's
-					// own enumeration order and not necessarily its earliest event. The earliest
-					// start is computed separately below for the move itself.
-					return a[0].Start.CompareTo(b[0].Start);
+					// Ordering uses the earliest event in each list, not the first one, which for a
+					// group is the group's own enumeration order. The earliest start is computed
+					// again below for the move itself.
+					return a.Min(e => e.Start).CompareTo(b.Min(e => e.Start));
 				});
 
 				// With no selected events nothing is sorted or moved.
 				if (groups.Count > 0)
 				{
 					// Start placing groups based on their sorted order
-					Timecode start = groups[0][0].Start; // Track the start of the first group
+					Timecode start = groups[0].Min(e => e.Start); // Track the start of the first group
 
 					foreach (List<TrackEvent> group in groups)
 					{
@@ -601,7 +601,9 @@ namespace VEGASMinitools
                         case "fps":
                             string fpsValue = ShowValueSelectionDialog("FPS Settings", new[] { "23.976", "24", "25", "29.97", "30", "60" }, "60");
                             if (string.IsNullOrEmpty(fpsValue)) return;
-                            if (double.TryParse(fpsValue, out double fr))
+                            // Quick values are invariant text; typed text may also use the
+                            // system's decimal separator.
+                            if (double.TryParse(fpsValue, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out double fr) || double.TryParse(fpsValue, out fr))
                             {
                                 foreach (var evt in selectedEvents)
                                 {

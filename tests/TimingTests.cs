@@ -51,6 +51,24 @@ namespace MiniTools.Tests
         }
 
         [Fact]
+        public void CloseGapsGroupedKeepsTheFirstGroupInPlaceWhateverItsMemberOrder()
+        {
+            using (var p = new Panel())
+            {
+                var t1 = p.Project.AddVideoTrack();
+                var t2 = p.Project.AddVideoTrack();
+                var g = new TrackEventGroup();
+                p.Project.TrackEventGroups.Add(g);
+                g.Add(Add<VideoEvent>(t1, 5, 1));
+                g.Add(Add<VideoEvent>(t2, 3, 1));
+                Add<VideoEvent>(t1, 10, 2);
+                p.Click("Close Gaps (Grouped)");
+                Assert.Equal("5-6 6-8", Spans(t1));
+                Assert.Equal("3-4", Spans(t2));
+            }
+        }
+
+        [Fact]
         public void AddGapsSpacesSelectedEventsByTheChosenGap()
         {
             using (var p = new Panel())
@@ -143,7 +161,7 @@ namespace MiniTools.Tests
                 p.Project.Video.FrameRate = 25;
                 Add<VideoEvent>(t, 0, 3);
             }, "Custom Timecode", 0, 0, 6, 5));
-            Assert.Equal("0-3 4-7 / 2 7", Extend((p, t) =>
+            Assert.Equal("0-7 4-7 / 2 7", Extend((p, t) =>
             {
                 Add<VideoEvent>(t, 0, 3); Add<VideoEvent>(t, 4, 1);
                 p.Project.Markers.Add(new Marker(S(7)));
@@ -168,6 +186,8 @@ namespace MiniTools.Tests
                 Assert.Equal("0-10", Spans(t));
                 Assert.True(p.Said("Warning: Media Stretched"));
                 Assert.True(p.Said("1 events' length successfully adjusted via speed change."));
+                p.Click("Change Event Duration", Type("5", "Ok"), Press("OK"));
+                Assert.Equal(1, e.PlaybackRate);
             }
         }
 
