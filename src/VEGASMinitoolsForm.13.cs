@@ -68,11 +68,12 @@ namespace VEGASMinitools
 
                     // Maximum is raised before Value is assigned, so a default above the
                     // control's default 100 fits; an empty default shows the minimum, 1.
+                    int RepeatEvents_GetUserInput_PromptUser_default = RepeatEvents_GetUserInput_PromptUser_defaultValue == "" ? 1 : int.Parse(RepeatEvents_GetUserInput_PromptUser_defaultValue);
                     NumericUpDown RepeatEvents_GetUserInput_PromptUser_numericUpDown = new NumericUpDown()
                     {
                         Width = 120,
-                        Maximum = int.MaxValue,
-                        Value = RepeatEvents_GetUserInput_PromptUser_defaultValue == "" ? 1 : int.Parse(RepeatEvents_GetUserInput_PromptUser_defaultValue),
+                        Maximum = Math.Max(100, RepeatEvents_GetUserInput_PromptUser_default),
+                        Value = RepeatEvents_GetUserInput_PromptUser_default,
                         Minimum = 1
                     };
 

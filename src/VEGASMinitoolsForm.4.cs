@@ -288,22 +288,26 @@ namespace VEGASMinitools {
                 trackEvent.Selected = true;
             }
 
-            // Answering Yes places a marker at each region end, then removes all regions. Each
-            // copy is extended to the next marker. After that every marker is deleted, and so are
-            // empty tracks, which can include the two tracks added above if nothing was copied
-            // onto them. Answering No leaves the copies and regions as they are.
+            // Answering Yes sets the project's own markers aside, places a marker at each region
+            // end, then removes all regions. Each copy is extended to the next marker. After that
+            // those markers are deleted and the project's own put back, and empty tracks are
+            // deleted, which can include the two tracks added above if nothing was copied onto
+            // them. Answering No leaves the copies and regions as they are.
             DialogResult result = MessageBox.Show("Do you want to fit events within region?", "Adjust Playback Rate", MessageBoxButtons.YesNo);
             if (result == DialogResult.Yes) {
+                List<Marker> userMarkers = new List<Marker>(vegas.Project.Markers);
+                vegas.Project.Markers.Clear();
                 foreach (Region _region in vegas.Project.Regions) {
                     Marker marker = new Marker(_region.End, "Marker");
                     vegas.Project.Markers.Add(marker);
                 }
 
-                // Every project region and marker is cleared here, including ones that existed
-                // before this command ran.
+                // Every project region is cleared here, including ones that existed before this
+                // command ran.
                 vegas.Project.Regions.Clear();
                 ExtendEventsToNextMarker(vegas);
                 vegas.Project.Markers.Clear();
+                foreach (Marker userMarker in userMarkers) vegas.Project.Markers.Add(userMarker);
                 DeleteEmptyTracks(vegas);
 
                 vegas.UpdateUI();

@@ -77,7 +77,8 @@ namespace MiniTools.Tests
             }
             using (var p = Clips("Yes"))
             {
-                Assert.Equal(0, p.Project.Regions.Count + p.Project.Markers.Count);
+                Assert.Equal(0, p.Project.Regions.Count);
+                Assert.Equal(S(20), p.Project.Markers.Single().Position);
                 Assert.Equal(2, p.Project.Tracks.Count);
                 Assert.Equal("4.8-5.2 4.8-5.2", Spans(p.Project.Tracks[0]));
                 Assert.Equal("12.5 12.5", Rates(p.Project.Tracks[0]));
@@ -138,6 +139,7 @@ namespace MiniTools.Tests
                 Add<VideoEvent>(p.Project.AddVideoTrack(), 0, 4, p.Media("a.mp4", 20)).PlaybackRate = rate;
                 p.Project.Regions.Add(new Region(S(10), S(6)));
                 p.Project.Regions.Add(new Region(S(20), S(2)));
+                p.Project.Markers.Add(new Marker(S(12), "Mine"));
                 p.Click("Copy Event Into Regions", Press(answer));
                 return p;
             }
@@ -153,7 +155,8 @@ namespace MiniTools.Tests
                 Assert.Equal(2, p.Project.Tracks.Count);
                 Assert.Equal("10-16 20-22", Spans(p.Project.Tracks[0]));
                 Assert.Equal("0.667 2", Rates(p.Project.Tracks[0]));
-                Assert.Equal(0, p.Project.Regions.Count + p.Project.Markers.Count);
+                Assert.Equal(0, p.Project.Regions.Count);
+                Assert.Equal("Mine", p.Project.Markers.Single().Label);
             }
             using (var p = Regions("Yes", 2))
                 Assert.Equal("1.333 4", Rates(p.Project.Tracks[0]));
