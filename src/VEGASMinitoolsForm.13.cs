@@ -16,11 +16,11 @@ namespace VEGASMinitools
         /// </summary>
         private struct SmartTrackCondenseState
         {
-            public Vegas SmartTrackCondense_vegas;
+            public Vegas vegas;
         }
 
         // Helper methods
-        static int PromptForPositiveInt(string prompt, int RepeatEvents_GetUserInput_numberOfSelectedEvents)
+        static int PromptForPositiveInt(string prompt, int numberOfSelectedEvents)
         {
             // Returns a positive count, or -1 when the dialog is cancelled, the text is not a
             // positive integer, or prompting throws. Callers treat any value below 1 as "stop".
@@ -29,7 +29,7 @@ namespace VEGASMinitools
                 int result;
                 // A non-positive count gives an empty default rather than "0", because the
                 // dialog's minimum is 1.
-                string defaultValue = RepeatEvents_GetUserInput_numberOfSelectedEvents > 0 ? RepeatEvents_GetUserInput_numberOfSelectedEvents.ToString() : "";
+                string defaultValue = numberOfSelectedEvents > 0 ? numberOfSelectedEvents.ToString() : "";
                 string userInput = PromptUserForText(prompt, defaultValue);
                 if (userInput == null) return -1;
                 // The dialog returns the NumericUpDown value as text. With the default zero
@@ -55,40 +55,40 @@ namespace VEGASMinitools
         /// Shows a modal numeric dialog. It returns the chosen value as text, or null if the dialog
         /// is closed without OK or if building it throws.
         /// </summary>
-        static string PromptUserForText(string RepeatEvents_GetUserInput_PromptUser_prompt, string RepeatEvents_GetUserInput_PromptUser_defaultValue)
+        static string PromptUserForText(string prompt, string defaultValue)
         {
             try
             {
-                using (Form RepeatEvents_GetUserInput_PromptUser_promptForm = new Form())
+                using (Form promptForm = new Form())
                 {
                     TableLayoutPanel tableLayoutPanel = new TableLayoutPanel();
                     tableLayoutPanel.Dock = DockStyle.Fill;
 
-                    Label RepeatEvents_GetUserInput_PromptUser_promptLabel = new Label() { Text = RepeatEvents_GetUserInput_PromptUser_prompt, Width = 200 };
+                    Label promptLabel = new Label() { Text = prompt, Width = 200 };
 
                     // Maximum is raised before Value is assigned, so a default above the
                     // control's default 100 fits; an empty default shows the minimum, 1.
-                    int RepeatEvents_GetUserInput_PromptUser_default = RepeatEvents_GetUserInput_PromptUser_defaultValue == "" ? 1 : int.Parse(RepeatEvents_GetUserInput_PromptUser_defaultValue);
-                    NumericUpDown RepeatEvents_GetUserInput_PromptUser_numericUpDown = new NumericUpDown()
+                    int defaultCount = defaultValue == "" ? 1 : int.Parse(defaultValue);
+                    NumericUpDown numericUpDown = new NumericUpDown()
                     {
                         Width = 120,
-                        Maximum = Math.Max(100, RepeatEvents_GetUserInput_PromptUser_default),
-                        Value = RepeatEvents_GetUserInput_PromptUser_default,
+                        Maximum = Math.Max(100, defaultCount),
+                        Value = defaultCount,
                         Minimum = 1
                     };
 
-                    Button RepeatEvents_GetUserInput_PromptUser_okButton = new Button() { Text = "Repeat", Width = 120 };
-                    RepeatEvents_GetUserInput_PromptUser_okButton.Click += (RepeatEvents_GetUserInput_PromptUser_sender, RepeatEvents_GetUserInput_PromptUser_e) => { RepeatEvents_GetUserInput_PromptUser_promptForm.DialogResult = DialogResult.OK; };
+                    Button okButton = new Button() { Text = "Repeat", Width = 120 };
+                    okButton.Click += (sender, e) => { promptForm.DialogResult = DialogResult.OK; };
 
                     // Enter inside the spin box would otherwise be consumed by the control.
                     // Setting DialogResult here closes the modal form the same way the button
                     // does.
-                    RepeatEvents_GetUserInput_PromptUser_numericUpDown.KeyPress += (RepeatEvents_GetUserInput_PromptUser_sender, RepeatEvents_GetUserInput_PromptUser_e) =>
+                    numericUpDown.KeyPress += (sender, e) =>
                     {
-                        if (RepeatEvents_GetUserInput_PromptUser_e.KeyChar == '\r')
+                        if (e.KeyChar == '\r')
                         {
-                            RepeatEvents_GetUserInput_PromptUser_promptForm.DialogResult = DialogResult.OK;
-                            RepeatEvents_GetUserInput_PromptUser_e.Handled = true;
+                            promptForm.DialogResult = DialogResult.OK;
+                            e.Handled = true;
                         }
                     };
 
@@ -97,26 +97,26 @@ namespace VEGASMinitools
                     tableLayoutPanel.RowStyles.Add(new RowStyle(SizeType.Absolute, 25));
                     tableLayoutPanel.RowStyles.Add(new RowStyle(SizeType.Absolute, 25));
 
-                    tableLayoutPanel.Controls.Add(RepeatEvents_GetUserInput_PromptUser_promptLabel, 0, 0);
-                    tableLayoutPanel.Controls.Add(RepeatEvents_GetUserInput_PromptUser_numericUpDown, 0, 1);
-                    tableLayoutPanel.Controls.Add(RepeatEvents_GetUserInput_PromptUser_okButton, 0, 2);
-                    tableLayoutPanel.SetColumnSpan(RepeatEvents_GetUserInput_PromptUser_okButton, 1);
+                    tableLayoutPanel.Controls.Add(promptLabel, 0, 0);
+                    tableLayoutPanel.Controls.Add(numericUpDown, 0, 1);
+                    tableLayoutPanel.Controls.Add(okButton, 0, 2);
+                    tableLayoutPanel.SetColumnSpan(okButton, 1);
 
-                    RepeatEvents_GetUserInput_PromptUser_promptForm.Controls.Add(tableLayoutPanel);
+                    promptForm.Controls.Add(tableLayoutPanel);
 
-                    RepeatEvents_GetUserInput_PromptUser_promptForm.StartPosition = FormStartPosition.CenterScreen;
-                    RepeatEvents_GetUserInput_PromptUser_promptForm.ClientSize = new Size(150, 70);
-                    RepeatEvents_GetUserInput_PromptUser_promptForm.FormBorderStyle = FormBorderStyle.FixedDialog;
-                    RepeatEvents_GetUserInput_PromptUser_promptForm.MaximizeBox = false;
-                    RepeatEvents_GetUserInput_PromptUser_promptForm.MinimizeBox = false;
-                    RepeatEvents_GetUserInput_PromptUser_promptForm.ShowInTaskbar = false;
-                    RepeatEvents_GetUserInput_PromptUser_promptForm.ControlBox = true;
-                    RepeatEvents_GetUserInput_PromptUser_promptForm.AcceptButton = RepeatEvents_GetUserInput_PromptUser_okButton;
+                    promptForm.StartPosition = FormStartPosition.CenterScreen;
+                    promptForm.ClientSize = new Size(150, 70);
+                    promptForm.FormBorderStyle = FormBorderStyle.FixedDialog;
+                    promptForm.MaximizeBox = false;
+                    promptForm.MinimizeBox = false;
+                    promptForm.ShowInTaskbar = false;
+                    promptForm.ControlBox = true;
+                    promptForm.AcceptButton = okButton;
 
-                    DialogResult RepeatEvents_GetUserInput_PromptUser_dialogResult = RepeatEvents_GetUserInput_PromptUser_promptForm.ShowDialog();
+                    DialogResult dialogResult = promptForm.ShowDialog();
                     // Only OK yields a value. Closing with the control box gives a result other
                     // than OK, which becomes null, the same signal as an error.
-                    return RepeatEvents_GetUserInput_PromptUser_dialogResult == DialogResult.OK ? RepeatEvents_GetUserInput_PromptUser_numericUpDown.Value.ToString() : null;
+                    return dialogResult == DialogResult.OK ? numericUpDown.Value.ToString() : null;
                 }
             }
             catch (Exception ex)
@@ -131,14 +131,14 @@ namespace VEGASMinitools
         /// forming one unit. It shuffles the units and lays them end to end from the start of the
         /// first unit found.
         /// </summary>
-        static void ShuffleSelectedEventGroups(Vegas ShuffleEvents_vegas)
+        static void ShuffleSelectedEventGroups(Vegas vegas)
         {
             try
             {
                 List<List<TrackEvent>> selectedEvents = new List<List<TrackEvent>>();
                 List<Timecode> eventPositions = new List<Timecode>();
 
-                foreach (Track track in ShuffleEvents_vegas.Project.Tracks)
+                foreach (Track track in vegas.Project.Tracks)
                 {
                     foreach (TrackEvent evt in track.Events)
                     {
@@ -241,7 +241,7 @@ namespace VEGASMinitools
         /// Cuts every event at every event boundary so overlapping parts become separate events,
         /// then mutes and deletes the pieces that are hidden and removes tracks left empty.
         /// </summary>
-        private void DeleteHiddenEvents(Vegas DeleteHiddenEvents_vegas)
+        private void DeleteHiddenEvents(Vegas vegas)
         {
             // These fields carry the dialog's choice into MuteHiddenEvents below, so they are
             // reset on every run.
@@ -272,7 +272,7 @@ namespace VEGASMinitools
                     AutoSize = true
                 };
 
-                CheckedListBox DeleteHiddenEvents_chkTracks = new CheckedListBox()
+                CheckedListBox chkTracks = new CheckedListBox()
                 {
                     Location = new System.Drawing.Point(40, 80),
                     Size = new System.Drawing.Size(320, 140),
@@ -280,33 +280,33 @@ namespace VEGASMinitools
                     CheckOnClick = true
                 };
 
-                rbSelected.CheckedChanged += (DeleteHiddenEvents_s, DeleteHiddenEvents_e) => DeleteHiddenEvents_chkTracks.Enabled = rbSelected.Checked;
+                rbSelected.CheckedChanged += (s, e) => chkTracks.Enabled = rbSelected.Checked;
 
                 // Populate tracks
-                foreach (Track track in DeleteHiddenEvents_vegas.Project.Tracks)
+                foreach (Track track in vegas.Project.Tracks)
                 {
                     if (track.IsVideo())
                     {
                         // The displayed fallback name is 1-based, but the prefix before the colon
                         // is the 0-based index that gets parsed back later.
                         string trackName = string.IsNullOrEmpty(track.Name) ? $"Track {track.Index + 1}" : track.Name;
-                        int itemIndex = DeleteHiddenEvents_chkTracks.Items.Add($"{track.Index}: {trackName}");
+                        int itemIndex = chkTracks.Items.Add($"{track.Index}: {trackName}");
                         if (track.Selected)
                         {
-                            DeleteHiddenEvents_chkTracks.SetItemChecked(itemIndex, true);
+                            chkTracks.SetItemChecked(itemIndex, true);
                         }
                     }
                 }
 
                 // OK and Cancel buttons
-                Button DeleteHiddenEvents_okButton = new Button()
+                Button okButton = new Button()
                 {
                     Text = "OK",
                     Location = new System.Drawing.Point(190, 250),
                     DialogResult = DialogResult.OK
                 };
 
-                Button DeleteHiddenEvents_cancelButton = new Button()
+                Button cancelButton = new Button()
                 {
                     Text = "Cancel",
                     Location = new System.Drawing.Point(280, 250),
@@ -315,12 +315,12 @@ namespace VEGASMinitools
 
                 optionsForm.Controls.Add(rbFullProject);
                 optionsForm.Controls.Add(rbSelected);
-                optionsForm.Controls.Add(DeleteHiddenEvents_chkTracks);
-                optionsForm.Controls.Add(DeleteHiddenEvents_okButton);
-                optionsForm.Controls.Add(DeleteHiddenEvents_cancelButton);
+                optionsForm.Controls.Add(chkTracks);
+                optionsForm.Controls.Add(okButton);
+                optionsForm.Controls.Add(cancelButton);
 
-                optionsForm.AcceptButton = DeleteHiddenEvents_okButton;
-                optionsForm.CancelButton = DeleteHiddenEvents_cancelButton;
+                optionsForm.AcceptButton = okButton;
+                optionsForm.CancelButton = cancelButton;
 
                 if (optionsForm.ShowDialog() == DialogResult.OK)
                 {
@@ -328,12 +328,12 @@ namespace VEGASMinitools
 
                     if (!processFullProject)
                     {
-                        foreach (string itemText in DeleteHiddenEvents_chkTracks.CheckedItems)
+                        foreach (string itemText in chkTracks.CheckedItems)
                         {
                             // Only the text before the first colon is parsed, so a track name
                             // containing colons does not affect the index.
                             int trackIndex = int.Parse(itemText.Split(':')[0]);
-                            selectedTracks.Add(DeleteHiddenEvents_vegas.Project.Tracks[trackIndex]);
+                            selectedTracks.Add(vegas.Project.Tracks[trackIndex]);
                         }
 
                         // Check if no tracks were selected
@@ -358,38 +358,38 @@ namespace VEGASMinitools
                 if (processFullProject)
                 {
                     // Full project processing (all tracks)
-                    SelectAllEvents(DeleteHiddenEvents_vegas);
+                    SelectAllEvents(vegas);
                     // Markers at both the starts and the ends of events are needed so that every
                     // region where one event covers another becomes its own piece after the split.
-                    AddMarkersToEventStart(DeleteHiddenEvents_vegas);
-                    AddMarkersToEventEnd(DeleteHiddenEvents_vegas);
-                    SplitAtMarkersHelper(DeleteHiddenEvents_vegas);
+                    AddMarkersToEventStart(vegas);
+                    AddMarkersToEventEnd(vegas);
+                    SplitAtMarkersHelper(vegas);
                 }
                 else
                 {
                     // Selected tracks processing
-                    DeselectAllEvents(DeleteHiddenEvents_vegas);
-                    SelectEventsOnTracks(DeleteHiddenEvents_vegas, selectedTracks);
-                    AddMarkersToEventStart(DeleteHiddenEvents_vegas);
-                    AddMarkersToEventEnd(DeleteHiddenEvents_vegas);
+                    DeselectAllEvents(vegas);
+                    SelectEventsOnTracks(vegas, selectedTracks);
+                    AddMarkersToEventStart(vegas);
+                    AddMarkersToEventEnd(vegas);
                     // Everything is selected again before splitting, so the cut points from the
                     // chosen tracks also divide events on other tracks.
-                    SelectAllEvents(DeleteHiddenEvents_vegas);
-                    SplitAtMarkersHelper(DeleteHiddenEvents_vegas);
+                    SelectAllEvents(vegas);
+                    SplitAtMarkersHelper(vegas);
                 }
 
                 // The markers were only cut points. Clearing them removes every project marker,
                 // including any that existed before the run.
-                DeleteHiddenEvents_vegas.Project.Markers.Clear();
+                vegas.Project.Markers.Clear();
 
-                MuteHiddenEvents(DeleteHiddenEvents_vegas, processFullProject, selectedTracks);
+                MuteHiddenEvents(vegas, processFullProject, selectedTracks);
                 // Hidden pieces are muted first and then deleted by mute state, so the deletion
                 // step only acts on what MuteHiddenEvents flagged.
-                DeleteMutedEvents(DeleteHiddenEvents_vegas);
+                DeleteMutedEvents(vegas);
 
-                DeleteEmptyTracks(DeleteHiddenEvents_vegas);
+                DeleteEmptyTracks(vegas);
 
-                DeleteHiddenEvents_vegas.UpdateUI();
+                vegas.UpdateUI();
             }
             catch (Exception ex)
             {
@@ -404,9 +404,9 @@ namespace VEGASMinitools
         /// Starts the selected-tracks path with nothing selected, so stale selections cannot add
         /// extra cut points.
         /// </summary>
-        static void DeselectAllEvents(Vegas DeleteHiddenEvents_DeselectAllEvents_vegas)
+        static void DeselectAllEvents(Vegas vegas)
         {
-            foreach (Track track in DeleteHiddenEvents_DeselectAllEvents_vegas.Project.Tracks)
+            foreach (Track track in vegas.Project.Tracks)
             {
                 foreach (TrackEvent evt in track.Events)
                 {
@@ -415,13 +415,13 @@ namespace VEGASMinitools
             }
         }
 
-        static void SelectEventsOnTracks(Vegas DeleteHiddenEvents_SelectEventsOnTracks_vegas, List<Track> DeleteHiddenEvents_SelectEventsOnTracks_tracksToSelect)
+        static void SelectEventsOnTracks(Vegas vegas, List<Track> tracksToSelect)
         {
-            foreach (Track track in DeleteHiddenEvents_SelectEventsOnTracks_vegas.Project.Tracks)
+            foreach (Track track in vegas.Project.Tracks)
             {
                 // The Contains check compares Track references, so it relies on the list holding
                 // objects taken from Project.Tracks.
-                bool shouldSelect = DeleteHiddenEvents_SelectEventsOnTracks_tracksToSelect.Contains(track);
+                bool shouldSelect = tracksToSelect.Contains(track);
                 foreach (TrackEvent evt in track.Events)
                 {
                     evt.Selected = shouldSelect;
@@ -433,12 +433,12 @@ namespace VEGASMinitools
         /// Removes selected, unlocked audio events after confirmation, then cleans up empty tracks.
         /// Locked events are counted in the initial check but are never deleted.
         /// </summary>
-        private void DeleteSelectedAudioEvents(Vegas DeleteAudioEvents_vegas)
+        private void DeleteSelectedAudioEvents(Vegas vegas)
         {
             bool hasSelectedAudio = false;
 
             // Check if there are any selected audio events
-            foreach (Track track in DeleteAudioEvents_vegas.Project.Tracks)
+            foreach (Track track in vegas.Project.Tracks)
             {
                 foreach (TrackEvent evt in track.Events)
                 {
@@ -474,7 +474,7 @@ namespace VEGASMinitools
             int deletedCount = 0;
 
             // Delete selected and unlocked audio events
-            foreach (Track track in DeleteAudioEvents_vegas.Project.Tracks)
+            foreach (Track track in vegas.Project.Tracks)
             {
                 // Events are collected first and removed afterward, because removing from
                 // track.Events while enumerating it would invalidate the loop.
@@ -494,9 +494,9 @@ namespace VEGASMinitools
                     deletedCount++;
                 }
 
-                DeleteEmptyTracks(DeleteAudioEvents_vegas);
-                RemoveEmptyAudioTracks(DeleteAudioEvents_vegas);
-                DeleteAudioEvents_vegas.UpdateUI();
+                DeleteEmptyTracks(vegas);
+                RemoveEmptyAudioTracks(vegas);
+                vegas.UpdateUI();
             }
 
             string message = "Deleted " + deletedCount.ToString() + " selected audio events along with empty tracks";
@@ -507,11 +507,11 @@ namespace VEGASMinitools
         /// Deletes selected events whose length is at or below a whole-second limit taken from the
         /// user. Cancelling the prompt returns -1, which is rejected here.
         /// </summary>
-        private void DeleteEventsShorterThanLimit(Vegas DeleteEventsByLength_vegas)
+        private void DeleteEventsShorterThanLimit(Vegas vegas)
         {
             try
             {
-                List<TrackEvent> selectedEvents = GetSelectedEvents(DeleteEventsByLength_vegas);
+                List<TrackEvent> selectedEvents = GetSelectedEvents(vegas);
                 if (selectedEvents == null || selectedEvents.Count == 0)
                 {
                     MessageBox.Show("No events selected.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -526,7 +526,7 @@ namespace VEGASMinitools
                 }
 
                 int selectedCount = 0;
-                foreach (Track track in DeleteEventsByLength_vegas.Project.Tracks)
+                foreach (Track track in vegas.Project.Tracks)
                 {
                     foreach (TrackEvent evt in track.Events)
                     {
@@ -541,7 +541,7 @@ namespace VEGASMinitools
                     return;
                 }
 
-                foreach (Track track in DeleteEventsByLength_vegas.Project.Tracks)
+                foreach (Track track in vegas.Project.Tracks)
                 {
                     List<TrackEvent> toDelete = new List<TrackEvent>();
                     foreach (TrackEvent evt in track.Events)
@@ -639,10 +639,10 @@ namespace VEGASMinitools
         /// Tracks are collected first and then removed, so the Tracks collection is not changed
         /// while it is being enumerated.
         /// </summary>
-        static void DeleteMuteTracks(Vegas DeleteMuteTracks_vegas)
+        static void DeleteMuteTracks(Vegas vegas)
         {
             List<Track> tracksToRemove = new List<Track>();
-            foreach (Track track in DeleteMuteTracks_vegas.Project.Tracks)
+            foreach (Track track in vegas.Project.Tracks)
             {
                 if (track.Mute)
                 {
@@ -652,7 +652,7 @@ namespace VEGASMinitools
 
             foreach (Track track in tracksToRemove)
             {
-                DeleteMuteTracks_vegas.Project.Tracks.Remove(track);
+                vegas.Project.Tracks.Remove(track);
             }
         }
 
@@ -660,11 +660,11 @@ namespace VEGASMinitools
         /// Splits the track list into zones of consecutive non-adjustment tracks, working from the
         /// bottom, and condenses each zone without moving events across an adjustment track.
         /// </summary>
-        void SmartCondenseTracks(Vegas SmartTrackCondense_vegas)
+        void SmartCondenseTracks(Vegas vegas)
         {
             SmartTrackCondenseState state;
-            state.SmartTrackCondense_vegas = SmartTrackCondense_vegas;
-            Tracks allTracks = state.SmartTrackCondense_vegas.Project.Tracks;
+            state.vegas = vegas;
+            Tracks allTracks = state.vegas.Project.Tracks;
             int idxPZ = allTracks.Count - 1;
             // The loop stops at index 0, so track 0 never starts a zone, although the scan below
             // can extend a zone up to it. For example, with tracks 0–5 and an adjustment track at
@@ -683,13 +683,13 @@ namespace VEGASMinitools
         }
 
         /* Zone processor – operates on an existing track range          */
-        void CondenseZone(int SmartTrackCondense_ProcessZone_start, int SmartTrackCondense_ProcessZone_end, ref SmartTrackCondenseState state)
+        void CondenseZone(int start, int end, ref SmartTrackCondenseState state)
         {
-            Tracks allTracks = state.SmartTrackCondense_vegas.Project.Tracks;
+            Tracks allTracks = state.vegas.Project.Tracks;
             // Sources go from the bottom of the zone upward. The top track of the zone only ever
             // receives events.
-            int srcIdx = SmartTrackCondense_ProcessZone_end;                     // bottom track in this zone
-            while (srcIdx > SmartTrackCondense_ProcessZone_start)
+            int srcIdx = end;                     // bottom track in this zone
+            while (srcIdx > start)
             {
                 Track source = allTracks[srcIdx];
                 // Only tracks that pass IsClean can give up events.
@@ -697,7 +697,7 @@ namespace VEGASMinitools
 
                 /* find nearest higher‑indexed **clean** track in same zone
                    but do NOT cross an adjustment barrier */
-                Track target = FindUpperCleanTrack(srcIdx - 1, SmartTrackCondense_ProcessZone_start, ref state);
+                Track target = FindUpperCleanTrack(srcIdx - 1, start, ref state);
                 if (target == null) { srcIdx--; continue; }           // barrier or no clean track found
 
                 /* move each event individually if no overlap on target */
@@ -717,22 +717,22 @@ namespace VEGASMinitools
 
                 /* if source now empty, delete it */
                 if (source.Events.Count == 0)
-                    state.SmartTrackCondense_vegas.Project.Tracks.Remove(source);
+                    state.vegas.Project.Tracks.Remove(source);
                 srcIdx--;
             }
         }
 
         /* search upward within [zoneStart .. fromIndex] for clean track */
-        Track FindUpperCleanTrack(int SmartTrackCondense_ProcessZone_FindUpperCleanTrack_fromIndex, int SmartTrackCondense_ProcessZone_FindUpperCleanTrack_zoneStart, ref SmartTrackCondenseState state)
+        Track FindUpperCleanTrack(int fromIndex, int zoneStart, ref SmartTrackCondenseState state)
         {
-            Tracks all = state.SmartTrackCondense_vegas.Project.Tracks;
-            for (int i = SmartTrackCondense_ProcessZone_FindUpperCleanTrack_fromIndex; i >= SmartTrackCondense_ProcessZone_FindUpperCleanTrack_zoneStart; i--)
+            Tracks all = state.vegas.Project.Tracks;
+            for (int i = fromIndex; i >= zoneStart; i--)
             {
                 Track t = all[i];
                 // Stopping at the first adjustment track keeps events on their side of the
                 // barrier, even if a clean track lies beyond it.
                 if (IsAdjustmentBarrier(t)) return null;    // cannot cross barrier
-                if (IsClean(t) && t.MediaType == all[SmartTrackCondense_ProcessZone_FindUpperCleanTrack_fromIndex + 1].MediaType) return t;   // same kind as the source, just below fromIndex
+                if (IsClean(t) && t.MediaType == all[fromIndex + 1].MediaType) return t;   // same kind as the source, just below fromIndex
             }
             return null;
         }
@@ -740,12 +740,12 @@ namespace VEGASMinitools
 
 
         /* overlap check via Start/Stop intersection */
-        static bool HasOverlapInTrack(Track SmartTrackCondense_ProcessZone_HasOverlap_target, TrackEvent SmartTrackCondense_ProcessZone_HasOverlap_ev)
+        static bool HasOverlapInTrack(Track target, TrackEvent ev)
         {
             // Start and End are compared strictly, so events that only touch end to start do not
             // count as overlapping.
-            foreach (TrackEvent t in SmartTrackCondense_ProcessZone_HasOverlap_target.Events)
-                if (t.Start < SmartTrackCondense_ProcessZone_HasOverlap_ev.End && SmartTrackCondense_ProcessZone_HasOverlap_ev.Start < t.End) return true;
+            foreach (TrackEvent t in target.Events)
+                if (t.Start < ev.End && ev.Start < t.End) return true;
             return false;
         }
 
@@ -754,13 +754,13 @@ namespace VEGASMinitools
         /// only moves when nothing above covers any part of its time, so moving it up cannot put it
         /// beneath a different event.
         /// </summary>
-        static bool HasOverlapAboveSource(TrackEvent SmartTrackCondense_ProcessZone_HasOverlapAboveSource_ev, Track SmartTrackCondense_ProcessZone_HasOverlapAboveSource_source, ref SmartTrackCondenseState state)
+        static bool HasOverlapAboveSource(TrackEvent ev, Track source, ref SmartTrackCondenseState state)
         {
-            Tracks all = state.SmartTrackCondense_vegas.Project.Tracks;
-            int from = all.IndexOf(SmartTrackCondense_ProcessZone_HasOverlapAboveSource_source);          // source index
+            Tracks all = state.vegas.Project.Tracks;
+            int from = all.IndexOf(source);          // source index
             for (int i = from - 1; i >= 0; i--)                        // every higher track
                 foreach (TrackEvent other in all[i].Events)
-                    if (other.Start < SmartTrackCondense_ProcessZone_HasOverlapAboveSource_ev.End && SmartTrackCondense_ProcessZone_HasOverlapAboveSource_ev.Start < other.End)
+                    if (other.Start < ev.End && ev.Start < other.End)
                         return true;
             return false;
         }
@@ -768,11 +768,11 @@ namespace VEGASMinitools
         /// <summary>
         /// Returns true if otherEvent lies entirely within the period of videoEvent.
         /// </summary>
-        static bool IsCoveredBy(TrackEvent IsCovered_videoEvent, TrackEvent IsCovered_otherEvent)
+        static bool IsCoveredBy(TrackEvent videoEvent, TrackEvent otherEvent)
         {
             // The bounds are inclusive, so an event with exactly the same start and end as the
             // other counts as covered.
-            return IsCovered_otherEvent.Start >= IsCovered_videoEvent.Start && IsCovered_otherEvent.End <= IsCovered_videoEvent.End;
+            return otherEvent.Start >= videoEvent.Start && otherEvent.End <= videoEvent.End;
         }
     }
 }

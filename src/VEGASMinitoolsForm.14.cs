@@ -7,120 +7,120 @@ namespace VEGASMinitools
         /// counter, or adding " N" when there is no #, all in one undo block.
         /// </summary>
         void BatchRenameEvents(ScriptPortal.Vegas.Vegas vegas) {
-            var BatchRenameEvents_selectedEvents = GetSelectedEvents(vegas);
+            var selectedEvents = GetSelectedEvents(vegas);
 
-            if (BatchRenameEvents_selectedEvents == null || BatchRenameEvents_selectedEvents.Count == 0)
+            if (selectedEvents == null || selectedEvents.Count == 0)
             {
                 System.Windows.Forms.MessageBox.Show("No events selected. Please select at least one event to rename.", "Rename Events", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Warning);
                 return;
             }
 
             // Sort selected events by start time to normalize ordering based on timeline position
-            BatchRenameEvents_selectedEvents.Sort((BatchRenameEvents_a, BatchRenameEvents_b) => BatchRenameEvents_a.Start.CompareTo((object)BatchRenameEvents_b.Start));
+            selectedEvents.Sort((a, b) => a.Start.CompareTo((object)b.Start));
 
             // Show input dialog
-            string BatchRenameEvents_baseName = ShowRenameDialog("Batch Rename Events", "Enter base name (use # for counter):", "Scene 1 - Clip ###");
+            string baseName = ShowRenameDialog("Batch Rename Events", "Enter base name (use # for counter):", "Scene 1 - Clip ###");
             // Cancel returns null and an empty box returns an empty string; both stop here before
             // any undo block is opened.
-            if (string.IsNullOrEmpty(BatchRenameEvents_baseName)) return;
+            if (string.IsNullOrEmpty(baseName)) return;
 
-            using (System.IDisposable BatchRenameEvents_undo = new ScriptPortal.Vegas.UndoBlock("Batch Rename Events"))
+            using (System.IDisposable undo = new ScriptPortal.Vegas.UndoBlock("Batch Rename Events"))
             {
                 try
                 {
-                    int BatchRenameEvents_counter = 1;
+                    int counter = 1;
 
                     // Calculate padding based on number of '#' characters in the name
-                    int BatchRenameEvents_paddingLength = 0;
+                    int paddingLength = 0;
 
                     // The padding width is the total count of # in the whole name, not the length
                     // of one run.
-                    foreach (char BatchRenameEvents_c in BatchRenameEvents_baseName)
+                    foreach (char c in baseName)
                     {
-                        if (BatchRenameEvents_c == '#')
-                            BatchRenameEvents_paddingLength++;
+                        if (c == '#')
+                            paddingLength++;
                     }
 
-                    foreach (var BatchRenameEvents_evt in BatchRenameEvents_selectedEvents)
+                    foreach (var evt in selectedEvents)
                     {
-                        string BatchRenameEvents_finalName;
+                        string finalName;
 
                         // Apply zero-padding if # characters are present
-                        if (BatchRenameEvents_paddingLength > 0)
+                        if (paddingLength > 0)
                         {
                             // With "Scene 1 - Clip ###" the 7th event becomes "Scene 1 - Clip
                             // 007". PadLeft never cuts, so the 1000th becomes "Clip 1000".
-                            string BatchRenameEvents_padded = BatchRenameEvents_counter.ToString().PadLeft(BatchRenameEvents_paddingLength, '0');
-                            string BatchRenameEvents_placeholder = new string('#', BatchRenameEvents_paddingLength);
+                            string padded = counter.ToString().PadLeft(paddingLength, '0');
+                            string placeholder = new string('#', paddingLength);
                             // Replace looks for one contiguous run of exactly that many #, so the
                             // # must sit together for the counter to appear; "Clip ##" with
                             // counter 3 gives "Clip 03".
-                            BatchRenameEvents_finalName = BatchRenameEvents_baseName.Replace(BatchRenameEvents_placeholder, BatchRenameEvents_padded);
+                            finalName = baseName.Replace(placeholder, padded);
                         }
                         else
                         {
                             // Simply append counter with space
-                            BatchRenameEvents_finalName = BatchRenameEvents_baseName + " " + BatchRenameEvents_counter.ToString();
+                            finalName = baseName + " " + counter.ToString();
                         }
 
-                        BatchRenameEvents_evt.Name = BatchRenameEvents_finalName;
+                        evt.Name = finalName;
 
-                        if (BatchRenameEvents_evt.ActiveTake != null)
+                        if (evt.ActiveTake != null)
                         {
                             // The active take gets the same name so the take label matches the
                             // event name; events without a take keep only the event name.
-                            BatchRenameEvents_evt.ActiveTake.Name = BatchRenameEvents_finalName;
+                            evt.ActiveTake.Name = finalName;
                         }
 
-                        BatchRenameEvents_counter++;
+                        counter++;
                     }
 
                     vegas.UpdateUI();
-                    System.Windows.Forms.MessageBox.Show($"Successfully renamed {BatchRenameEvents_selectedEvents.Count} events.", "Done", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Information);
+                    System.Windows.Forms.MessageBox.Show($"Successfully renamed {selectedEvents.Count} events.", "Done", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Information);
                 }
-                catch (System.Exception BatchRenameEvents_ex)
+                catch (System.Exception ex)
                 {
-                    System.Windows.Forms.MessageBox.Show("Error renaming events: " + BatchRenameEvents_ex.Message, "Error", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
+                    System.Windows.Forms.MessageBox.Show("Error renaming events: " + ex.Message, "Error", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
                 }
             }
         }
 
         // Helper to show simple input box
-        internal static string ShowRenameDialog(string BatchRenameEvents_ShowRenameDialog_title, string BatchRenameEvents_ShowRenameDialog_prompt, string BatchRenameEvents_ShowRenameDialog_defaultVal)
+        internal static string ShowRenameDialog(string title, string prompt, string defaultVal)
         {
-            using (System.Windows.Forms.Form BatchRenameEvents_ShowRenameDialog_form = new System.Windows.Forms.Form())
+            using (System.Windows.Forms.Form form = new System.Windows.Forms.Form())
             {
-                System.Windows.Forms.Label BatchRenameEvents_ShowRenameDialog_label = new System.Windows.Forms.Label();
-                System.Windows.Forms.TextBox BatchRenameEvents_ShowRenameDialog_textBox = new System.Windows.Forms.TextBox();
-                System.Windows.Forms.Button BatchRenameEvents_ShowRenameDialog_buttonOk = new System.Windows.Forms.Button();
-                System.Windows.Forms.Button BatchRenameEvents_ShowRenameDialog_buttonCancel = new System.Windows.Forms.Button();
+                System.Windows.Forms.Label label = new System.Windows.Forms.Label();
+                System.Windows.Forms.TextBox textBox = new System.Windows.Forms.TextBox();
+                System.Windows.Forms.Button buttonOk = new System.Windows.Forms.Button();
+                System.Windows.Forms.Button buttonCancel = new System.Windows.Forms.Button();
 
-                BatchRenameEvents_ShowRenameDialog_form.Text = BatchRenameEvents_ShowRenameDialog_title;
-                BatchRenameEvents_ShowRenameDialog_label.Text = BatchRenameEvents_ShowRenameDialog_prompt;
-                BatchRenameEvents_ShowRenameDialog_textBox.Text = BatchRenameEvents_ShowRenameDialog_defaultVal;
+                form.Text = title;
+                label.Text = prompt;
+                textBox.Text = defaultVal;
 
-                BatchRenameEvents_ShowRenameDialog_buttonOk.Text = "OK";
-                BatchRenameEvents_ShowRenameDialog_buttonCancel.Text = "Cancel";
-                BatchRenameEvents_ShowRenameDialog_buttonOk.DialogResult = System.Windows.Forms.DialogResult.OK;
-                BatchRenameEvents_ShowRenameDialog_buttonCancel.DialogResult = System.Windows.Forms.DialogResult.Cancel;
+                buttonOk.Text = "OK";
+                buttonCancel.Text = "Cancel";
+                buttonOk.DialogResult = System.Windows.Forms.DialogResult.OK;
+                buttonCancel.DialogResult = System.Windows.Forms.DialogResult.Cancel;
 
-                BatchRenameEvents_ShowRenameDialog_label.SetBounds(10, 10, 260, 20);
-                BatchRenameEvents_ShowRenameDialog_textBox.SetBounds(10, 35, 260, 20);
-                BatchRenameEvents_ShowRenameDialog_buttonOk.SetBounds(110, 70, 75, 23);
-                BatchRenameEvents_ShowRenameDialog_buttonCancel.SetBounds(195, 70, 75, 23);
+                label.SetBounds(10, 10, 260, 20);
+                textBox.SetBounds(10, 35, 260, 20);
+                buttonOk.SetBounds(110, 70, 75, 23);
+                buttonCancel.SetBounds(195, 70, 75, 23);
 
-                BatchRenameEvents_ShowRenameDialog_label.AutoSize = true;
-                BatchRenameEvents_ShowRenameDialog_form.ClientSize = new System.Drawing.Size(280, 105);
-                BatchRenameEvents_ShowRenameDialog_form.Controls.AddRange(new System.Windows.Forms.Control[] { BatchRenameEvents_ShowRenameDialog_label, BatchRenameEvents_ShowRenameDialog_textBox, BatchRenameEvents_ShowRenameDialog_buttonOk, BatchRenameEvents_ShowRenameDialog_buttonCancel });
-                BatchRenameEvents_ShowRenameDialog_form.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
-                BatchRenameEvents_ShowRenameDialog_form.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
-                BatchRenameEvents_ShowRenameDialog_form.MinimizeBox = false;
-                BatchRenameEvents_ShowRenameDialog_form.MaximizeBox = false;
+                label.AutoSize = true;
+                form.ClientSize = new System.Drawing.Size(280, 105);
+                form.Controls.AddRange(new System.Windows.Forms.Control[] { label, textBox, buttonOk, buttonCancel });
+                form.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
+                form.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
+                form.MinimizeBox = false;
+                form.MaximizeBox = false;
                 // Enter triggers OK and Esc triggers Cancel through these settings.
-                BatchRenameEvents_ShowRenameDialog_form.AcceptButton = BatchRenameEvents_ShowRenameDialog_buttonOk;
-                BatchRenameEvents_ShowRenameDialog_form.CancelButton = BatchRenameEvents_ShowRenameDialog_buttonCancel;
+                form.AcceptButton = buttonOk;
+                form.CancelButton = buttonCancel;
 
-                return BatchRenameEvents_ShowRenameDialog_form.ShowDialog() == System.Windows.Forms.DialogResult.OK ? BatchRenameEvents_ShowRenameDialog_textBox.Text : null;
+                return form.ShowDialog() == System.Windows.Forms.DialogResult.OK ? textBox.Text : null;
             }
         }
         /// <summary>
@@ -133,64 +133,64 @@ namespace VEGASMinitools
                 try
                 {
                     // Collect all takes and media files used in the timeline
-                    var CleanUnusedMedia_usedMedia = new System.Collections.Generic.HashSet<ScriptPortal.Vegas.Media>();
+                    var usedMedia = new System.Collections.Generic.HashSet<ScriptPortal.Vegas.Media>();
 
-                    foreach (var CleanUnusedMedia_track in vegas.Project.Tracks)
+                    foreach (var track in vegas.Project.Tracks)
                     {
-                        foreach (var CleanUnusedMedia_evt in CleanUnusedMedia_track.Events)
+                        foreach (var evt in track.Events)
                         {
                             // Add media from events and their takes
-                            if (CleanUnusedMedia_evt.ActiveTake?.Media != null)
+                            if (evt.ActiveTake?.Media != null)
                             {
-                                CleanUnusedMedia_usedMedia.Add(CleanUnusedMedia_evt.ActiveTake.Media);
+                                usedMedia.Add(evt.ActiveTake.Media);
                             }
                             // Every take is checked, not only the active one, so media held by an
                             // inactive take counts as used and stays in the pool.
-                            foreach (var CleanUnusedMedia_take in CleanUnusedMedia_evt.Takes)
+                            foreach (var take in evt.Takes)
                             {
-                                if (CleanUnusedMedia_take.Media != null)
+                                if (take.Media != null)
                                 {
-                                    CleanUnusedMedia_usedMedia.Add(CleanUnusedMedia_take.Media);
+                                    usedMedia.Add(take.Media);
                                 }
                             }
                         }
                     }
 
                     // Determine unused media in the project pool
-                    var CleanUnusedMedia_unusedMedia = new System.Collections.Generic.List<ScriptPortal.Vegas.Media>();
+                    var unusedMedia = new System.Collections.Generic.List<ScriptPortal.Vegas.Media>();
                     // Unused items are collected into a separate list first and removed
                     // afterwards, so the media pool is never changed while it is being enumerated.
-                    foreach (ScriptPortal.Vegas.Media CleanUnusedMedia_media in vegas.Project.MediaPool)
+                    foreach (ScriptPortal.Vegas.Media media in vegas.Project.MediaPool)
                     {
-                        if (!CleanUnusedMedia_usedMedia.Contains(CleanUnusedMedia_media))
+                        if (!usedMedia.Contains(media))
                         {
-                            CleanUnusedMedia_unusedMedia.Add(CleanUnusedMedia_media);
+                            unusedMedia.Add(media);
                         }
                     }
 
                     // Report and clean unused media
-                    int CleanUnusedMedia_unusedCount = CleanUnusedMedia_unusedMedia.Count;
-                    if (CleanUnusedMedia_unusedCount == 0)
+                    int unusedCount = unusedMedia.Count;
+                    if (unusedCount == 0)
                     {
                         System.Windows.Forms.MessageBox.Show("No unused media files found in the project pool.", "Clean Unused Media", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Information);
                         return;
                     }
 
-                    var CleanUnusedMedia_confirm = System.Windows.Forms.MessageBox.Show($"Found {CleanUnusedMedia_unusedCount} unused media files. Do you want to remove them from the project pool?", "Confirm Clean", System.Windows.Forms.MessageBoxButtons.YesNo, System.Windows.Forms.MessageBoxIcon.Question);
+                    var confirm = System.Windows.Forms.MessageBox.Show($"Found {unusedCount} unused media files. Do you want to remove them from the project pool?", "Confirm Clean", System.Windows.Forms.MessageBoxButtons.YesNo, System.Windows.Forms.MessageBoxIcon.Question);
                     // Only an explicit Yes removes anything; No or closing the box leaves the pool
                     // untouched inside the undo block.
-                    if (CleanUnusedMedia_confirm == System.Windows.Forms.DialogResult.Yes)
+                    if (confirm == System.Windows.Forms.DialogResult.Yes)
                     {
-                        foreach (var CleanUnusedMedia_media in CleanUnusedMedia_unusedMedia)
+                        foreach (var media in unusedMedia)
                         {
-                            vegas.Project.MediaPool.Remove(CleanUnusedMedia_media);
+                            vegas.Project.MediaPool.Remove(media);
                         }
-                        System.Windows.Forms.MessageBox.Show($"{CleanUnusedMedia_unusedCount} unused media files removed.", "Done", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Information);
+                        System.Windows.Forms.MessageBox.Show($"{unusedCount} unused media files removed.", "Done", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Information);
                     }
                 }
-                catch (System.Exception CleanUnusedMedia_ex)
+                catch (System.Exception ex)
                 {
-                    System.Windows.Forms.MessageBox.Show("Error cleaning unused media: " + CleanUnusedMedia_ex.Message, "Error", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
+                    System.Windows.Forms.MessageBox.Show("Error cleaning unused media: " + ex.Message, "Error", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
                 }
             }
         }
@@ -201,8 +201,8 @@ namespace VEGASMinitools
         /// or has no events on any track is refused before any change.
         /// </summary>
         void CollectProjectMedia(ScriptPortal.Vegas.Vegas vegas) {
-            ScriptPortal.Vegas.Project CollectProjectMedia_project = vegas.Project;
-            if (CollectProjectMedia_project == null)
+            ScriptPortal.Vegas.Project project = vegas.Project;
+            if (project == null)
             {
                 System.Windows.Forms.MessageBox.Show("No project loaded.", "Error", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
                 return;
@@ -210,29 +210,29 @@ namespace VEGASMinitools
 
             // The collect folder and the backup are both derived from the project's file path, so
             // a project that was never saved has nowhere to collect into.
-            if (string.IsNullOrEmpty(CollectProjectMedia_project.FilePath))
+            if (string.IsNullOrEmpty(project.FilePath))
             {
                 System.Windows.Forms.MessageBox.Show("Please save the project before collecting media.", "Project Not Saved", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Warning);
                 return;
             }
 
-            if (CollectProjectMedia_project.MediaPool == null || CollectProjectMedia_project.MediaPool.Count == 0)
+            if (project.MediaPool == null || project.MediaPool.Count == 0)
             {
                 System.Windows.Forms.MessageBox.Show("Project contains no media in the Media Pool.", "Nothing To Collect", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Information);
                 return;
             }
 
-            bool CollectProjectMedia_hasEvents = false;
-            foreach (ScriptPortal.Vegas.Track track in CollectProjectMedia_project.Tracks)
+            bool hasEvents = false;
+            foreach (ScriptPortal.Vegas.Track track in project.Tracks)
             {
                 if (track.Events.Count > 0)
                 {
-                    CollectProjectMedia_hasEvents = true;
+                    hasEvents = true;
                     break;
                 }
             }
 
-            if (!CollectProjectMedia_hasEvents)
+            if (!hasEvents)
             {
                 System.Windows.Forms.MessageBox.Show("Project contains no events on the timeline.", "Nothing To Collect", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Information);
                 return;
@@ -256,8 +256,8 @@ namespace VEGASMinitools
                     // The backup is taken before unused media is removed and before any save, so a
                     // failed backup aborts with the project still as it was. It copies the file on
                     // disk, so it holds the last saved state, not unsaved edits.
-                    bool CollectProjectMedia_backupSuccess = SaveProjectAsBackup(vegas);
-                    if (!CollectProjectMedia_backupSuccess)
+                    bool backupSuccess = SaveProjectAsBackup(vegas);
+                    if (!backupSuccess)
                     {
                         System.Windows.Forms.MessageBox.Show("Failed to create a backup of the project.", "Backup Failed", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
                         return;
@@ -269,7 +269,7 @@ namespace VEGASMinitools
                     {
                         try
                         {
-                            CollectProjectMedia_project.MediaPool.RemoveUnusedMedia();
+                            project.MediaPool.RemoveUnusedMedia();
                         }
                         catch (System.Exception ex)
                         {
@@ -278,18 +278,18 @@ namespace VEGASMinitools
                         }
                     }
 
-                    string CollectProjectMedia_projectFolderPath = System.IO.Path.GetDirectoryName(CollectProjectMedia_project.FilePath);
-                    if (string.IsNullOrEmpty(CollectProjectMedia_projectFolderPath))
+                    string projectFolderPath = System.IO.Path.GetDirectoryName(project.FilePath);
+                    if (string.IsNullOrEmpty(projectFolderPath))
                         throw new System.InvalidOperationException("Could not determine the project folder path.");
 
-                    string CollectProjectMedia_projectName = System.IO.Path.GetFileNameWithoutExtension(CollectProjectMedia_project.FilePath);
-                    string CollectProjectMedia_subfolderPath = System.IO.Path.Combine(CollectProjectMedia_projectFolderPath, $"Used Media [ {CollectProjectMedia_projectName} ]");
+                    string projectName = System.IO.Path.GetFileNameWithoutExtension(project.FilePath);
+                    string subfolderPath = System.IO.Path.Combine(projectFolderPath, $"Used Media [ {projectName} ]");
 
-                    if (!System.IO.Directory.Exists(CollectProjectMedia_subfolderPath))
+                    if (!System.IO.Directory.Exists(subfolderPath))
                     {
                         try
                         {
-                            System.IO.Directory.CreateDirectory(CollectProjectMedia_subfolderPath);
+                            System.IO.Directory.CreateDirectory(subfolderPath);
                         }
                         catch (System.Exception ex)
                         {
@@ -302,8 +302,8 @@ namespace VEGASMinitools
                     {
                         // This path is the project's own folder plus its own file name, so the
                         // project is saved over its current file rather than to a new place.
-                        string CollectProjectMedia_newProjectPath = System.IO.Path.Combine(CollectProjectMedia_projectFolderPath, System.IO.Path.GetFileName(CollectProjectMedia_project.FilePath));
-                        CollectProjectMedia_project.SaveProject(CollectProjectMedia_newProjectPath);
+                        string newProjectPath = System.IO.Path.Combine(projectFolderPath, System.IO.Path.GetFileName(project.FilePath));
+                        project.SaveProject(newProjectPath);
                     }
                     catch (System.Exception ex)
                     {
@@ -311,12 +311,12 @@ namespace VEGASMinitools
                         return;
                     }
 
-                    foreach (ScriptPortal.Vegas.Media CollectProjectMedia_media in CollectProjectMedia_project.MediaPool)
+                    foreach (ScriptPortal.Vegas.Media media in project.MediaPool)
                     {
-                        string CollectProjectMedia_mediaFilePath = CollectProjectMedia_media.FilePath;
+                        string mediaFilePath = media.FilePath;
                         // Pool entries with no path or whose file no longer exists are skipped
                         // silently, so they are neither copied nor later repointed.
-                        if (string.IsNullOrEmpty(CollectProjectMedia_mediaFilePath) || !System.IO.File.Exists(CollectProjectMedia_mediaFilePath))
+                        if (string.IsNullOrEmpty(mediaFilePath) || !System.IO.File.Exists(mediaFilePath))
                             continue;
 
                         try
@@ -324,20 +324,20 @@ namespace VEGASMinitools
                             // The copy is stored under the name GetModifiedFileName gives, and
                             // ReplaceWithCollectedMedia matches pool items by that same name, so
                             // both places must keep using the same mapping.
-                            string CollectProjectMedia_modifiedFileName = GetModifiedFileName(System.IO.Path.GetFileName(CollectProjectMedia_mediaFilePath));
-                            string CollectProjectMedia_destinationPath = System.IO.Path.Combine(CollectProjectMedia_subfolderPath, CollectProjectMedia_modifiedFileName);
+                            string modifiedFileName = GetModifiedFileName(System.IO.Path.GetFileName(mediaFilePath));
+                            string destinationPath = System.IO.Path.Combine(subfolderPath, modifiedFileName);
 
                             // An existing file is never overwritten, so rerunning the collect
                             // keeps earlier copies, and two sources with the same file name from
                             // different folders end up sharing the first copy made.
-                            if (!System.IO.File.Exists(CollectProjectMedia_destinationPath))
-                                System.IO.File.Copy(CollectProjectMedia_mediaFilePath, CollectProjectMedia_destinationPath);
+                            if (!System.IO.File.Exists(destinationPath))
+                                System.IO.File.Copy(mediaFilePath, destinationPath);
                         }
                         catch (System.Exception ex)
                         {
                             // A failed copy is reported per file and the loop goes on, so one
                             // unreadable file does not stop the rest.
-                            System.Windows.Forms.MessageBox.Show($"Failed to copy '{CollectProjectMedia_media.FilePath}': {ex.Message}", "Copy Error", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
+                            System.Windows.Forms.MessageBox.Show($"Failed to copy '{media.FilePath}': {ex.Message}", "Copy Error", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
                             continue;
                         }
                     }
@@ -370,60 +370,60 @@ namespace VEGASMinitools
         internal static void FindNestedProjects(ScriptPortal.Vegas.Vegas vegas) {
             try
             {
-                ScriptPortal.Vegas.Project CollectProjectMedia_FindNestedProjects_project = vegas.Project;
-                if (CollectProjectMedia_FindNestedProjects_project == null || CollectProjectMedia_FindNestedProjects_project.MediaPool == null)
+                ScriptPortal.Vegas.Project project = vegas.Project;
+                if (project == null || project.MediaPool == null)
                     throw new System.InvalidOperationException("Active project or media pool is not available.");
 
-                ScriptPortal.Vegas.MediaPool CollectProjectMedia_FindNestedProjects_mediaPool = CollectProjectMedia_FindNestedProjects_project.MediaPool;
+                ScriptPortal.Vegas.MediaPool mediaPool = project.MediaPool;
 
-                System.Collections.Generic.Dictionary<string, int> CollectProjectMedia_FindNestedProjects_nestedProjects = new System.Collections.Generic.Dictionary<string, int>();
+                System.Collections.Generic.Dictionary<string, int> nestedProjects = new System.Collections.Generic.Dictionary<string, int>();
 
-                foreach (ScriptPortal.Vegas.Media CollectProjectMedia_FindNestedProjects_mediaItem in CollectProjectMedia_FindNestedProjects_mediaPool)
+                foreach (ScriptPortal.Vegas.Media mediaItem in mediaPool)
                 {
-                    if (CollectProjectMedia_FindNestedProjects_mediaItem == null || string.IsNullOrEmpty(CollectProjectMedia_FindNestedProjects_mediaItem.FilePath))
+                    if (mediaItem == null || string.IsNullOrEmpty(mediaItem.FilePath))
                     {
                         System.Windows.Forms.MessageBox.Show("Media item or its file path is null or empty.", "Warning", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Warning);
                         continue;
                     }
 
-                    string CollectProjectMedia_FindNestedProjects_filePath = CollectProjectMedia_FindNestedProjects_mediaItem.FilePath;
-                    if (CollectProjectMedia_FindNestedProjects_filePath.EndsWith(".veg", System.StringComparison.OrdinalIgnoreCase))
+                    string filePath = mediaItem.FilePath;
+                    if (filePath.EndsWith(".veg", System.StringComparison.OrdinalIgnoreCase))
                     {
                         // Counting is by bare file name, so two nested projects with the same name
                         // in different folders are merged into one entry with a count of 2.
-                        string CollectProjectMedia_FindNestedProjects_nestedProjectName = System.IO.Path.GetFileNameWithoutExtension(CollectProjectMedia_FindNestedProjects_filePath);
+                        string nestedProjectName = System.IO.Path.GetFileNameWithoutExtension(filePath);
 
                         try
                         {
-                            if (CollectProjectMedia_FindNestedProjects_nestedProjects.ContainsKey(CollectProjectMedia_FindNestedProjects_nestedProjectName))
+                            if (nestedProjects.ContainsKey(nestedProjectName))
                             {
-                                CollectProjectMedia_FindNestedProjects_nestedProjects[CollectProjectMedia_FindNestedProjects_nestedProjectName]++;
+                                nestedProjects[nestedProjectName]++;
                             }
                             else
                             {
-                                CollectProjectMedia_FindNestedProjects_nestedProjects[CollectProjectMedia_FindNestedProjects_nestedProjectName] = 1;
+                                nestedProjects[nestedProjectName] = 1;
                             }
                         }
                         catch (System.Exception ex)
                         {
-                            System.Windows.Forms.MessageBox.Show("Error processing media file '" + CollectProjectMedia_FindNestedProjects_filePath + "': " + ex.Message, "Error", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
+                            System.Windows.Forms.MessageBox.Show("Error processing media file '" + filePath + "': " + ex.Message, "Error", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
                             continue;
                         }
                     }
                 }
 
-                if (CollectProjectMedia_FindNestedProjects_nestedProjects.Count > 0)
+                if (nestedProjects.Count > 0)
                 {
-                    System.Text.StringBuilder CollectProjectMedia_FindNestedProjects_messageBuilder = new System.Text.StringBuilder();
-                    CollectProjectMedia_FindNestedProjects_messageBuilder.Append("Nested projects found:\n\n");
+                    System.Text.StringBuilder messageBuilder = new System.Text.StringBuilder();
+                    messageBuilder.Append("Nested projects found:\n\n");
 
-                    foreach (var CollectProjectMedia_FindNestedProjects_entry in CollectProjectMedia_FindNestedProjects_nestedProjects)
+                    foreach (var entry in nestedProjects)
                     {
-                        CollectProjectMedia_FindNestedProjects_messageBuilder.AppendFormat("- {0} ({1} occurrences)\n", CollectProjectMedia_FindNestedProjects_entry.Key, CollectProjectMedia_FindNestedProjects_entry.Value);
+                        messageBuilder.AppendFormat("- {0} ({1} occurrences)\n", entry.Key, entry.Value);
                     }
 
-                    CollectProjectMedia_FindNestedProjects_messageBuilder.Append("\nOpen Nested Timelines And Run This Script Again On Them Separately.");
-                    System.Windows.Forms.MessageBox.Show(CollectProjectMedia_FindNestedProjects_messageBuilder.ToString(), "Nested Projects", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Information);
+                    messageBuilder.Append("\nOpen Nested Timelines And Run This Script Again On Them Separately.");
+                    System.Windows.Forms.MessageBox.Show(messageBuilder.ToString(), "Nested Projects", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Information);
                 }
             }
             catch (System.Exception ex)
@@ -439,27 +439,27 @@ namespace VEGASMinitools
         void ReplaceWithCollectedMedia(ScriptPortal.Vegas.Vegas vegas) {
             try
             {
-                string CollectProjectMedia_ReplaceWithCollectMedia_projectFolderPath = System.IO.Path.GetDirectoryName(vegas.Project.FilePath);
-                if (string.IsNullOrEmpty(CollectProjectMedia_ReplaceWithCollectMedia_projectFolderPath))
+                string projectFolderPath = System.IO.Path.GetDirectoryName(vegas.Project.FilePath);
+                if (string.IsNullOrEmpty(projectFolderPath))
                 {
                     throw new System.InvalidOperationException("Project folder path could not be determined.");
                 }
 
-                string CollectProjectMedia_ReplaceWithCollectMedia_projectName = System.IO.Path.GetFileNameWithoutExtension(vegas.Project.FilePath);
+                string projectName = System.IO.Path.GetFileNameWithoutExtension(vegas.Project.FilePath);
                 // This folder name must match the one built in CollectProjectMedia, or no
                 // collected files are found.
-                string CollectProjectMedia_ReplaceWithCollectMedia_subfolderPath = System.IO.Path.Combine(CollectProjectMedia_ReplaceWithCollectMedia_projectFolderPath, $"Used Media [ {CollectProjectMedia_ReplaceWithCollectMedia_projectName} ]");
+                string subfolderPath = System.IO.Path.Combine(projectFolderPath, $"Used Media [ {projectName} ]");
 
-                if (!System.IO.Directory.Exists(CollectProjectMedia_ReplaceWithCollectMedia_subfolderPath))
+                if (!System.IO.Directory.Exists(subfolderPath))
                 {
-                    System.Windows.Forms.MessageBox.Show("The 'Used Media' folder does not exist: " + CollectProjectMedia_ReplaceWithCollectMedia_subfolderPath, "Error", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
+                    System.Windows.Forms.MessageBox.Show("The 'Used Media' folder does not exist: " + subfolderPath, "Error", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
                     return;
                 }
 
-                string[] CollectProjectMedia_ReplaceWithCollectMedia_mediaFiles;
+                string[] mediaFiles;
                 try
                 {
-                    CollectProjectMedia_ReplaceWithCollectMedia_mediaFiles = System.IO.Directory.GetFiles(CollectProjectMedia_ReplaceWithCollectMedia_subfolderPath);
+                    mediaFiles = System.IO.Directory.GetFiles(subfolderPath);
                 }
                 catch (System.Exception ex)
                 {
@@ -467,22 +467,22 @@ namespace VEGASMinitools
                     return;
                 }
 
-                foreach (var CollectProjectMedia_ReplaceWithCollectMedia_filePath in CollectProjectMedia_ReplaceWithCollectMedia_mediaFiles)
+                foreach (var filePath in mediaFiles)
                 {
-                    string CollectProjectMedia_ReplaceWithCollectMedia_modifiedFileName = GetModifiedFileName(System.IO.Path.GetFileName(CollectProjectMedia_ReplaceWithCollectMedia_filePath));
+                    string modifiedFileName = GetModifiedFileName(System.IO.Path.GetFileName(filePath));
 
-                    foreach (ScriptPortal.Vegas.Media CollectProjectMedia_ReplaceWithCollectMedia_mediaItem in vegas.Project.MediaPool)
+                    foreach (ScriptPortal.Vegas.Media mediaItem in vegas.Project.MediaPool)
                     {
                         // The comparison is case sensitive and uses file names only, so a pool
                         // item matches no matter which folder it came from.
-                        if (System.IO.Path.GetFileName(CollectProjectMedia_ReplaceWithCollectMedia_mediaItem.FilePath) == CollectProjectMedia_ReplaceWithCollectMedia_modifiedFileName)
+                        if (System.IO.Path.GetFileName(mediaItem.FilePath) == modifiedFileName)
                         {
                             try
                             {
                                 // AddMedia puts the copied file into the pool as a new item, and
                                 // ReplaceWith moves the old item's uses onto it.
-                                var CollectProjectMedia_ReplaceWithCollectMedia_newMedia = vegas.Project.MediaPool.AddMedia(CollectProjectMedia_ReplaceWithCollectMedia_filePath);
-                                CollectProjectMedia_ReplaceWithCollectMedia_mediaItem.ReplaceWith(CollectProjectMedia_ReplaceWithCollectMedia_newMedia);
+                                var newMedia = vegas.Project.MediaPool.AddMedia(filePath);
+                                mediaItem.ReplaceWith(newMedia);
                                 // Only the first matching pool item is replaced for each collected
                                 // file.
                                 break; // Stop processing once we find and replace the item
@@ -492,7 +492,7 @@ namespace VEGASMinitools
                                 // A failed replacement is reported and the scan carries on with
                                 // the next pool item, so a later item with the same name can still
                                 // be tried.
-                                System.Windows.Forms.MessageBox.Show("Failed to replace media item with file: " + CollectProjectMedia_ReplaceWithCollectMedia_filePath + "\n" + ex.Message, "Error", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
+                                System.Windows.Forms.MessageBox.Show("Failed to replace media item with file: " + filePath + "\n" + ex.Message, "Error", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
                             }
                         }
                     }
@@ -524,25 +524,25 @@ namespace VEGASMinitools
         internal static bool SaveProjectAsBackup(ScriptPortal.Vegas.Vegas vegas) {
             try
             {
-                string CollectProjectMedia_SaveProjectAsBackup_projectPath = vegas.Project.FilePath;
+                string projectPath = vegas.Project.FilePath;
 
                 // A path that is set but whose file is gone fails here, before any folder is
                 // created.
-                if (!System.IO.File.Exists(CollectProjectMedia_SaveProjectAsBackup_projectPath))
+                if (!System.IO.File.Exists(projectPath))
                 {
-                    System.Windows.Forms.MessageBox.Show("Project file does not exist: " + CollectProjectMedia_SaveProjectAsBackup_projectPath, "Error", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
+                    System.Windows.Forms.MessageBox.Show("Project file does not exist: " + projectPath, "Error", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
                     return false;
                 }
 
-                string CollectProjectMedia_SaveProjectAsBackup_projectFolder = System.IO.Path.GetDirectoryName(CollectProjectMedia_SaveProjectAsBackup_projectPath);
-                string CollectProjectMedia_SaveProjectAsBackup_projectNameWithoutExtension = System.IO.Path.GetFileNameWithoutExtension(CollectProjectMedia_SaveProjectAsBackup_projectPath);
-                string CollectProjectMedia_SaveProjectAsBackup_backupFolder = System.IO.Path.Combine(CollectProjectMedia_SaveProjectAsBackup_projectFolder, "Other Backups");
+                string projectFolder = System.IO.Path.GetDirectoryName(projectPath);
+                string projectNameWithoutExtension = System.IO.Path.GetFileNameWithoutExtension(projectPath);
+                string backupFolder = System.IO.Path.Combine(projectFolder, "Other Backups");
 
                 try
                 {
-                    if (!System.IO.Directory.Exists(CollectProjectMedia_SaveProjectAsBackup_backupFolder))
+                    if (!System.IO.Directory.Exists(backupFolder))
                     {
-                        System.IO.Directory.CreateDirectory(CollectProjectMedia_SaveProjectAsBackup_backupFolder);
+                        System.IO.Directory.CreateDirectory(backupFolder);
                     }
                 }
                 catch (System.Exception ex)
@@ -554,19 +554,19 @@ namespace VEGASMinitools
                 int backupVersion = 1;
                 // For a project "Edit.veg" the first backup is "Edit_Collect Media_BAK_1.veg"; if
                 // that exists, _2, _3 and so on are tried until a free name is found.
-                string CollectProjectMedia_SaveProjectAsBackup_backupFileName = $"{CollectProjectMedia_SaveProjectAsBackup_projectNameWithoutExtension}_Collect Media_BAK_{backupVersion}.veg";
-                string CollectProjectMedia_SaveProjectAsBackup_backupFilePath = System.IO.Path.Combine(CollectProjectMedia_SaveProjectAsBackup_backupFolder, CollectProjectMedia_SaveProjectAsBackup_backupFileName);
+                string backupFileName = $"{projectNameWithoutExtension}_Collect Media_BAK_{backupVersion}.veg";
+                string backupFilePath = System.IO.Path.Combine(backupFolder, backupFileName);
 
                 try
                 {
                     // Existing backups are never overwritten because the number keeps rising until
                     // a name is free; the overwrite flag on the copy below only matters if a file
                     // appears in between.
-                    while (System.IO.File.Exists(CollectProjectMedia_SaveProjectAsBackup_backupFilePath))
+                    while (System.IO.File.Exists(backupFilePath))
                     {
                         backupVersion++;
-                        CollectProjectMedia_SaveProjectAsBackup_backupFileName = $"{CollectProjectMedia_SaveProjectAsBackup_projectNameWithoutExtension}_Collect Media_BAK_{backupVersion}.veg";
-                        CollectProjectMedia_SaveProjectAsBackup_backupFilePath = System.IO.Path.Combine(CollectProjectMedia_SaveProjectAsBackup_backupFolder, CollectProjectMedia_SaveProjectAsBackup_backupFileName);
+                        backupFileName = $"{projectNameWithoutExtension}_Collect Media_BAK_{backupVersion}.veg";
+                        backupFilePath = System.IO.Path.Combine(backupFolder, backupFileName);
                     }
                 }
                 catch (System.Exception ex)
@@ -577,7 +577,7 @@ namespace VEGASMinitools
 
                 try
                 {
-                    System.IO.File.Copy(CollectProjectMedia_SaveProjectAsBackup_projectPath, CollectProjectMedia_SaveProjectAsBackup_backupFilePath, true);
+                    System.IO.File.Copy(projectPath, backupFilePath, true);
                 }
                 catch (System.IO.IOException ex)
                 {
@@ -611,22 +611,22 @@ namespace VEGASMinitools
         internal static void ManageMostlyUsedFiles(ScriptPortal.Vegas.Vegas vegas) {
             using (new ScriptPortal.Vegas.UndoBlock("Manage Mostly Used Files"))
             {
-                string MostlyUsedFiles_userFolder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.UserProfile);
-                string MostlyUsedFiles_folderPath = System.IO.Path.Combine(MostlyUsedFiles_userFolder, "Documents", "VEGAS", "Mostly Used Files");
+                string userFolder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.UserProfile);
+                string folderPath = System.IO.Path.Combine(userFolder, "Documents", "VEGAS", "Mostly Used Files");
 
                 try
                 {
-                    if (!System.IO.Directory.Exists(MostlyUsedFiles_folderPath))
+                    if (!System.IO.Directory.Exists(folderPath))
                     {
-                        System.IO.Directory.CreateDirectory(MostlyUsedFiles_folderPath);
+                        System.IO.Directory.CreateDirectory(folderPath);
                     }
 
-                    var MostlyUsedFiles_supportedExtensions = new[] { ".mp4", ".mp3", ".wav", ".mov", ".MP4", ".jpeg", ".jpg", ".png", ".veg" };
+                    var supportedExtensions = new[] { ".mp4", ".mp3", ".wav", ".mov", ".MP4", ".jpeg", ".jpg", ".png", ".veg" };
                     // The extension is lowercased before matching, so "CLIP.MP4" or "photo.PNG" is
                     // listed.
-                    var MostlyUsedFiles_files = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Where(System.IO.Directory.GetFiles(MostlyUsedFiles_folderPath), MostlyUsedFiles_file => System.Linq.Enumerable.Contains(MostlyUsedFiles_supportedExtensions, System.IO.Path.GetExtension(MostlyUsedFiles_file).ToLower())));
+                    var files = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Where(System.IO.Directory.GetFiles(folderPath), file => System.Linq.Enumerable.Contains(supportedExtensions, System.IO.Path.GetExtension(file).ToLower())));
 
-                    using var MostlyUsedFiles_form = new System.Windows.Forms.Form
+                    using var form = new System.Windows.Forms.Form
                     {
                         Text = "Mostly Used Files",
                         Width = 300,
@@ -634,107 +634,107 @@ namespace VEGASMinitools
                         StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen
                     };
 
-                    var MostlyUsedFiles_checkedListBox = new System.Windows.Forms.CheckedListBox
+                    var checkedListBox = new System.Windows.Forms.CheckedListBox
                     {
                         Dock = System.Windows.Forms.DockStyle.Fill,
                         CheckOnClick = true
                     };
 
-                    foreach (var MostlyUsedFiles_file in MostlyUsedFiles_files)
+                    foreach (var file in files)
                     {
-                        MostlyUsedFiles_checkedListBox.Items.Add(System.IO.Path.GetFileName(MostlyUsedFiles_file));
+                        checkedListBox.Items.Add(System.IO.Path.GetFileName(file));
                     }
 
-                    var MostlyUsedFiles_importButton = new System.Windows.Forms.Button
+                    var importButton = new System.Windows.Forms.Button
                     {
                         Text = "I M P O R T",
                         Dock = System.Windows.Forms.DockStyle.Bottom,
                         Height = 30
                     };
-                    MostlyUsedFiles_importButton.Click += (MostlyUsedFiles_sender, MostlyUsedFiles_e) =>
+                    importButton.Click += (sender, e) =>
                     {
                         try
                         {
                             // Checked names are joined to the library folder, so the list must
                             // hold bare file names.
-                            ImportSelectedFiles(vegas, MostlyUsedFiles_folderPath, MostlyUsedFiles_checkedListBox.CheckedItems);
+                            ImportSelectedFiles(vegas, folderPath, checkedListBox.CheckedItems);
                         }
-                        catch (System.Exception MostlyUsedFiles_ex)
+                        catch (System.Exception ex)
                         {
-                            System.Windows.Forms.MessageBox.Show("Error importing selected files: " + MostlyUsedFiles_ex.Message, "Error", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
+                            System.Windows.Forms.MessageBox.Show("Error importing selected files: " + ex.Message, "Error", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
                         }
                         finally
                         {
                             // The window closes after an import whether it succeeded or failed.
-                            MostlyUsedFiles_form.Close();
+                            form.Close();
                         }
                     };
 
-                    var MostlyUsedFiles_loadButton = new System.Windows.Forms.Button
+                    var loadButton = new System.Windows.Forms.Button
                     {
                         Text = "Load Files",
                         Dock = System.Windows.Forms.DockStyle.Bottom,
                         Height = 30
                     };
-                    MostlyUsedFiles_loadButton.Click += (MostlyUsedFiles_sender, MostlyUsedFiles_e) =>
+                    loadButton.Click += (sender, e) =>
                     {
                         try
                         {
-                            var MostlyUsedFiles_openFileDialog = new System.Windows.Forms.OpenFileDialog
+                            var openFileDialog = new System.Windows.Forms.OpenFileDialog
                             {
                                 Multiselect = true,
                                 Filter = "Supported Files|*.mp4;*.mp3;*.wav;*.mov;*.MP4;*.jpeg;*.jpg;*.png;*.veg"
                             };
 
-                            if (MostlyUsedFiles_openFileDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                            if (openFileDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                             {
-                                foreach (string MostlyUsedFiles_filePath in MostlyUsedFiles_openFileDialog.FileNames)
+                                foreach (string filePath in openFileDialog.FileNames)
                                 {
-                                    string MostlyUsedFiles_destinationPath = System.IO.Path.Combine(MostlyUsedFiles_folderPath, System.IO.Path.GetFileName(MostlyUsedFiles_filePath));
+                                    string destinationPath = System.IO.Path.Combine(folderPath, System.IO.Path.GetFileName(filePath));
                                     // A file with the same name already in the library is
                                     // overwritten by the new one.
-                                    System.IO.File.Copy(MostlyUsedFiles_filePath, MostlyUsedFiles_destinationPath, true);
-                                    MostlyUsedFiles_checkedListBox.Items.Add(System.IO.Path.GetFileName(MostlyUsedFiles_destinationPath));
+                                    System.IO.File.Copy(filePath, destinationPath, true);
+                                    checkedListBox.Items.Add(System.IO.Path.GetFileName(destinationPath));
                                 }
                             }
                         }
-                        catch (System.Exception MostlyUsedFiles_ex)
+                        catch (System.Exception ex)
                         {
-                            System.Windows.Forms.MessageBox.Show("Error loading files: " + MostlyUsedFiles_ex.Message, "Error", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
+                            System.Windows.Forms.MessageBox.Show("Error loading files: " + ex.Message, "Error", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
                         }
                     };
 
-                    var MostlyUsedFiles_removeButton = new System.Windows.Forms.Button
+                    var removeButton = new System.Windows.Forms.Button
                     {
                         Text = "Remove Files",
                         Dock = System.Windows.Forms.DockStyle.Bottom,
                         Height = 30
                     };
-                    MostlyUsedFiles_removeButton.Click += (MostlyUsedFiles_sender, MostlyUsedFiles_e) =>
+                    removeButton.Click += (sender, e) =>
                     {
                         try
                         {
                             // Files are deleted from disk before their entries are removed from
                             // the list.
-                            RemoveSelectedFiles(MostlyUsedFiles_folderPath, MostlyUsedFiles_checkedListBox.CheckedItems);
+                            RemoveSelectedFiles(folderPath, checkedListBox.CheckedItems);
 
                             // Remove files from the list box after deletion
-                            foreach (string MostlyUsedFiles_file in System.Linq.Enumerable.ToList(System.Linq.Enumerable.OfType<string>(MostlyUsedFiles_checkedListBox.CheckedItems)))
+                            foreach (string file in System.Linq.Enumerable.ToList(System.Linq.Enumerable.OfType<string>(checkedListBox.CheckedItems)))
                             {
-                                MostlyUsedFiles_checkedListBox.Items.Remove(MostlyUsedFiles_file);
+                                checkedListBox.Items.Remove(file);
                             }
                         }
-                        catch (System.Exception MostlyUsedFiles_ex)
+                        catch (System.Exception ex)
                         {
-                            System.Windows.Forms.MessageBox.Show("Error removing files: " + MostlyUsedFiles_ex.Message, "Error", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
+                            System.Windows.Forms.MessageBox.Show("Error removing files: " + ex.Message, "Error", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
                         }
                     };
 
-                    MostlyUsedFiles_form.Controls.Add(MostlyUsedFiles_checkedListBox);
-                    MostlyUsedFiles_form.Controls.Add(MostlyUsedFiles_importButton);
-                    MostlyUsedFiles_form.Controls.Add(MostlyUsedFiles_loadButton);
-                    MostlyUsedFiles_form.Controls.Add(MostlyUsedFiles_removeButton);
-                    MostlyUsedFiles_form.ShowDialog();
+                    form.Controls.Add(checkedListBox);
+                    form.Controls.Add(importButton);
+                    form.Controls.Add(loadButton);
+                    form.Controls.Add(removeButton);
+                    form.ShowDialog();
                 }
                 catch (System.Exception ex)
                 {
@@ -742,24 +742,24 @@ namespace VEGASMinitools
                 }
             }
         }
-        internal static void ImportSelectedFiles(ScriptPortal.Vegas.Vegas vegas, string MostlyUsedFiles_ImportSelectedFiles_folderPath, System.Windows.Forms.CheckedListBox.CheckedItemCollection MostlyUsedFiles_ImportSelectedFiles_checkedItems) {
-            foreach (string MostlyUsedFiles_ImportSelectedFiles_file in MostlyUsedFiles_ImportSelectedFiles_checkedItems)
+        internal static void ImportSelectedFiles(ScriptPortal.Vegas.Vegas vegas, string folderPath, System.Windows.Forms.CheckedListBox.CheckedItemCollection checkedItems) {
+            foreach (string file in checkedItems)
             {
-                string MostlyUsedFiles_ImportSelectedFiles_filePath = System.IO.Path.Combine(MostlyUsedFiles_ImportSelectedFiles_folderPath, MostlyUsedFiles_ImportSelectedFiles_file);
-                vegas.Project.MediaPool.AddMedia(MostlyUsedFiles_ImportSelectedFiles_filePath);
+                string filePath = System.IO.Path.Combine(folderPath, file);
+                vegas.Project.MediaPool.AddMedia(filePath);
             }
         }
         /// <summary>
         /// Deletes the checked files from the library folder; names whose file is already gone are
         /// skipped without error.
         /// </summary>
-        internal static void RemoveSelectedFiles(string MostlyUsedFiles_RemoveSelectedFiles_folderPath, System.Windows.Forms.CheckedListBox.CheckedItemCollection MostlyUsedFiles_RemoveSelectedFiles_checkedItems) {
-            foreach (string MostlyUsedFiles_RemoveSelectedFiles_file in MostlyUsedFiles_RemoveSelectedFiles_checkedItems)
+        internal static void RemoveSelectedFiles(string folderPath, System.Windows.Forms.CheckedListBox.CheckedItemCollection checkedItems) {
+            foreach (string file in checkedItems)
             {
-                string MostlyUsedFiles_RemoveSelectedFiles_filePath = System.IO.Path.Combine(MostlyUsedFiles_RemoveSelectedFiles_folderPath, MostlyUsedFiles_RemoveSelectedFiles_file);
-                if (System.IO.File.Exists(MostlyUsedFiles_RemoveSelectedFiles_filePath))
+                string filePath = System.IO.Path.Combine(folderPath, file);
+                if (System.IO.File.Exists(filePath))
                 {
-                    System.IO.File.Delete(MostlyUsedFiles_RemoveSelectedFiles_filePath);
+                    System.IO.File.Delete(filePath);
                 }
             }
         }
@@ -768,37 +768,37 @@ namespace VEGASMinitools
         /// Windows has associated with .veg files.
         /// </summary>
         internal static void OpenNestedProjects(ScriptPortal.Vegas.Vegas vegas) {
-            var OpenNests_project = vegas.Project;
-            var OpenNests_mediaPool = OpenNests_project.MediaPool;
-            var OpenNests_nestedProjects = new System.Collections.Generic.List<string>();
+            var project = vegas.Project;
+            var mediaPool = project.MediaPool;
+            var nestedProjects = new System.Collections.Generic.List<string>();
 
             // Collect nested projects
-            foreach (ScriptPortal.Vegas.Media OpenNests_media in OpenNests_mediaPool)
+            foreach (ScriptPortal.Vegas.Media media in mediaPool)
             {
-                string OpenNests_filePath = OpenNests_media.FilePath;
-                if (!string.IsNullOrEmpty(OpenNests_filePath) && OpenNests_filePath.EndsWith(".veg", System.StringComparison.OrdinalIgnoreCase))
+                string filePath = media.FilePath;
+                if (!string.IsNullOrEmpty(filePath) && filePath.EndsWith(".veg", System.StringComparison.OrdinalIgnoreCase))
                 {
-                    OpenNests_nestedProjects.Add(System.IO.Path.GetFileNameWithoutExtension(OpenNests_filePath));
+                    nestedProjects.Add(System.IO.Path.GetFileNameWithoutExtension(filePath));
                 }
             }
 
             // The first pass only decides whether any nested project exists, so the user gets a
             // message instead of nothing happening.
-            if (OpenNests_nestedProjects.Count == 0)
+            if (nestedProjects.Count == 0)
             {
                 System.Windows.Forms.MessageBox.Show("No Nested Project Found?", "Info", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Information);
                 return;
             }
 
             // Open each nested project
-            foreach (ScriptPortal.Vegas.Media OpenNests_media in OpenNests_mediaPool)
+            foreach (ScriptPortal.Vegas.Media media in mediaPool)
             {
-                string OpenNests_filePath = OpenNests_media.FilePath;
-                if (!string.IsNullOrEmpty(OpenNests_filePath) && OpenNests_filePath.EndsWith(".veg", System.StringComparison.OrdinalIgnoreCase))
+                string filePath = media.FilePath;
+                if (!string.IsNullOrEmpty(filePath) && filePath.EndsWith(".veg", System.StringComparison.OrdinalIgnoreCase))
                 {
                     // Each .veg pool entry is opened once per pool entry, so a file listed twice
                     // in the pool is opened twice.
-                    System.Diagnostics.Process.Start(OpenNests_filePath);
+                    System.Diagnostics.Process.Start(filePath);
                 }
             }
         }

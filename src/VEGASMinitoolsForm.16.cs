@@ -105,15 +105,15 @@ namespace VEGASMinitools
         /// Returns the first marker in project order whose position is strictly between the event's
         /// start and end. A marker exactly on either edge is not counted.
         /// </summary>
-        internal static Marker GetMarkerWithinEvent(Vegas ExtendEventsToNextMarker_GetMarkerWithinEvent_vegas, TrackEvent ExtendEventsToNextMarker_GetMarkerWithinEvent_trackEvent)
+        internal static Marker GetMarkerWithinEvent(Vegas vegas, TrackEvent trackEvent)
         {
-            Track track = ExtendEventsToNextMarker_GetMarkerWithinEvent_trackEvent.Track;
+            Track track = trackEvent.Track;
 
-            foreach (Marker marker in ExtendEventsToNextMarker_GetMarkerWithinEvent_vegas.Project.Markers)
+            foreach (Marker marker in vegas.Project.Markers)
             {
                 // The Contains check does not depend on the marker and only rejects an event that
                 // is no longer on its track.
-                if (marker.Position > ExtendEventsToNextMarker_GetMarkerWithinEvent_trackEvent.Start && marker.Position < ExtendEventsToNextMarker_GetMarkerWithinEvent_trackEvent.End && track.Events.Contains(ExtendEventsToNextMarker_GetMarkerWithinEvent_trackEvent))
+                if (marker.Position > trackEvent.Start && marker.Position < trackEvent.End && track.Events.Contains(trackEvent))
                 {
                     return marker;
                 }
@@ -124,13 +124,13 @@ namespace VEGASMinitools
         /// Returns the first marker in project order lying strictly after the event's end. That is
         /// the nearest one only if Project.Markers is kept in position order.
         /// </summary>
-        internal static Marker GetNextMarker(Vegas ExtendEventsToNextMarker_GetNextMarker_vegas, TrackEvent ExtendEventsToNextMarker_GetNextMarker_trackEvent)
+        internal static Marker GetNextMarker(Vegas vegas, TrackEvent trackEvent)
         {
-            Track track = ExtendEventsToNextMarker_GetNextMarker_trackEvent.Track;
-            foreach (Marker marker in ExtendEventsToNextMarker_GetNextMarker_vegas.Project.Markers)
+            Track track = trackEvent.Track;
+            foreach (Marker marker in vegas.Project.Markers)
             {
                 // if marker is after the end of the clip
-                if (marker.Position > ExtendEventsToNextMarker_GetNextMarker_trackEvent.End && marker.Position > ExtendEventsToNextMarker_GetNextMarker_trackEvent.Start && track.Events.Contains(ExtendEventsToNextMarker_GetNextMarker_trackEvent))
+                if (marker.Position > trackEvent.End && marker.Position > trackEvent.Start && track.Events.Contains(trackEvent))
                 {
                     return marker;
                 }
@@ -195,24 +195,24 @@ namespace VEGASMinitools
                 duplicatedEvent.Selected = true;
             }
         }
-        internal static TrackEvent CopyEventToNewTrack(TrackEvent DuplicateEvents_CopyEventToNewTrack_sourceEvent, Track DuplicateEvents_CopyEventToNewTrack_destinationTrack)
+        internal static TrackEvent CopyEventToNewTrack(TrackEvent sourceEvent, Track destinationTrack)
         {
-            return DuplicateEvents_CopyEventToNewTrack_sourceEvent.Copy(DuplicateEvents_CopyEventToNewTrack_destinationTrack, DuplicateEvents_CopyEventToNewTrack_sourceEvent.Start);
+            return sourceEvent.Copy(destinationTrack, sourceEvent.Start);
         }
         /// <summary>
         /// AddVideoTrack puts the new track at the top, AddAudioTrack at the bottom. Returns null for a track
         /// that is neither audio nor video.
         /// </summary>
-        internal static Track CreateNewTrackBelowEvent(Project DuplicateEvents_CreateNewTrackBelowEvent_project, Track DuplicateEvents_CreateNewTrackBelowEvent_referenceTrack)
+        internal static Track CreateNewTrackBelowEvent(Project project, Track referenceTrack)
         {
             Track newTrack;
-            if (DuplicateEvents_CreateNewTrackBelowEvent_referenceTrack.IsAudio())
+            if (referenceTrack.IsAudio())
             {
-                newTrack = DuplicateEvents_CreateNewTrackBelowEvent_project.AddAudioTrack();
+                newTrack = project.AddAudioTrack();
             }
-            else if (DuplicateEvents_CreateNewTrackBelowEvent_referenceTrack.IsVideo())
+            else if (referenceTrack.IsVideo())
             {
-                newTrack = DuplicateEvents_CreateNewTrackBelowEvent_project.AddVideoTrack();
+                newTrack = project.AddVideoTrack();
             }
             else
             {
@@ -227,12 +227,12 @@ namespace VEGASMinitools
         /// <summary>
         /// Removes all selected clips that are shorter than 500 milliseconds.
         /// </summary>
-        /// <param name="DeleteShortEvents500Ms_vegas">The Vegas instance.</param>
-        void DeleteShortEvents(Vegas DeleteShortEvents500Ms_vegas)
+        /// <param name="vegas">The Vegas instance.</param>
+        void DeleteShortEvents(Vegas vegas)
         {
             // Iterates a separate list, so removing events from their tracks does not change the
             // collection being looped over.
-            List<TrackEvent> selectedEvents = GetSelectedEvents(DeleteShortEvents500Ms_vegas);
+            List<TrackEvent> selectedEvents = GetSelectedEvents(vegas);
             foreach (TrackEvent trackEvent in selectedEvents)
             {
                 // The comparison is strict, so an event of exactly 500 ms is kept.
@@ -243,9 +243,9 @@ namespace VEGASMinitools
             }
         }
 
-        void MoveSelectedEvents(Vegas MoveSelectedEventsPvt_vegas)
+        void MoveSelectedEvents(Vegas vegas)
         {
-            List<TrackEvent> selectedEvents = GetSelectedEvents(MoveSelectedEventsPvt_vegas);
+            List<TrackEvent> selectedEvents = GetSelectedEvents(vegas);
             string num = "0.3";
             double num1 = Convert.ToDouble(num, System.Globalization.CultureInfo.InvariantCulture);
 

@@ -12,40 +12,40 @@ namespace VEGASMinitools
 {
     public partial class VEGASMinitoolsForm : UserControl
 {
-        private void CloseGaps(Vegas CloseGaps_vegas)
+        private void CloseGaps(Vegas vegas)
         {
             try
             {
-                List<TrackEvent> CloseGaps_selectedEvents = GetSelectedEvents(CloseGaps_vegas);
+                List<TrackEvent> selectedEvents = GetSelectedEvents(vegas);
                 // The selection only gates the action. Gaps are then closed on every track, not
                 // just the ones holding selected events.
-                if (CloseGaps_selectedEvents == null || CloseGaps_selectedEvents.Count == 0)
+                if (selectedEvents == null || selectedEvents.Count == 0)
                 {
                     MessageBox.Show("No Event Selected.", "Oops!", MessageBoxButtons.OK, MessageBoxIcon.Error);
                     return;
                 }
 
-                foreach (Track CloseGaps_track in CloseGaps_vegas.Project.Tracks)
+                foreach (Track track in vegas.Project.Tracks)
                 {
-                    CloseGapsInTrack(CloseGaps_track);
+                    CloseGapsInTrack(track);
                 }
             }
-            catch (Exception CloseGaps_ex)
+            catch (Exception ex)
             {
-                MessageBox.Show("An error occurred: " + CloseGaps_ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show("An error occurred: " + ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
 
 
-        internal static bool AreOverlapping(TrackEvent CloseGaps_DoEventsOverlap_event1, TrackEvent CloseGaps_DoEventsOverlap_event2)
+        internal static bool AreOverlapping(TrackEvent event1, TrackEvent event2)
         {
             // Strict comparisons mean events that only touch, where one ends exactly where the
             // next starts, do not count as overlapping.
-            return CloseGaps_DoEventsOverlap_event1.Start < CloseGaps_DoEventsOverlap_event2.End && CloseGaps_DoEventsOverlap_event1.End > CloseGaps_DoEventsOverlap_event2.Start;
+            return event1.Start < event2.End && event1.End > event2.Start;
         }
         internal static string ShowFilterDialog()
         {
-            Form ShowMainMenuDialog_form = new Form()
+            Form form = new Form()
             {
                 Text = "Filter Events",
                 Width = 270,
@@ -56,135 +56,135 @@ namespace VEGASMinitools
             };
 
             // Buttons are placed in two columns, 40 px apart per row. The 12 options fill 6 rows.
-            string[] ShowMainMenuDialog_options = { "Res", "FPS", "Odd", "Even", "Invert", "Image", "Video", "Audio", "Random", "Length", "Duplicates", "Offline" };
+            string[] options = { "Res", "FPS", "Odd", "Even", "Invert", "Image", "Video", "Audio", "Random", "Length", "Duplicates", "Offline" };
 
-            string ShowMainMenuDialog_selectedOption = string.Empty;
+            string selectedOption = string.Empty;
 
-            int[] ShowMainMenuDialog_buttonPositionsX = { 20, 130 };
-            int ShowMainMenuDialog_buttonPositionY = 20;
+            int[] buttonPositionsX = { 20, 130 };
+            int buttonPositionY = 20;
 
-            for (int ShowMainMenuDialog_i = 0; ShowMainMenuDialog_i < ShowMainMenuDialog_options.Length; ShowMainMenuDialog_i++)
+            for (int i = 0; i < options.Length; i++)
             {
-                Button ShowMainMenuDialog_button = new Button()
+                Button button = new Button()
                 {
-                    Text = ShowMainMenuDialog_options[ShowMainMenuDialog_i],
-                    Left = ShowMainMenuDialog_buttonPositionsX[ShowMainMenuDialog_i % 2],
-                    Top = ShowMainMenuDialog_buttonPositionY + (ShowMainMenuDialog_i / 2) * 40,
+                    Text = options[i],
+                    Left = buttonPositionsX[i % 2],
+                    Top = buttonPositionY + (i / 2) * 40,
                     Width = 100,
                     Height = 30
                 };
 
-                string ShowMainMenuDialog_currentOpt = ShowMainMenuDialog_options[ShowMainMenuDialog_i];
-                ShowMainMenuDialog_button.Click += (ShowMainMenuDialog_sender, ShowMainMenuDialog_e) =>
+                string currentOpt = options[i];
+                button.Click += (sender, e) =>
                 {
                     // The option string is copied per iteration so each handler captures its own
                     // label rather than the shared loop variable.
-                    ShowMainMenuDialog_selectedOption = ShowMainMenuDialog_currentOpt;
-                    ShowMainMenuDialog_form.DialogResult = DialogResult.OK;
+                    selectedOption = currentOpt;
+                    form.DialogResult = DialogResult.OK;
                 };
 
-                ShowMainMenuDialog_form.Controls.Add(ShowMainMenuDialog_button);
+                form.Controls.Add(button);
             }
 
             // The row count is rounded up, so an odd number of options still leaves room for the
             // last row before the Cancel button.
-            ShowMainMenuDialog_buttonPositionY += ((ShowMainMenuDialog_options.Length + 1) / 2) * 40 + 10;
+            buttonPositionY += ((options.Length + 1) / 2) * 40 + 10;
 
-            Button ShowMainMenuDialog_cancelButton = new Button()
+            Button cancelButton = new Button()
             {
                 Text = "Cancel",
                 Left = 75,
-                Top = ShowMainMenuDialog_buttonPositionY,
+                Top = buttonPositionY,
                 Width = 100,
                 Height = 30,
                 DialogResult = DialogResult.Cancel
             };
 
-            ShowMainMenuDialog_form.Controls.Add(ShowMainMenuDialog_cancelButton);
-            ShowMainMenuDialog_form.Height = ShowMainMenuDialog_buttonPositionY + 80;
+            form.Controls.Add(cancelButton);
+            form.Height = buttonPositionY + 80;
 
-            DialogResult ShowMainMenuDialog_result = ShowMainMenuDialog_form.ShowDialog();
+            DialogResult result = form.ShowDialog();
 
             // An empty string means the dialog was cancelled or closed without a choice.
-            if (ShowMainMenuDialog_result == DialogResult.OK) return ShowMainMenuDialog_selectedOption; else return string.Empty;
+            if (result == DialogResult.OK) return selectedOption; else return string.Empty;
         }
-        private void SelectDeselectEvents(Vegas SelectDeselectEvents_vegas)
+        private void SelectDeselectEvents(Vegas vegas)
 {
-            List<TrackEvent> SelectDeselectEvents_events = GetSelectedEvents(SelectDeselectEvents_vegas);
+            List<TrackEvent> events = GetSelectedEvents(vegas);
 
             // If anything is selected, all of it is deselected; otherwise every event in the
             // project is selected, so the same action toggles both ways.
-            if (SelectDeselectEvents_events != null && SelectDeselectEvents_events.Count > 0)
+            if (events != null && events.Count > 0)
             {
-                foreach (TrackEvent SelectDeselectEvents_ev in SelectDeselectEvents_events)
+                foreach (TrackEvent ev in events)
                 {
-                    SelectDeselectEvents_ev.Selected = false;
+                    ev.Selected = false;
                 }
             }
             else
             {
-                foreach (Track SelectDeselectEvents_track in SelectDeselectEvents_vegas.Project.Tracks)
+                foreach (Track track in vegas.Project.Tracks)
                 {
-                    foreach (TrackEvent SelectDeselectEvents_ev in SelectDeselectEvents_track.Events)
+                    foreach (TrackEvent ev in track.Events)
                     {
-                        SelectDeselectEvents_ev.Selected = true;
+                        ev.Selected = true;
                     }
                 }
             }
         }
-        private void SetResolutionAndFps(Vegas SetResolutionFps_vegas)
+        private void SetResolutionAndFps(Vegas vegas)
         {
-            if (SetResolutionFps_vegas == null || SetResolutionFps_vegas.Project == null)
+            if (vegas == null || vegas.Project == null)
                 return;
 
-            string SetResolutionFps_selectedRes = resCombo.SelectedItem?.ToString();
-            if (!string.IsNullOrEmpty(SetResolutionFps_selectedRes) && SetResolutionFps_selectedRes.Contains("x"))
+            string selectedRes = resCombo.SelectedItem?.ToString();
+            if (!string.IsNullOrEmpty(selectedRes) && selectedRes.Contains("x"))
             {
                 // The entry must split into exactly two integer parts, such as "1920x1080".
                 // Anything else leaves the resolution unchanged.
-                string[] SetResolutionFps_parts = SetResolutionFps_selectedRes.ToLower().Split('x');
-                if (SetResolutionFps_parts.Length == 2 && int.TryParse(SetResolutionFps_parts[0].Trim(), out int SetResolutionFps_width) && int.TryParse(SetResolutionFps_parts[1].Trim(), out int SetResolutionFps_height))
+                string[] parts = selectedRes.ToLower().Split('x');
+                if (parts.Length == 2 && int.TryParse(parts[0].Trim(), out int width) && int.TryParse(parts[1].Trim(), out int height))
                 {
-                    SetResolutionFps_vegas.Project.Video.Width = SetResolutionFps_width;
-                    SetResolutionFps_vegas.Project.Video.Height = SetResolutionFps_height;
+                    vegas.Project.Video.Width = width;
+                    vegas.Project.Video.Height = height;
                 }
             }
 
-            string SetResolutionFps_selectedFps = fpsCombo.SelectedItem?.ToString();
+            string selectedFps = fpsCombo.SelectedItem?.ToString();
             // The frame rate is parsed with the invariant culture, so "29.97" reads the same on
             // any system locale.
-            if (!string.IsNullOrEmpty(SetResolutionFps_selectedFps) && double.TryParse(SetResolutionFps_selectedFps, System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out double SetResolutionFps_fpsValue))
+            if (!string.IsNullOrEmpty(selectedFps) && double.TryParse(selectedFps, System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out double fpsValue))
             {
-                SetResolutionFps_vegas.Project.Video.FrameRate = SetResolutionFps_fpsValue;
+                vegas.Project.Video.FrameRate = fpsValue;
             }
         }
-        private void MatchOutputAspect(Vegas MatchOutputAspect_vegas)
+        private void MatchOutputAspect(Vegas vegas)
         {
             // Use the shared helper for selected events
-            List<TrackEvent> MatchOutputAspect_selectedEvents = GetSelectedEvents(MatchOutputAspect_vegas);
+            List<TrackEvent> selectedEvents = GetSelectedEvents(vegas);
             // Only null is rejected here, so an empty selection goes on. All video events in the
             // project are then used if none are selected.
-            if (MatchOutputAspect_selectedEvents == null)
+            if (selectedEvents == null)
             {
                 MessageBox.Show("No Event Selected.", "Upps!", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;
             }
 
             // Project dimensions and pixel aspect
-            int projW = MatchOutputAspect_vegas.Project.Video.Width;
-            int projH = MatchOutputAspect_vegas.Project.Video.Height;
-            double projPixelAspect = MatchOutputAspect_vegas.Project.Video.PixelAspectRatio;
+            int projW = vegas.Project.Video.Width;
+            int projH = vegas.Project.Video.Height;
+            double projPixelAspect = vegas.Project.Video.PixelAspectRatio;
             // The output aspect counts the project pixel aspect. A 1920 by 1080 project with
             // square pixels gives about 1.778.
             double dAspectOut = (projPixelAspect * projW) / projH;
 
             List<VideoEvent> videoEvents = new List<VideoEvent>();
-            AddSelectedVideoEvents(MatchOutputAspect_vegas, videoEvents);
+            AddSelectedVideoEvents(vegas, videoEvents);
 
             // If no selected video events, fallback to all video events in the project
             if (videoEvents.Count == 0)
             {
-                AddAllVideoEvents(MatchOutputAspect_vegas, videoEvents);
+                AddAllVideoEvents(vegas, videoEvents);
             }
 
             foreach (VideoEvent event1 in videoEvents)
@@ -206,72 +206,72 @@ namespace VEGASMinitools
                 }
             }
         }
-        internal static void AddAllVideoEvents(Vegas MatchOutputAspect_AddAllVideoEvents_vegas, List<VideoEvent> MatchOutputAspect_AddAllVideoEvents_events)
+        internal static void AddAllVideoEvents(Vegas vegas, List<VideoEvent> events)
         {
-            foreach (Track MatchOutputAspect_AddAllVideoEvents_track in MatchOutputAspect_AddAllVideoEvents_vegas.Project.Tracks)
+            foreach (Track track in vegas.Project.Tracks)
             {
-                if (MatchOutputAspect_AddAllVideoEvents_track.IsVideo())
+                if (track.IsVideo())
                 {
                     // This assumes every event on a video track is a VideoEvent; the foreach cast
                     // throws on any other kind.
-                    foreach (VideoEvent MatchOutputAspect_AddAllVideoEvents_ev in MatchOutputAspect_AddAllVideoEvents_track.Events)
+                    foreach (VideoEvent ev in track.Events)
                     {
-                        MatchOutputAspect_AddAllVideoEvents_events.Add(MatchOutputAspect_AddAllVideoEvents_ev);
+                        events.Add(ev);
                     }
                 }
             }
         }
-        internal static void CorrectKeyframeAspect(VideoMotionKeyframe MatchOutputAspect_RemoveLetterBox_keyframe, double MatchOutputAspect_RemoveLetterBox_dMediaPixelAspect, double MatchOutputAspect_RemoveLetterBox_dAspectOut)
+        internal static void CorrectKeyframeAspect(VideoMotionKeyframe keyframe, double dMediaPixelAspect, double dAspectOut)
         {
-            VideoMotionKeyframe MatchOutputAspect_RemoveLetterBox_kf = MatchOutputAspect_RemoveLetterBox_keyframe;
+            VideoMotionKeyframe kf = keyframe;
 
             try
             {
                 // take out the rotation happens first
-                double MatchOutputAspect_RemoveLetterBox_dAngle = MatchOutputAspect_RemoveLetterBox_keyframe.Rotation;
+                double dAngle = keyframe.Rotation;
                 // The rotation is undone first so the width and height are measured on an
                 // axis-aligned rectangle. It is put back after the new bounds are set.
-                MatchOutputAspect_RemoveLetterBox_keyframe.RotateBy(-MatchOutputAspect_RemoveLetterBox_dAngle);
+                keyframe.RotateBy(-dAngle);
                 // then adjust the rectangle's height or weight
-                double MatchOutputAspect_RemoveLetterBox_dW = Math.Abs(MatchOutputAspect_RemoveLetterBox_keyframe.TopRight.X - MatchOutputAspect_RemoveLetterBox_keyframe.TopLeft.X);
+                double dW = Math.Abs(keyframe.TopRight.X - keyframe.TopLeft.X);
                 // A zero height would make the aspect infinite or NaN. Any exception here is only
                 // written to the console, and the keyframe keeps whatever state it had reached.
-                double MatchOutputAspect_RemoveLetterBox_dH = Math.Abs(MatchOutputAspect_RemoveLetterBox_keyframe.BottomLeft.Y - MatchOutputAspect_RemoveLetterBox_keyframe.TopLeft.Y);
+                double dH = Math.Abs(keyframe.BottomLeft.Y - keyframe.TopLeft.Y);
                 // This is the displayed aspect of the crop rectangle, using media pixel aspect
                 // times width over height. A 1.0 pixel aspect with a 1920 by 1080 box gives about
                 // 1.778.
-                double MatchOutputAspect_RemoveLetterBox_dAspect = MatchOutputAspect_RemoveLetterBox_dMediaPixelAspect * MatchOutputAspect_RemoveLetterBox_dW / MatchOutputAspect_RemoveLetterBox_dH;
-                double MatchOutputAspect_RemoveLetterBox_dCy = MatchOutputAspect_RemoveLetterBox_keyframe.Center.Y;
-                double MatchOutputAspect_RemoveLetterBox_dCx = MatchOutputAspect_RemoveLetterBox_keyframe.Center.X;
-                double MatchOutputAspect_RemoveLetterBox_dScale;
-                VideoMotionBounds MatchOutputAspect_RemoveLetterBox_bounds = new VideoMotionBounds(MatchOutputAspect_RemoveLetterBox_keyframe.TopLeft,
-                                                    MatchOutputAspect_RemoveLetterBox_keyframe.TopRight,
-                                                    MatchOutputAspect_RemoveLetterBox_keyframe.BottomRight,
-                                                    MatchOutputAspect_RemoveLetterBox_keyframe.BottomLeft);
+                double dAspect = dMediaPixelAspect * dW / dH;
+                double dCy = keyframe.Center.Y;
+                double dCx = keyframe.Center.X;
+                double dScale;
+                VideoMotionBounds bounds = new VideoMotionBounds(keyframe.TopLeft,
+                                                    keyframe.TopRight,
+                                                    keyframe.BottomRight,
+                                                    keyframe.BottomLeft);
                 // When the box is narrower than the output, only Y is scaled about the center.
                 // When it is wider, only X is scaled. Either way the box then matches the output
                 // aspect.
-                if (MatchOutputAspect_RemoveLetterBox_dAspect < MatchOutputAspect_RemoveLetterBox_dAspectOut)
+                if (dAspect < dAspectOut)
                 {
                     // input taller
-                    MatchOutputAspect_RemoveLetterBox_dScale = MatchOutputAspect_RemoveLetterBox_dAspect / MatchOutputAspect_RemoveLetterBox_dAspectOut;
-                    MatchOutputAspect_RemoveLetterBox_bounds.TopLeft.Y = (float)((MatchOutputAspect_RemoveLetterBox_bounds.TopLeft.Y - MatchOutputAspect_RemoveLetterBox_dCy) * MatchOutputAspect_RemoveLetterBox_dScale + MatchOutputAspect_RemoveLetterBox_dCy);
-                    MatchOutputAspect_RemoveLetterBox_bounds.TopRight.Y = (float)((MatchOutputAspect_RemoveLetterBox_bounds.TopRight.Y - MatchOutputAspect_RemoveLetterBox_dCy) * MatchOutputAspect_RemoveLetterBox_dScale + MatchOutputAspect_RemoveLetterBox_dCy);
-                    MatchOutputAspect_RemoveLetterBox_bounds.BottomLeft.Y = (float)((MatchOutputAspect_RemoveLetterBox_bounds.BottomLeft.Y - MatchOutputAspect_RemoveLetterBox_dCy) * MatchOutputAspect_RemoveLetterBox_dScale + MatchOutputAspect_RemoveLetterBox_dCy);
-                    MatchOutputAspect_RemoveLetterBox_bounds.BottomRight.Y = (float)((MatchOutputAspect_RemoveLetterBox_bounds.BottomRight.Y - MatchOutputAspect_RemoveLetterBox_dCy) * MatchOutputAspect_RemoveLetterBox_dScale + MatchOutputAspect_RemoveLetterBox_dCy);
+                    dScale = dAspect / dAspectOut;
+                    bounds.TopLeft.Y = (float)((bounds.TopLeft.Y - dCy) * dScale + dCy);
+                    bounds.TopRight.Y = (float)((bounds.TopRight.Y - dCy) * dScale + dCy);
+                    bounds.BottomLeft.Y = (float)((bounds.BottomLeft.Y - dCy) * dScale + dCy);
+                    bounds.BottomRight.Y = (float)((bounds.BottomRight.Y - dCy) * dScale + dCy);
                 }
                 else
                 {
                     // input wider
-                    MatchOutputAspect_RemoveLetterBox_dScale = MatchOutputAspect_RemoveLetterBox_dAspectOut / MatchOutputAspect_RemoveLetterBox_dAspect;
-                    MatchOutputAspect_RemoveLetterBox_bounds.TopLeft.X = (float)((MatchOutputAspect_RemoveLetterBox_bounds.TopLeft.X - MatchOutputAspect_RemoveLetterBox_dCx) * MatchOutputAspect_RemoveLetterBox_dScale + MatchOutputAspect_RemoveLetterBox_dCx);
-                    MatchOutputAspect_RemoveLetterBox_bounds.TopRight.X = (float)((MatchOutputAspect_RemoveLetterBox_bounds.TopRight.X - MatchOutputAspect_RemoveLetterBox_dCx) * MatchOutputAspect_RemoveLetterBox_dScale + MatchOutputAspect_RemoveLetterBox_dCx);
-                    MatchOutputAspect_RemoveLetterBox_bounds.BottomLeft.X = (float)((MatchOutputAspect_RemoveLetterBox_bounds.BottomLeft.X - MatchOutputAspect_RemoveLetterBox_dCx) * MatchOutputAspect_RemoveLetterBox_dScale + MatchOutputAspect_RemoveLetterBox_dCx);
-                    MatchOutputAspect_RemoveLetterBox_bounds.BottomRight.X = (float)((MatchOutputAspect_RemoveLetterBox_bounds.BottomRight.X - MatchOutputAspect_RemoveLetterBox_dCx) * MatchOutputAspect_RemoveLetterBox_dScale + MatchOutputAspect_RemoveLetterBox_dCx);
+                    dScale = dAspectOut / dAspect;
+                    bounds.TopLeft.X = (float)((bounds.TopLeft.X - dCx) * dScale + dCx);
+                    bounds.TopRight.X = (float)((bounds.TopRight.X - dCx) * dScale + dCx);
+                    bounds.BottomLeft.X = (float)((bounds.BottomLeft.X - dCx) * dScale + dCx);
+                    bounds.BottomRight.X = (float)((bounds.BottomRight.X - dCx) * dScale + dCx);
                 }
 
-                MatchOutputAspect_RemoveLetterBox_keyframe.Bounds = MatchOutputAspect_RemoveLetterBox_bounds;
-                MatchOutputAspect_RemoveLetterBox_keyframe.RotateBy(MatchOutputAspect_RemoveLetterBox_dAngle);
+                keyframe.Bounds = bounds;
+                keyframe.RotateBy(dAngle);
             }
             catch (Exception ex)
             {
@@ -279,11 +279,11 @@ namespace VEGASMinitools
             }
             // Assigning to the parameter has no effect on the caller; the keyframe object was
             // already changed in place.
-            MatchOutputAspect_RemoveLetterBox_keyframe = MatchOutputAspect_RemoveLetterBox_kf;
+            keyframe = kf;
         }
-        internal static void ChangeEventDuration(Vegas ChangeEventDuration_vegas)
+        internal static void ChangeEventDuration(Vegas vegas)
         {
-            List<TrackEvent> ChangeEventDuration_selectedEvents = new List<TrackEvent>();
+            List<TrackEvent> selectedEvents = new List<TrackEvent>();
 
 
             // The outer finally always refreshes the UI, including on the early returns and on any
@@ -293,34 +293,34 @@ namespace VEGASMinitools
                 try // Inner try for the main script logic
                 {
                     // --- Step 1: Find Selected Events ---
-                    foreach (Track ChangeEventDuration_track in ChangeEventDuration_vegas.Project.Tracks)
+                    foreach (Track track in vegas.Project.Tracks)
                     {
                         try // Inner try for track events
                         {
-                            foreach (TrackEvent ChangeEventDuration_ev in ChangeEventDuration_track.Events)
+                            foreach (TrackEvent ev in track.Events)
                             {
                                 try // Inner try for individual event check
                                 {
-                                    if (ChangeEventDuration_ev.Selected)
+                                    if (ev.Selected)
                                     {
-                                        ChangeEventDuration_selectedEvents.Add(ChangeEventDuration_ev);
+                                        selectedEvents.Add(ev);
                                     }
                                 }
-                                catch (Exception ChangeEventDuration_evEx)
+                                catch (Exception evEx)
                                 {
-                                    MessageBox.Show("Error checking event: " + ChangeEventDuration_evEx.Message, "Script Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                                    MessageBox.Show("Error checking event: " + evEx.Message, "Script Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                                     // Continue to next event even if one fails
                                 }
                             }
                         }
-                        catch (Exception ChangeEventDuration_trackEx)
+                        catch (Exception trackEx)
                         {
-                            MessageBox.Show("Error checking track: " + ChangeEventDuration_trackEx.Message, "Script Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                            MessageBox.Show("Error checking track: " + trackEx.Message, "Script Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                             // Continue to next track even if one fails
                         }
                     }
 
-                    if (ChangeEventDuration_selectedEvents.Count == 0)
+                    if (selectedEvents.Count == 0)
                     {
                         MessageBox.Show("Please select at least one event.", "No Event Selected", MessageBoxButtons.OK, MessageBoxIcon.Information);
                         // Explicitly return here to exit, the finally block will still execute.
@@ -328,40 +328,40 @@ namespace VEGASMinitools
                     }
 
                     // --- Step 2: Ask User for Target Duration ---
-                    string ChangeEventDuration_userInput = "";
-                    using (Form ChangeEventDuration_prompt = new Form())
+                    string userInput = "";
+                    using (Form prompt = new Form())
                     {
-                        ChangeEventDuration_prompt.Width = 300;
-                        ChangeEventDuration_prompt.Height = 150;
-                        ChangeEventDuration_prompt.Text = "Set Event Length (Seconds)";
-                        ChangeEventDuration_prompt.StartPosition = FormStartPosition.CenterScreen;
+                        prompt.Width = 300;
+                        prompt.Height = 150;
+                        prompt.Text = "Set Event Length (Seconds)";
+                        prompt.StartPosition = FormStartPosition.CenterScreen;
 
-                        Label ChangeEventDuration_textLabel = new Label() { Left = 50, Top = 20, Width = 200, Text = "Enter desired event length in seconds:" };
-                        TextBox ChangeEventDuration_inputBox = new TextBox() { Left = 50, Top = 50, Width = 200, Text = "10" };
-                        Button ChangeEventDuration_confirmation = new Button() { Text = "Ok", Left = 100, Width = 100, Top = 80, DialogResult = DialogResult.OK };
+                        Label textLabel = new Label() { Left = 50, Top = 20, Width = 200, Text = "Enter desired event length in seconds:" };
+                        TextBox inputBox = new TextBox() { Left = 50, Top = 50, Width = 200, Text = "10" };
+                        Button confirmation = new Button() { Text = "Ok", Left = 100, Width = 100, Top = 80, DialogResult = DialogResult.OK };
 
-                        ChangeEventDuration_confirmation.Click += (ChangeEventDuration_s, ChangeEventDuration_ev) => { ChangeEventDuration_prompt.Close(); };
-                        ChangeEventDuration_prompt.Controls.Add(ChangeEventDuration_confirmation);
-                        ChangeEventDuration_prompt.Controls.Add(ChangeEventDuration_textLabel);
-                        ChangeEventDuration_prompt.Controls.Add(ChangeEventDuration_inputBox);
-                        ChangeEventDuration_prompt.AcceptButton = ChangeEventDuration_confirmation;
+                        confirmation.Click += (s, ev) => { prompt.Close(); };
+                        prompt.Controls.Add(confirmation);
+                        prompt.Controls.Add(textLabel);
+                        prompt.Controls.Add(inputBox);
+                        prompt.AcceptButton = confirmation;
 
                         // The OK button's DialogResult ends the dialog with OK. Closing the window
                         // any other way counts as a cancel.
-                        if (ChangeEventDuration_prompt.ShowDialog() != DialogResult.OK)
+                        if (prompt.ShowDialog() != DialogResult.OK)
                         {
                             MessageBox.Show("Operation cancelled by user.", "Script Cancelled", MessageBoxButtons.OK, MessageBoxIcon.Information);
                             // Explicitly return here to exit, the finally block will still execute.
                             return;
                         }
-                        ChangeEventDuration_userInput = ChangeEventDuration_inputBox.Text;
+                        userInput = inputBox.Text;
                     }
 
-                    double ChangeEventDuration_targetSeconds;
+                    double targetSeconds;
                     // The input is parsed with the current culture, unlike the FPS parse, so the
                     // decimal separator follows the system settings. Zero and negative values are
                     // rejected, which keeps the rate division defined.
-                    if (!double.TryParse(ChangeEventDuration_userInput, out ChangeEventDuration_targetSeconds) || ChangeEventDuration_targetSeconds <= 0)
+                    if (!double.TryParse(userInput, out targetSeconds) || targetSeconds <= 0)
                     {
                         MessageBox.Show("Invalid input. Please enter a positive number for seconds.", "Input Error", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                         // Explicitly return here to exit, the finally block will still execute.
@@ -371,101 +371,101 @@ namespace VEGASMinitools
                     // --- Step 3: Apply Duration Change via Speed ---
                     using (new UndoBlock("Adjust Event Length via Speed Change"))
                     {
-                        int ChangeEventDuration_processedCount = 0;
+                        int processedCount = 0;
 
-                        Timecode ChangeEventDuration_targetDuration = Timecode.FromSeconds(ChangeEventDuration_targetSeconds);
+                        Timecode targetDuration = Timecode.FromSeconds(targetSeconds);
 
-                        foreach (TrackEvent ChangeEventDuration_ev in ChangeEventDuration_selectedEvents)
+                        foreach (TrackEvent ev in selectedEvents)
                         {
                             try // Inner try for each event's processing
                             {
-                                Timecode ChangeEventDuration_originalDuration = ChangeEventDuration_ev.Length;
+                                Timecode originalDuration = ev.Length;
 
                                 // This defaults to zero so that events without media still get the
                                 // speed change.
-                                Timecode ChangeEventDuration_mediaNativeDuration = Timecode.FromNanos(0);
-                                if (ChangeEventDuration_ev.ActiveTake != null && ChangeEventDuration_ev.ActiveTake.Media != null)
+                                Timecode mediaNativeDuration = Timecode.FromNanos(0);
+                                if (ev.ActiveTake != null && ev.ActiveTake.Media != null)
                                 {
-                                    ChangeEventDuration_mediaNativeDuration = ChangeEventDuration_ev.ActiveTake.Media.Length;
+                                    mediaNativeDuration = ev.ActiveTake.Media.Length;
                                 }
 
                                 // Calculate the required PlaybackRate to achieve the target duration.
-                                double ChangeEventDuration_requiredPlaybackRate = ChangeEventDuration_ev.PlaybackRate * ChangeEventDuration_originalDuration.Nanos / ChangeEventDuration_targetDuration.Nanos;
+                                double requiredPlaybackRate = ev.PlaybackRate * originalDuration.Nanos / targetDuration.Nanos;
 
                                 // --- Apply Elastique mode to audio events before setting PlaybackRate ---
-                                if (ChangeEventDuration_ev.IsAudio())
+                                if (ev.IsAudio())
                                 {
-                                    AudioEvent ChangeEventDuration_audioEvent = (AudioEvent)ChangeEventDuration_ev;
-                                    if (ChangeEventDuration_requiredPlaybackRate < 1.0f) // If slowing down
+                                    AudioEvent audioEvent = (AudioEvent)ev;
+                                    if (requiredPlaybackRate < 1.0f) // If slowing down
                                     {
-                                        ChangeEventDuration_audioEvent.ElastiqueAttribute = ElastiqueStretchAttributes.Pro;
-                                        ChangeEventDuration_audioEvent.ClassicAttribute = ClassicStretchAttributes.A01;
+                                        audioEvent.ElastiqueAttribute = ElastiqueStretchAttributes.Pro;
+                                        audioEvent.ClassicAttribute = ClassicStretchAttributes.A01;
                                     }
                                     else // If speeding up
                                     {
-                                        ChangeEventDuration_audioEvent.ElastiqueAttribute = ElastiqueStretchAttributes.Pro;
+                                        audioEvent.ElastiqueAttribute = ElastiqueStretchAttributes.Pro;
                                     }
                                 }
 
                                 // Set the playback rate for time-stretching (this will show 'SR').
                                 // This modifies the playback speed without altering the original media's length.
-                                ChangeEventDuration_ev.PlaybackRate = ChangeEventDuration_requiredPlaybackRate;
+                                ev.PlaybackRate = requiredPlaybackRate;
 
                                 // Set the event's length to the target duration.
-                                ChangeEventDuration_ev.Length = ChangeEventDuration_targetDuration;
+                                ev.Length = targetDuration;
 
                                 // Warn the user if the event is extended beyond its media length
-                                if (ChangeEventDuration_targetDuration.Nanos > ChangeEventDuration_mediaNativeDuration.Nanos && ChangeEventDuration_mediaNativeDuration.Nanos > 0)
+                                if (targetDuration.Nanos > mediaNativeDuration.Nanos && mediaNativeDuration.Nanos > 0)
                                 {
-                                    string ChangeEventDuration_message = "Event '" + ChangeEventDuration_ev.Name + "' (Index: " + ChangeEventDuration_ev.Index + ") is being extended beyond its original media length (" + ChangeEventDuration_mediaNativeDuration.ToString() + "). This may affect quality (stretching or repeating frames/audio).";
-                                    MessageBox.Show(ChangeEventDuration_message, "Warning: Media Stretched", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                                    string message = "Event '" + ev.Name + "' (Index: " + ev.Index + ") is being extended beyond its original media length (" + mediaNativeDuration.ToString() + "). This may affect quality (stretching or repeating frames/audio).";
+                                    MessageBox.Show(message, "Warning: Media Stretched", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                                 }
 
-                                ChangeEventDuration_processedCount++;
+                                processedCount++;
                             }
-                            catch (Exception ChangeEventDuration_ex)
+                            catch (Exception ex)
                             {
-                                MessageBox.Show("Error adjusting event length for '" + ChangeEventDuration_ev.Name + "': " + ChangeEventDuration_ex.Message, "Adjustment Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                                MessageBox.Show("Error adjusting event length for '" + ev.Name + "': " + ex.Message, "Adjustment Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                                 // Continue to next event even if one fails
                             }
                         }
-                        MessageBox.Show(ChangeEventDuration_processedCount + " events' length successfully adjusted via speed change.", "Script Complete", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                        MessageBox.Show(processedCount + " events' length successfully adjusted via speed change.", "Script Complete", MessageBoxButtons.OK, MessageBoxIcon.Information);
                     }
                 }
-                catch (Exception ChangeEventDuration_ex)
+                catch (Exception ex)
                 {
-                    MessageBox.Show("An unexpected error occurred during script execution: " + ChangeEventDuration_ex.Message, "Script Execution Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    MessageBox.Show("An unexpected error occurred during script execution: " + ex.Message, "Script Execution Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
             }
             finally
             {
                 // This block is guaranteed to execute before the method returns,
                 // whether due to a return statement, an exception, or normal completion.
-                ChangeEventDuration_vegas.UpdateUI();
+                vegas.UpdateUI();
             }
         }
-        private void ResizeMediaGenerators(Vegas ResizeMediaGenerator_vegas)
+        private void ResizeMediaGenerators(Vegas vegas)
         {
             try
             {
-                List<TrackEvent> selectedEvents = GetSelectedEvents(ResizeMediaGenerator_vegas);
+                List<TrackEvent> selectedEvents = GetSelectedEvents(vegas);
                 if (selectedEvents == null)
                 {
                     MessageBox.Show("No Event Selected.", "Oops!", MessageBoxButtons.OK, MessageBoxIcon.Error);
                     return;
                 }
 
-                Size projResize = new Size(ResizeMediaGenerator_vegas.Project.Video.Width, ResizeMediaGenerator_vegas.Project.Video.Height);
-                double projPixelAspect = ResizeMediaGenerator_vegas.Project.Video.PixelAspectRatio;
+                Size projResize = new Size(vegas.Project.Video.Width, vegas.Project.Video.Height);
+                double projPixelAspect = vegas.Project.Video.PixelAspectRatio;
                 List<VideoEvent> videoEvents = new List<VideoEvent>();
 
                 // 1. Add explicitly selected video events
-                AddSelectedVideoEvents(ResizeMediaGenerator_vegas, videoEvents);
+                AddSelectedVideoEvents(vegas, videoEvents);
 
                 // 2. If no selected video events, find all video and add
                 if (videoEvents.Count == 0)
                 {
-                    AddVideoEventsSafely(ResizeMediaGenerator_vegas, videoEvents);
+                    AddVideoEventsSafely(vegas, videoEvents);
                 }
 
                 foreach (VideoEvent event1 in videoEvents)
@@ -508,17 +508,17 @@ namespace VEGASMinitools
                 MessageBox.Show("An unexpected error occurred: " + ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
-        internal static void AddVideoEventsSafely(Vegas ResizeMediaGenerator_AddAllVideoEventsPvt_vegas, List<VideoEvent> ResizeMediaGenerator_AddAllVideoEventsPvt_events)
+        internal static void AddVideoEventsSafely(Vegas vegas, List<VideoEvent> events)
         {
             try
             {
-                foreach (Track ResizeMediaGenerator_AddAllVideoEventsPvt_track in ResizeMediaGenerator_AddAllVideoEventsPvt_vegas.Project.Tracks)
+                foreach (Track track in vegas.Project.Tracks)
                 {
-                    if (ResizeMediaGenerator_AddAllVideoEventsPvt_track.IsVideo())
+                    if (track.IsVideo())
                     {
-                        foreach (VideoEvent ResizeMediaGenerator_AddAllVideoEventsPvt_ev in ResizeMediaGenerator_AddAllVideoEventsPvt_track.Events)
+                        foreach (VideoEvent ev in track.Events)
                         {
-                            ResizeMediaGenerator_AddAllVideoEventsPvt_events.Add(ResizeMediaGenerator_AddAllVideoEventsPvt_ev);
+                            events.Add(ev);
                         }
                     }
                 }
@@ -528,62 +528,62 @@ namespace VEGASMinitools
                 MessageBox.Show("Error adding video events: " + ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
-        private void ProcessLine(Vegas ProcessLine_vegas, string ProcessLine_line)
+        private void ProcessLine(Vegas vegas, string line)
         {
             try
             {
-                ProcessLine_line = NormalizeSpaces(ProcessLine_line);
+                line = NormalizeSpaces(line);
                 // The line must have exactly one hyphen between the start and end times. A hyphen
                 // inside either time makes the count wrong and the line is rejected.
-                string[] ProcessLine_parts = ProcessLine_line.Split('-');
-                if (ProcessLine_parts.Length != 2)
+                string[] parts = line.Split('-');
+                if (parts.Length != 2)
                 {
-                    MessageBox.Show("Line format is incorrect: " + ProcessLine_line + "\nExpected format: MM:SS or MM:SS:XX");
+                    MessageBox.Show("Line format is incorrect: " + line + "\nExpected format: MM:SS or MM:SS:XX");
                     return;
                 }
 
-                string ProcessLine_startStr = EnsureFourPairs(ProcessLine_parts[0].Trim());
-                string ProcessLine_endStr = EnsureFourPairs(ProcessLine_parts[1].Trim());
+                string startStr = EnsureFourPairs(parts[0].Trim());
+                string endStr = EnsureFourPairs(parts[1].Trim());
 
-                if (ProcessLine_startStr == null || ProcessLine_endStr == null)
+                if (startStr == null || endStr == null)
                 {
-                    MessageBox.Show("Invalid timecode format: " + ProcessLine_line);
+                    MessageBox.Show("Invalid timecode format: " + line);
                     return;
                 }
 
-                Timecode ProcessLine_startTime = Timecode.FromString(ProcessLine_startStr);
-                Timecode ProcessLine_endTime = Timecode.FromString(ProcessLine_endStr);
+                Timecode startTime = Timecode.FromString(startStr);
+                Timecode endTime = Timecode.FromString(endStr);
 
                 // An end equal to the start passes this check and gives a region of zero length.
-                if (ProcessLine_endTime < ProcessLine_startTime)
+                if (endTime < startTime)
                 {
-                    MessageBox.Show("End time must be greater than start time: " + ProcessLine_line);
+                    MessageBox.Show("End time must be greater than start time: " + line);
                     return;
                 }
 
-                Region ProcessLine_newRegion = new Region(ProcessLine_startTime, ProcessLine_endTime - ProcessLine_startTime);
-                ProcessLine_vegas.Project.Regions.Add(ProcessLine_newRegion);
+                Region newRegion = new Region(startTime, endTime - startTime);
+                vegas.Project.Regions.Add(newRegion);
             }
-            catch (FormatException ProcessLine_ex)
+            catch (FormatException ex)
             {
-                MessageBox.Show("Error processing line: " + ProcessLine_line + " - " + ProcessLine_ex.Message);
+                MessageBox.Show("Error processing line: " + line + " - " + ex.Message);
             }
         }
-        internal static string NormalizeSpaces(string ProcessLine_NormalizeSpaces_input)
+        internal static string NormalizeSpaces(string input)
         {
             // Runs of whitespace, including tabs, become one space, so spacing around the hyphen
             // does not matter before splitting.
-            return Regex.Replace(ProcessLine_NormalizeSpaces_input.Trim(), @"\s+", " ");
+            return Regex.Replace(input.Trim(), @"\s+", " ");
         }
         internal static string PromptForTimecodes()
         {
-            using (Form PromptForTimecodes_form = new Form())
+            using (Form form = new Form())
             {
-                PromptForTimecodes_form.Text = "Enter Timecodes in MM:SS or MM:SS:XX format";
-                PromptForTimecodes_form.StartPosition = FormStartPosition.CenterScreen;
-                PromptForTimecodes_form.Size = new Size(400, 300);
+                form.Text = "Enter Timecodes in MM:SS or MM:SS:XX format";
+                form.StartPosition = FormStartPosition.CenterScreen;
+                form.Size = new Size(400, 300);
 
-                TextBox PromptForTimecodes_textBox = new TextBox()
+                TextBox textBox = new TextBox()
                 {
                     Multiline = true,
                     Width = 360,
@@ -592,141 +592,141 @@ namespace VEGASMinitools
                     Location = new Point(10, 10)
                 };
 
-                Button PromptForTimecodes_okButton = new Button()
+                Button okButton = new Button()
                 {
                     Text = "OK",
                     Location = new Point(100, 220)
                 };
-                PromptForTimecodes_okButton.Click += (PromptForTimecodes_sender, PromptForTimecodes_e) =>
+                okButton.Click += (sender, e) =>
                 {
                     // This sets OK explicitly, because the OK button, unlike Cancel, has no
                     // DialogResult of its own.
-                    PromptForTimecodes_form.DialogResult = DialogResult.OK;
-                    PromptForTimecodes_form.Close();
+                    form.DialogResult = DialogResult.OK;
+                    form.Close();
                 };
 
-                Button PromptForTimecodes_cancelButton = new Button()
+                Button cancelButton = new Button()
                 {
                     Text = "Cancel",
                     DialogResult = DialogResult.Cancel,
                     Location = new Point(200, 220)
                 };
 
-                PromptForTimecodes_form.Controls.Add(PromptForTimecodes_textBox);
-                PromptForTimecodes_form.Controls.Add(PromptForTimecodes_okButton);
-                PromptForTimecodes_form.Controls.Add(PromptForTimecodes_cancelButton);
-                PromptForTimecodes_form.CancelButton = PromptForTimecodes_cancelButton;
+                form.Controls.Add(textBox);
+                form.Controls.Add(okButton);
+                form.Controls.Add(cancelButton);
+                form.CancelButton = cancelButton;
 
-                DialogResult PromptForTimecodes_dialogResult = PromptForTimecodes_form.ShowDialog();
+                DialogResult dialogResult = form.ShowDialog();
 
                 // A null result means cancel, which is different from an empty string when OK is
                 // pressed on an empty box.
-                return PromptForTimecodes_dialogResult == DialogResult.OK ? PromptForTimecodes_textBox.Text : null;
+                return dialogResult == DialogResult.OK ? textBox.Text : null;
             }
         }
         /// <summary>
         /// This respaces the Pan/Crop keyframes of every selected video event on video tracks. An
         /// info box appears only when no event was changed.
         /// </summary>
-        internal static void DistributePanKeys(Vegas PanKeysDistribute_vegas)
+        internal static void DistributePanKeys(Vegas vegas)
         {
-            bool PanKeysDistribute_found = false;
-            foreach (Track PanKeysDistribute_track in PanKeysDistribute_vegas.Project.Tracks)
+            bool found = false;
+            foreach (Track track in vegas.Project.Tracks)
             {
-                if (!PanKeysDistribute_track.IsVideo()) continue;
+                if (!track.IsVideo()) continue;
 
-                foreach (TrackEvent PanKeysDistribute_ev in PanKeysDistribute_track.Events)
+                foreach (TrackEvent ev in track.Events)
                 {
-                    if (!PanKeysDistribute_ev.Selected) continue;
+                    if (!ev.Selected) continue;
 
-                    VideoEvent PanKeysDistribute_videoEvent = PanKeysDistribute_ev as VideoEvent;
-                    if (PanKeysDistribute_videoEvent == null) continue;
+                    VideoEvent videoEvent = ev as VideoEvent;
+                    if (videoEvent == null) continue;
 
-                    VideoMotionKeyframes PanKeysDistribute_keyframes = PanKeysDistribute_videoEvent.VideoMotion.Keyframes;
-                    int PanKeysDistribute_count = PanKeysDistribute_keyframes.Count;
+                    VideoMotionKeyframes keyframes = videoEvent.VideoMotion.Keyframes;
+                    int count = keyframes.Count;
                     // An event needs at least two keyframes to be spread; with fewer there is
                     // nothing to distribute, and the step would divide by zero.
-                    if (PanKeysDistribute_count < 2) continue;
+                    if (count < 2) continue;
 
-                    double PanKeysDistribute_duration = PanKeysDistribute_videoEvent.Length.ToMilliseconds();
+                    double duration = videoEvent.Length.ToMilliseconds();
                     // The keyframes are spaced evenly in order, with the first at 0 and the last
                     // at the event length. Four keys on a 3000 ms event land at 0, 1000, 2000 and
                     // 3000 ms.
-                    double PanKeysDistribute_step = PanKeysDistribute_duration / (PanKeysDistribute_count - 1);
+                    double step = duration / (count - 1);
 
-                    for (int PanKeysDistribute_i = 0; PanKeysDistribute_i < PanKeysDistribute_count; PanKeysDistribute_i++)
+                    for (int i = 0; i < count; i++)
                     {
                         // The last key is set to the exact duration rather than step times index,
                         // so rounding in the step never leaves it short of the event end.
-                        double PanKeysDistribute_timeMs = (PanKeysDistribute_i == PanKeysDistribute_count - 1) ? PanKeysDistribute_duration : (PanKeysDistribute_step * PanKeysDistribute_i);
-                        PanKeysDistribute_keyframes[PanKeysDistribute_i].Position = Timecode.FromMilliseconds(PanKeysDistribute_timeMs);
+                        double timeMs = (i == count - 1) ? duration : (step * i);
+                        keyframes[i].Position = Timecode.FromMilliseconds(timeMs);
                     }
-                    PanKeysDistribute_found = true;
+                    found = true;
                 }
             }
-            if (!PanKeysDistribute_found) MessageBox.Show("No valid Pan/Crop keyframes found.", "Info", MessageBoxButtons.OK, MessageBoxIcon.Information);
+            if (!found) MessageBox.Show("No valid Pan/Crop keyframes found.", "Info", MessageBoxButtons.OK, MessageBoxIcon.Information);
         }
-        private void LoopPanKeys(Vegas PanKeysLoop_vegas)
+        private void LoopPanKeys(Vegas vegas)
         {
             // Any value PromptLoopCount returns is used as it is. A count of 0 gives a single
             // keyframe, and the divisor on the duration line becomes zero.
-            int? PanKeysLoop_loopCount = PromptLoopCount("Pan/Crop Loop Count");
-            if (!PanKeysLoop_loopCount.HasValue) return;
-            int PanKeysLoop_loopValue = PanKeysLoop_loopCount.Value;
+            int? loopCount = PromptLoopCount("Pan/Crop Loop Count");
+            if (!loopCount.HasValue) return;
+            int loopValue = loopCount.Value;
 
-            foreach (Track PanKeysLoop_track in PanKeysLoop_vegas.Project.Tracks)
+            foreach (Track track in vegas.Project.Tracks)
             {
-                if (!PanKeysLoop_track.IsVideo()) continue;
+                if (!track.IsVideo()) continue;
 
-                foreach (TrackEvent PanKeysLoop_ev in PanKeysLoop_track.Events)
+                foreach (TrackEvent ev in track.Events)
                 {
-                    if (!PanKeysLoop_ev.Selected) continue;
+                    if (!ev.Selected) continue;
 
                     // This is a direct cast, not an "as" cast. A selected event on a video track
                     // that is not a VideoEvent throws here.
-                    VideoEvent PanKeysLoop_videoEvent = (VideoEvent)PanKeysLoop_ev;
-                    VideoMotionKeyframes PanKeysLoop_keyframes = PanKeysLoop_videoEvent.VideoMotion.Keyframes;
+                    VideoEvent videoEvent = (VideoEvent)ev;
+                    VideoMotionKeyframes keyframes = videoEvent.VideoMotion.Keyframes;
 
-                    if (PanKeysLoop_keyframes.Count < 2) continue;
+                    if (keyframes.Count < 2) continue;
 
                     // The copy is placed on the same track at the same start only to hold the
                     // original keyframes, and it is removed again after the new keyframes are
                     // built.
-                    VideoEvent PanKeysLoop_eventCopy = (VideoEvent)PanKeysLoop_videoEvent.Copy(PanKeysLoop_track, PanKeysLoop_videoEvent.Start);
-                    VideoMotionKeyframes PanKeysLoop_copyKeyframes = PanKeysLoop_eventCopy.VideoMotion.Keyframes;
+                    VideoEvent eventCopy = (VideoEvent)videoEvent.Copy(track, videoEvent.Start);
+                    VideoMotionKeyframes copyKeyframes = eventCopy.VideoMotion.Keyframes;
 
-                    VideoMotionKeyframe PanKeysLoop_originalKf1 = PanKeysLoop_copyKeyframes[0];
-                    VideoMotionKeyframe PanKeysLoop_originalKf2 = PanKeysLoop_copyKeyframes[1];
+                    VideoMotionKeyframe originalKf1 = copyKeyframes[0];
+                    VideoMotionKeyframe originalKf2 = copyKeyframes[1];
                     // The copy made above exists so the first two keyframes survive this Clear;
                     // they are read from the copy, whose keyframes are not cleared.
-                    PanKeysLoop_keyframes.Clear();
+                    keyframes.Clear();
 
                     // With N loops there are 2N+1 keyframes that alternate first, second, first
                     // and so on, so the result always starts and ends on the first keyframe. For
                     // example, 3 loops give 7 keyframes.
-                    int PanKeysLoop_totalFrames = PanKeysLoop_loopValue * 2 + 1;
+                    int totalFrames = loopValue * 2 + 1;
                     // The spacing is the event length over the 6 gaps between 7 keyframes. A 12000
                     // ms event with 3 loops puts keys every 2000 ms, from 0 to 12000.
-                    double PanKeysLoop_durationMillis = PanKeysLoop_videoEvent.Length.ToMilliseconds() / (PanKeysLoop_totalFrames - 1);
+                    double durationMillis = videoEvent.Length.ToMilliseconds() / (totalFrames - 1);
 
-                    for (int PanKeysLoop_i = 0; PanKeysLoop_i < PanKeysLoop_totalFrames; PanKeysLoop_i++)
+                    for (int i = 0; i < totalFrames; i++)
                     {
-                        VideoMotionKeyframe PanKeysLoop_currentTemplate = (PanKeysLoop_i % 2 == 0) ? PanKeysLoop_originalKf1 : PanKeysLoop_originalKf2;
-                        Timecode PanKeysLoop_keyframeTime = Timecode.FromMilliseconds(PanKeysLoop_durationMillis * PanKeysLoop_i);
-                        VideoMotionKeyframe PanKeysLoop_newKf = new VideoMotionKeyframe(PanKeysLoop_vegas.Project, PanKeysLoop_keyframeTime);
+                        VideoMotionKeyframe currentTemplate = (i % 2 == 0) ? originalKf1 : originalKf2;
+                        Timecode keyframeTime = Timecode.FromMilliseconds(durationMillis * i);
+                        VideoMotionKeyframe newKf = new VideoMotionKeyframe(vegas.Project, keyframeTime);
 
                         // The keyframe is added to the collection before its bounds, center,
                         // rotation, type and smoothness are copied onto it from the template.
-                        PanKeysLoop_keyframes.Add(PanKeysLoop_newKf);
+                        keyframes.Add(newKf);
 
-                        PanKeysLoop_newKf.Bounds = PanKeysLoop_currentTemplate.Bounds;
-                        PanKeysLoop_newKf.Center = PanKeysLoop_currentTemplate.Center;
-                        PanKeysLoop_newKf.Rotation = PanKeysLoop_currentTemplate.Rotation;
-                        PanKeysLoop_newKf.Type = PanKeysLoop_currentTemplate.Type;
-                        PanKeysLoop_newKf.Smoothness = PanKeysLoop_currentTemplate.Smoothness;
+                        newKf.Bounds = currentTemplate.Bounds;
+                        newKf.Center = currentTemplate.Center;
+                        newKf.Rotation = currentTemplate.Rotation;
+                        newKf.Type = currentTemplate.Type;
+                        newKf.Smoothness = currentTemplate.Smoothness;
                     }
 
-                    PanKeysLoop_track.Events.Remove(PanKeysLoop_eventCopy);
+                    track.Events.Remove(eventCopy);
                 }
             }
         }

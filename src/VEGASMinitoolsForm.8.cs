@@ -11,7 +11,7 @@ namespace VEGASMinitools
 {
     public partial class VEGASMinitoolsForm : UserControl
     {
-        internal static void ImportMarkersFromCsv(Vegas ImportMarkersFromCSV_vegas)
+        internal static void ImportMarkersFromCsv(Vegas vegas)
         {
             using (OpenFileDialog openFileDialog = new OpenFileDialog())
             {
@@ -63,7 +63,7 @@ namespace VEGASMinitools
                                 if (type.Equals("Marker", StringComparison.OrdinalIgnoreCase))
                                 {
                                     Marker marker = new Marker(start, label);
-                                    ImportMarkersFromCSV_vegas.Project.Markers.Add(marker);
+                                    vegas.Project.Markers.Add(marker);
                                     markerCount++;
                                 }
                                 else if (type.Equals("Region", StringComparison.OrdinalIgnoreCase))
@@ -72,12 +72,12 @@ namespace VEGASMinitools
                                     // hold anything.
                                     Timecode end = Timecode.FromString(endStr);
                                     ScriptPortal.Vegas.Region region = new ScriptPortal.Vegas.Region(start, end, label);
-                                    ImportMarkersFromCSV_vegas.Project.Regions.Add(region);
+                                    vegas.Project.Regions.Add(region);
                                     regionCount++;
                                 }
                             }
 
-                            ImportMarkersFromCSV_vegas.UpdateUI();
+                            vegas.UpdateUI();
                             MessageBox.Show(string.Format("Successfully imported {0} markers and {1} regions.", markerCount, regionCount),
                                             "Done", MessageBoxButtons.OK, MessageBoxIcon.Information);
                         }
@@ -90,15 +90,15 @@ namespace VEGASMinitools
             }
         }
 
-        internal static string[] ParseCsvLine(string ImportMarkersFromCSV_ParseCSVLine_line)
+        internal static string[] ParseCsvLine(string line)
         {
             List<string> fields = new List<string>();
             bool inQuotes = false;
             StringBuilder current = new StringBuilder();
 
-            for (int i = 0; i < ImportMarkersFromCSV_ParseCSVLine_line.Length; i++)
+            for (int i = 0; i < line.Length; i++)
             {
-                char ch = ImportMarkersFromCSV_ParseCSVLine_line[i];
+                char ch = line[i];
 
                 // Quotes only switch the in-quotes state and are never copied into a field. A
                 // doubled quote therefore switches twice and adds nothing, and commas inside
@@ -123,11 +123,11 @@ namespace VEGASMinitools
 
             return fields.ToArray();
         }
-        internal static void AlignSelectedEventEnds(Vegas ParallelEvents_vegas)
+        internal static void AlignSelectedEventEnds(Vegas vegas)
 {
     Dictionary<Track, TrackEvent> selectedBottomEvents = new Dictionary<Track, TrackEvent>();
 
-    foreach (Track track in ParallelEvents_vegas.Project.Tracks)
+    foreach (Track track in vegas.Project.Tracks)
     {
         TrackEvent bottomMostSelectedEvent = null;
 
@@ -163,20 +163,20 @@ namespace VEGASMinitools
         // already ends furthest keeps its length.
         mEvent.Length = targetEnd - mEvent.Start;
     }
-    ParallelEvents_vegas.UpdateUI();
+    vegas.UpdateUI();
 
 }
         
         /// <summary>
         /// Returns the largest Start + Length among the events. An empty sequence returns zero.
         /// </summary>
-        internal static Timecode GetFurthestEndTime(IEnumerable<TrackEvent> ParallelEvents_GetFurthestEndTime_events)
+        internal static Timecode GetFurthestEndTime(IEnumerable<TrackEvent> events)
         {
             // Because the search starts at zero, a result of zero can mean either no events or
             // events that all end at zero.
             Timecode furthestEnd = Timecode.FromSeconds(0);
 
-            foreach (TrackEvent trackEvent in ParallelEvents_GetFurthestEndTime_events)
+            foreach (TrackEvent trackEvent in events)
             {
                 Timecode eventEnd = trackEvent.Start + trackEvent.Length;
 
@@ -189,14 +189,14 @@ namespace VEGASMinitools
 
         }
         
-private void SortPortraitEvents(Vegas SortPortraitEvents_vegas)
+private void SortPortraitEvents(Vegas vegas)
 
 {
   List<TrackEvent> portraitEvents = new List<TrackEvent>();
   List<TrackEvent> squareEvents = new List<TrackEvent>();
 
   // find portrait resolution and square resolution events
-  foreach (Track track in SortPortraitEvents_vegas.Project.Tracks)
+  foreach (Track track in vegas.Project.Tracks)
   {
     foreach (TrackEvent trackEvent in track.Events)
     {
@@ -224,18 +224,18 @@ private void SortPortraitEvents(Vegas SortPortraitEvents_vegas)
   // with a null track.
   if (portraitEvents.Count > 0)
   {
-    portraitTrack = SortPortraitEvents_vegas.Project.AddVideoTrack(); // Created at the top
+    portraitTrack = vegas.Project.AddVideoTrack(); // Created at the top
     portraitTrack.Name = "Portrait Events";
   }
   if (squareEvents.Count > 0)
   {
-    squareTrack = SortPortraitEvents_vegas.Project.AddVideoTrack(); // Created at the top
+    squareTrack = vegas.Project.AddVideoTrack(); // Created at the top
     squareTrack.Name = "Square Events";
   }
 
   // Clear the selection before copying. After that, only the originals marked below are selected,
   // and those are the only events the delete removes.
-  DeselectEvents(SortPortraitEvents_vegas);
+  DeselectEvents(vegas);
 
   // Copy events
   foreach (TrackEvent trackEvent in portraitEvents)
@@ -253,15 +253,15 @@ private void SortPortraitEvents(Vegas SortPortraitEvents_vegas)
   }
 
   // Delete selected events
-  DeleteSelectedEvents(SortPortraitEvents_vegas);
+  DeleteSelectedEvents(vegas);
 }
 
-        internal static bool IsPortraitResolution(TrackEvent SortPortraitEvents_IsPortraitResolution_trackEvent)
+        internal static bool IsPortraitResolution(TrackEvent trackEvent)
         {
-            if (SortPortraitEvents_IsPortraitResolution_trackEvent.MediaType == MediaType.Video)
+            if (trackEvent.MediaType == MediaType.Video)
             {
                 // Only the first video stream of the active take decides the orientation.
-                VideoStream videoStream = SortPortraitEvents_IsPortraitResolution_trackEvent.ActiveTake.Media.GetVideoStreamByIndex(0); 
+                VideoStream videoStream = trackEvent.ActiveTake.Media.GetVideoStreamByIndex(0); 
        
                 // Equal width and height count as square, not portrait.
                 return videoStream.Height > videoStream.Width;
@@ -269,23 +269,23 @@ private void SortPortraitEvents(Vegas SortPortraitEvents_vegas)
             return false;
         }
         
-        internal static bool IsSquareResolution(TrackEvent SortPortraitEvents_IsSquareResolution_trackEvent)
+        internal static bool IsSquareResolution(TrackEvent trackEvent)
         {
-            if (SortPortraitEvents_IsSquareResolution_trackEvent.MediaType == MediaType.Video)
+            if (trackEvent.MediaType == MediaType.Video)
             {
-                VideoStream videoStream = SortPortraitEvents_IsSquareResolution_trackEvent.ActiveTake.Media.GetVideoStreamByIndex(0);
+                VideoStream videoStream = trackEvent.ActiveTake.Media.GetVideoStreamByIndex(0);
 
                 return videoStream.Height == videoStream.Width;
             }
             return false;
         }
 
-        private void SortImageEvents(Vegas SortImageEvents_vegas)
+        private void SortImageEvents(Vegas vegas)
         {
             List<TrackEvent> imageEvents = new List<TrackEvent>();
 
             // find Image Events
-            foreach (Track track in SortImageEvents_vegas.Project.Tracks)
+            foreach (Track track in vegas.Project.Tracks)
             {
                 foreach (TrackEvent trackEvent in track.Events)
                 {
@@ -306,12 +306,12 @@ private void SortPortraitEvents(Vegas SortPortraitEvents_vegas)
 
             if (imageEvents.Count > 0)
             {
-                picturesTrack = SortImageEvents_vegas.Project.AddVideoTrack(); // Created at the top
+                picturesTrack = vegas.Project.AddVideoTrack(); // Created at the top
                 picturesTrack.Name = "Pictures";
             }
 
             // Deselect first so the selection afterwards marks exactly the image originals.
-            DeselectEvents(SortImageEvents_vegas);
+            DeselectEvents(vegas);
 
             // Copying image events
             foreach (TrackEvent trackEvent in imageEvents)
@@ -321,7 +321,7 @@ private void SortPortraitEvents(Vegas SortPortraitEvents_vegas)
             }
 
             // Keep selected audio events
-            foreach (Track track in SortImageEvents_vegas.Project.Tracks)
+            foreach (Track track in vegas.Project.Tracks)
             {
                 foreach (TrackEvent trackEvent in track.Events)
                 {
@@ -345,31 +345,31 @@ private void SortPortraitEvents(Vegas SortPortraitEvents_vegas)
             }
 
             // Delete selected events
-            DeleteSelectedEvents(SortImageEvents_vegas);
+            DeleteSelectedEvents(vegas);
         }
         
-        internal static bool IsImageEvent(TrackEvent SortImageEvents_IsImageEvent_trackEvent)
+        internal static bool IsImageEvent(TrackEvent trackEvent)
         {
             // Detection goes only by file extension (.jpg, .jpeg or .png, in any case). Other
             // still-image formats stay where they are.
-            return SortImageEvents_IsImageEvent_trackEvent.MediaType == MediaType.Video 
-            && (SortImageEvents_IsImageEvent_trackEvent.ActiveTake.MediaPath.EndsWith(".jpg", StringComparison.OrdinalIgnoreCase) 
-                || SortImageEvents_IsImageEvent_trackEvent.ActiveTake.MediaPath.EndsWith(".png", StringComparison.OrdinalIgnoreCase) 
-                    || SortImageEvents_IsImageEvent_trackEvent.ActiveTake.MediaPath.EndsWith(".jpeg", StringComparison.OrdinalIgnoreCase));
+            return trackEvent.MediaType == MediaType.Video 
+            && (trackEvent.ActiveTake.MediaPath.EndsWith(".jpg", StringComparison.OrdinalIgnoreCase) 
+                || trackEvent.ActiveTake.MediaPath.EndsWith(".png", StringComparison.OrdinalIgnoreCase) 
+                    || trackEvent.ActiveTake.MediaPath.EndsWith(".jpeg", StringComparison.OrdinalIgnoreCase));
                   
         }
 
-        private void SnapshotsAtMarkers(Vegas SnapshotsAtMarkers_vegas)
+        private void SnapshotsAtMarkers(Vegas vegas)
         {
             try
             {
                 // Check if the project is saved
-                if (string.IsNullOrEmpty(SnapshotsAtMarkers_vegas.Project.FilePath))
+                if (string.IsNullOrEmpty(vegas.Project.FilePath))
                 {
                     DialogResult saveProject = MessageBox.Show("The project is not saved. Do you want to save it now?", "Save Project", MessageBoxButtons.YesNo, MessageBoxIcon.Question);
                     if (saveProject == DialogResult.Yes)
                     {
-                        SnapshotsAtMarkers_vegas.SaveProject();
+                        vegas.SaveProject();
                     }
                     else
                     {
@@ -377,14 +377,14 @@ private void SortPortraitEvents(Vegas SortPortraitEvents_vegas)
                     }
                 }
             
-                if (!SaveSnapshots(SnapshotsAtMarkers_vegas)) return;
+                if (!SaveSnapshots(vegas)) return;
                 DialogResult snap = MessageBox.Show("Snapshots saved successfully. Do you want to import them into the project?", "Import Snapshots", MessageBoxButtons.YesNo, MessageBoxIcon.Question);
                 if (snap == DialogResult.Yes)
                 {
-                    AddSnapshotsBin(SnapshotsAtMarkers_vegas);
+                    AddSnapshotsBin(vegas);
                     // AddSnapshotsBin sets the snapshotsBin field, so it must run before this call
                     // reads it.
-                    ImportSnapshots(SnapshotsAtMarkers_vegas, snapshotsBin);
+                    ImportSnapshots(vegas, snapshotsBin);
                 }
             }
             catch (Exception ex)
@@ -393,12 +393,12 @@ private void SortPortraitEvents(Vegas SortPortraitEvents_vegas)
             }
         }
         
-        private void AddSnapshotsBin(Vegas SnapshotsAtMarkers_AddSnapshotsBin_vegas)
+        private void AddSnapshotsBin(Vegas vegas)
         {
             bool binFound = false;
             // Only the top level of the media pool is searched. A Snapshots bin nested inside
             // another bin is not found, and a new top-level one is made.
-            foreach (IMediaBinNode node in SnapshotsAtMarkers_AddSnapshotsBin_vegas.Project.MediaPool.RootMediaBin)
+            foreach (IMediaBinNode node in vegas.Project.MediaPool.RootMediaBin)
             {
                 if (node.NodeType == MediaBinNodeType.Bin)
                 {
@@ -416,16 +416,16 @@ private void SortPortraitEvents(Vegas SortPortraitEvents_vegas)
             // If the bin doesn't exist, create it
             if (!binFound)
             {
-                snapshotsBin = new MediaBin(SnapshotsAtMarkers_AddSnapshotsBin_vegas.Project, "Snapshots");
-                SnapshotsAtMarkers_AddSnapshotsBin_vegas.Project.MediaPool.RootMediaBin.Add(snapshotsBin);
+                snapshotsBin = new MediaBin(vegas.Project, "Snapshots");
+                vegas.Project.MediaPool.RootMediaBin.Add(snapshotsBin);
             }
         }
 
-        internal static void ImportSnapshots(Vegas SnapshotsAtMarkers_ImportSnapshots_vegas, MediaBin SnapshotsAtMarkers_ImportSnapshots_snapshotsBin)
+        internal static void ImportSnapshots(Vegas vegas, MediaBin snapshotsBin)
         {
             try
             {
-                string snapshotsFolderPath = Path.Combine(Path.GetDirectoryName(SnapshotsAtMarkers_ImportSnapshots_vegas.Project.FilePath), "Snapshots");
+                string snapshotsFolderPath = Path.Combine(Path.GetDirectoryName(vegas.Project.FilePath), "Snapshots");
 
                 // Check if the Snapshots folder exists
                 if (!Directory.Exists(snapshotsFolderPath))
@@ -436,10 +436,10 @@ private void SortPortraitEvents(Vegas SortPortraitEvents_vegas)
 
                 // A null bin is replaced with a new top-level Snapshots bin, so the import always
                 // has a target.
-                if (SnapshotsAtMarkers_ImportSnapshots_snapshotsBin == null)
+                if (snapshotsBin == null)
                 {
-                    SnapshotsAtMarkers_ImportSnapshots_snapshotsBin = new MediaBin(SnapshotsAtMarkers_ImportSnapshots_vegas.Project, "Snapshots");
-                    SnapshotsAtMarkers_ImportSnapshots_vegas.Project.MediaPool.RootMediaBin.Add(SnapshotsAtMarkers_ImportSnapshots_snapshotsBin);
+                    snapshotsBin = new MediaBin(vegas.Project, "Snapshots");
+                    vegas.Project.MediaPool.RootMediaBin.Add(snapshotsBin);
                 }
 
                 // Check for snapshot files before trying to import them
@@ -457,8 +457,8 @@ private void SortPortraitEvents(Vegas SortPortraitEvents_vegas)
                     // A file that fails to import is reported, and the rest are still imported.
                     try
                     {
-                        Media snapshotMedia = SnapshotsAtMarkers_ImportSnapshots_vegas.Project.MediaPool.AddMedia(snapshotFile);
-                        SnapshotsAtMarkers_ImportSnapshots_snapshotsBin.Add(snapshotMedia);
+                        Media snapshotMedia = vegas.Project.MediaPool.AddMedia(snapshotFile);
+                        snapshotsBin.Add(snapshotMedia);
                     }
                     catch (Exception ex)
                     {
@@ -474,27 +474,27 @@ private void SortPortraitEvents(Vegas SortPortraitEvents_vegas)
             }
         }
 
-        internal static bool SaveSnapshots(Vegas SnapshotsAtMarkers_SaveSnapshots_vegas)
+        internal static bool SaveSnapshots(Vegas vegas)
         {
             // Save initial preview settings and the starting cursor position
-            VideoRenderQuality initialRenderQuality = SnapshotsAtMarkers_SaveSnapshots_vegas.Project.Preview.RenderQuality;
-            bool initialFullSize = SnapshotsAtMarkers_SaveSnapshots_vegas.Project.Preview.FullSize;
-            Timecode initialCursorPosition = SnapshotsAtMarkers_SaveSnapshots_vegas.Transport.CursorPosition;
+            VideoRenderQuality initialRenderQuality = vegas.Project.Preview.RenderQuality;
+            bool initialFullSize = vegas.Project.Preview.FullSize;
+            Timecode initialCursorPosition = vegas.Transport.CursorPosition;
             try
             {
                 // Set high preview quality
-                SnapshotsAtMarkers_SaveSnapshots_vegas.Project.Preview.RenderQuality = VideoRenderQuality.Best;
-                SnapshotsAtMarkers_SaveSnapshots_vegas.Project.Preview.FullSize = true; 
+                vegas.Project.Preview.RenderQuality = VideoRenderQuality.Best;
+                vegas.Project.Preview.FullSize = true; 
 
                 // Get the project path and create a 'Snapshots' folder
-                string projectDirectory = System.IO.Path.GetDirectoryName(SnapshotsAtMarkers_SaveSnapshots_vegas.Project.FilePath);
+                string projectDirectory = System.IO.Path.GetDirectoryName(vegas.Project.FilePath);
                 
                 // GetDirectoryName gives null or empty for an unsaved project. The preview
                 // settings are put back before returning.
                 if (string.IsNullOrEmpty(projectDirectory))
                 {
-                    SnapshotsAtMarkers_SaveSnapshots_vegas.Project.Preview.RenderQuality = initialRenderQuality;
-                    SnapshotsAtMarkers_SaveSnapshots_vegas.Project.Preview.FullSize = initialFullSize;
+                    vegas.Project.Preview.RenderQuality = initialRenderQuality;
+                    vegas.Project.Preview.FullSize = initialFullSize;
                     MessageBox.Show("Please save your project before taking snapshots.", "Project Not Saved", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     return false; 
                 }
@@ -507,19 +507,19 @@ private void SortPortraitEvents(Vegas SortPortraitEvents_vegas)
                 // the next one saved is Snapshot-4.jpg.
                 int snapshotCounter = Directory.GetFiles(snapshotsFolder, "Snapshot-*.jpg").Select(f => int.TryParse(Path.GetFileNameWithoutExtension(f).Substring("Snapshot-".Length), out int n) ? n : 0).DefaultIfEmpty().Max() + 1;
 
-                MarkerList markers = SnapshotsAtMarkers_SaveSnapshots_vegas.Project.Markers;
+                MarkerList markers = vegas.Project.Markers;
                 
                 // Check if there are any markers
                 if (markers.Count == 0)
                 {
                     // Every early return restores the preview quality and size changed above. The
                     // cursor has not moved yet at this point, so it needs no restoring.
-                    SnapshotsAtMarkers_SaveSnapshots_vegas.Project.Preview.RenderQuality = initialRenderQuality;
-                    SnapshotsAtMarkers_SaveSnapshots_vegas.Project.Preview.FullSize = initialFullSize;
+                    vegas.Project.Preview.RenderQuality = initialRenderQuality;
+                    vegas.Project.Preview.FullSize = initialFullSize;
                     MessageBox.Show("No markers found in project.", "Nothing to Snapshot", MessageBoxButtons.OK, MessageBoxIcon.Information);
                     return false; 
                 }
-                SnapshotsAtMarkers_SaveSnapshots_vegas.UpdateUI();
+                vegas.UpdateUI();
                 
                 // Iterate through all markers
                 foreach (Marker marker in markers)
@@ -527,16 +527,16 @@ private void SortPortraitEvents(Vegas SortPortraitEvents_vegas)
                     try
                     {
                         // Set cursor at the snapshot marker
-                        SnapshotsAtMarkers_SaveSnapshots_vegas.Transport.CursorPosition = marker.Position;
+                        vegas.Transport.CursorPosition = marker.Position;
 
                         // Save snapshot
                         string fileName = string.Format("Snapshot-{0}.jpg", snapshotCounter);
                         string filePath = Path.Combine(snapshotsFolder, fileName);
 
-                        SnapshotsAtMarkers_SaveSnapshots_vegas.SaveSnapshot(
+                        vegas.SaveSnapshot(
                             filePath,
                             ImageFileFormat.JPEG,
-                            SnapshotsAtMarkers_SaveSnapshots_vegas.Transport.CursorPosition);
+                            vegas.Transport.CursorPosition);
 
                         // The counter advances only after a successful save, so a failed marker
                         // leaves no gap in the numbering.
@@ -551,43 +551,43 @@ private void SortPortraitEvents(Vegas SortPortraitEvents_vegas)
                 }
                 
                 // Restore initial preview settings and cursor position
-                SnapshotsAtMarkers_SaveSnapshots_vegas.Project.Preview.RenderQuality = initialRenderQuality;
-                SnapshotsAtMarkers_SaveSnapshots_vegas.Project.Preview.FullSize = initialFullSize; 
-                SnapshotsAtMarkers_SaveSnapshots_vegas.Transport.CursorPosition = initialCursorPosition;
-                SnapshotsAtMarkers_SaveSnapshots_vegas.UpdateUI();
+                vegas.Project.Preview.RenderQuality = initialRenderQuality;
+                vegas.Project.Preview.FullSize = initialFullSize; 
+                vegas.Transport.CursorPosition = initialCursorPosition;
+                vegas.UpdateUI();
                 
                 MessageBox.Show("Snapshots saved successfully!", "Done", MessageBoxButtons.OK, MessageBoxIcon.Information);
                 return true;
             }
             catch (Exception ex)
             {
-                SnapshotsAtMarkers_SaveSnapshots_vegas.Project.Preview.RenderQuality = initialRenderQuality;
-                SnapshotsAtMarkers_SaveSnapshots_vegas.Project.Preview.FullSize = initialFullSize;
+                vegas.Project.Preview.RenderQuality = initialRenderQuality;
+                vegas.Project.Preview.FullSize = initialFullSize;
                 MessageBox.Show("Error saving snapshots: " + ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return false;
             }
         }
-        internal static void RegionsToMarkers(Vegas RegionsToMarkers_vegas)
+        internal static void RegionsToMarkers(Vegas vegas)
         {
             try
             {
-                if (RegionsToMarkers_vegas == null)
+                if (vegas == null)
                 {
-                    throw new ArgumentNullException("RegionsToMarkers_vegas", "Vegas object cannot be null.");
+                    throw new ArgumentNullException("vegas", "Vegas object cannot be null.");
                 }
             
                 List<ScriptPortal.Vegas.Region> convertedRegions = new List<ScriptPortal.Vegas.Region>();
-                foreach (ScriptPortal.Vegas.Region region in RegionsToMarkers_vegas.Project.Regions)
+                foreach (ScriptPortal.Vegas.Region region in vegas.Project.Regions)
                 {
                     try
                     {
                         Marker markerStart = new Marker(region.Position, region.Label + " (Start)");
-                        RegionsToMarkers_vegas.Project.Markers.Add(markerStart);
+                        vegas.Project.Markers.Add(markerStart);
 
                         // The end marker goes at Position + Length. For example, a region at 5s
                         // lasting 3s gives markers at 5s and 8s.
                         Marker markerEnd = new Marker(region.Position + region.Length, region.Label + " (End)");
-                        RegionsToMarkers_vegas.Project.Markers.Add(markerEnd);
+                        vegas.Project.Markers.Add(markerEnd);
                         convertedRegions.Add(region);
                     }
                     catch (Exception ex)
@@ -600,7 +600,7 @@ private void SortPortraitEvents(Vegas SortPortraitEvents_vegas)
                 {
                     // Only the regions whose markers were both added are removed after the loop; a
                     // region whose markers failed stays.
-                    foreach (ScriptPortal.Vegas.Region region in convertedRegions) RegionsToMarkers_vegas.Project.Regions.Remove(region);
+                    foreach (ScriptPortal.Vegas.Region region in convertedRegions) vegas.Project.Regions.Remove(region);
                 }
                 catch (Exception ex)
                 {
@@ -613,25 +613,25 @@ private void SortPortraitEvents(Vegas SortPortraitEvents_vegas)
             }
         }
         
-        private void CreateTextAtMarkers(Vegas CreateTextAtMarkers_vegas)
+        private void CreateTextAtMarkers(Vegas vegas)
         {
-            bool projectHasAudio = CreateTextAtMarkers_vegas.Project.Tracks.Any(CreateTextAtMarkers_track => CreateTextAtMarkers_track.IsAudio());
-            PlugInNode textGenerator = CreateTextAtMarkers_vegas.Generators.GetChildByName("Titles & Text");
+            bool projectHasAudio = vegas.Project.Tracks.Any(track => track.IsAudio());
+            PlugInNode textGenerator = vegas.Generators.GetChildByName("Titles & Text");
             if (textGenerator == null)
             {
                 MessageBox.Show("Text generator plug-in not found.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;
             }
 
-            VideoTrack newTrack = CreateTextAtMarkers_vegas.Project.AddVideoTrack();
+            VideoTrack newTrack = vegas.Project.AddVideoTrack();
             int textEventCount = 0;
 
             // Marker lengths come from the order of this list. Each text event runs until the next
             // marker in the list.
-            List<Marker> markers = CreateTextAtMarkers_vegas.Project.Markers.ToList();
+            List<Marker> markers = vegas.Project.Markers.ToList();
 
             // The length is captured once, so the events added in the loop do not change it.
-            Timecode projectLength = CreateTextAtMarkers_vegas.Project.Length;
+            Timecode projectLength = vegas.Project.Length;
 
             for (int i = 0; i < markers.Count; i++)
             {
@@ -662,16 +662,16 @@ private void SortPortraitEvents(Vegas SortPortraitEvents_vegas)
                 textEventCount++;
             }
 
-            CreateTextAtMarkers_vegas.UpdateUI();
+            vegas.UpdateUI();
             MessageBox.Show(string.Format("Added {0} text events successfully!", textEventCount), "Information", MessageBoxButtons.OK, MessageBoxIcon.Information);
             
             if (projectHasAudio && textEventCount == 0)
             {
-                CreateTextAtMarkers_vegas.Project.AddVideoTrack();
+                vegas.Project.AddVideoTrack();
             }
             
-            MatchEventLength(CreateTextAtMarkers_vegas);
-            CreateTextAtMarkers_vegas.UpdateUI();
+            MatchEventLength(vegas);
+            vegas.UpdateUI();
         }
 
         internal static double AskDistanceSeconds()
@@ -746,11 +746,11 @@ private void SortPortraitEvents(Vegas SortPortraitEvents_vegas)
             }
         }
 
-        private void AddGapsToTracks(Vegas AddGaps_vegas)
+        private void AddGapsToTracks(Vegas vegas)
         {
             try
             {
-                List<TrackEvent> events = GetSelectedEvents(AddGaps_vegas);
+                List<TrackEvent> events = GetSelectedEvents(vegas);
                 // Selected events are only checked for presence. The gap is then applied to every
                 // track in the project.
                 if (events == null || events.Count == 0)
@@ -769,7 +769,7 @@ private void SortPortraitEvents(Vegas SortPortraitEvents_vegas)
 
                 Timecode spaceAmount = Timecode.FromSeconds(gapSeconds);
 
-                foreach (Track track in AddGaps_vegas.Project.Tracks)
+                foreach (Track track in vegas.Project.Tracks)
                 {
                     // Each track is handled separately, so an error in one track is reported and
                     // the rest still get their gaps.

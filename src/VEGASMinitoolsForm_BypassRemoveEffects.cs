@@ -9,13 +9,13 @@ namespace VEGASMinitools
         /// Flips Bypass on each effect, so effects that were mixed stay mixed. The undo entry
         /// shares its label with the remove action.
         /// </summary>
-        private void BypassVideoEffects(Vegas BypassVideoEffects_vegas)
+        private void BypassVideoEffects(Vegas vegas)
         {
-            VideoEvent[] BypassVideoEffects_selectedEvents = GetSelectedVideoEvents(BypassVideoEffects_vegas);
+            VideoEvent[] selectedEvents = GetSelectedVideoEvents(vegas);
 
-            using (new UndoBlock(BypassVideoEffects_vegas.Project, "Remove Video Effects"))
+            using (new UndoBlock(vegas.Project, "Remove Video Effects"))
             {
-                foreach (VideoEvent videoEvent in BypassVideoEffects_selectedEvents)
+                foreach (VideoEvent videoEvent in selectedEvents)
                 {
                     ToggleEventEffectBypass(videoEvent);
                 }
@@ -25,22 +25,22 @@ namespace VEGASMinitools
         /// <summary>
         /// Calling this twice leaves every effect's Bypass as it was.
         /// </summary>
-        internal static void ToggleEventEffectBypass(VideoEvent BypassVideoEffects_BypassEventFX_videoEvent)
+        internal static void ToggleEventEffectBypass(VideoEvent videoEvent)
         {
-            foreach (Effect effect in BypassVideoEffects_BypassEventFX_videoEvent.Effects)
+            foreach (Effect effect in videoEvent.Effects)
             {
                 effect.Bypass = !effect.Bypass;
             }
         }
 
-        private void RemoveVideoEffects(Vegas RemoveVideoEffects_vegas)
+        private void RemoveVideoEffects(Vegas vegas)
         {
-            VideoEvent[] RemoveVideoEffects_selectedEvents = GetSelectedVideoEvents(RemoveVideoEffects_vegas);
+            VideoEvent[] selectedEvents = GetSelectedVideoEvents(vegas);
 
             // All removals form one undo step, so a single undo restores every event.
-            using (new UndoBlock(RemoveVideoEffects_vegas.Project, "Remove Video Effects"))
+            using (new UndoBlock(vegas.Project, "Remove Video Effects"))
             {
-                foreach (VideoEvent videoEvent in RemoveVideoEffects_selectedEvents)
+                foreach (VideoEvent videoEvent in selectedEvents)
                 {
                     ClearEventEffects(videoEvent);
                 }
@@ -50,9 +50,9 @@ namespace VEGASMinitools
         /// <summary>
         /// Removes every effect on the event, including ones not in a bypassed state.
         /// </summary>
-        internal static void ClearEventEffects(VideoEvent RemoveVideoEffects_ClearEventFX_videoEvent)
+        internal static void ClearEventEffects(VideoEvent videoEvent)
         {
-            RemoveVideoEffects_ClearEventFX_videoEvent.Effects.Clear();
+            videoEvent.Effects.Clear();
         }
     }
 }

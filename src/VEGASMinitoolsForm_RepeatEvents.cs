@@ -11,49 +11,49 @@ namespace VEGASMinitools
         /// Repeats each track's selected events back to back after the last of them, as many times
         /// as requested. Copies go on the same track.
         /// </summary>
-        private void RepeatEvents(Vegas RepeatEvents_vegas)
+        private void RepeatEvents(Vegas vegas)
         {
             try
             {
-                var RepeatEvents_selectedEvents = GetSelectedEvents(RepeatEvents_vegas);
+                var selectedEvents = GetSelectedEvents(vegas);
 
-                if (RepeatEvents_selectedEvents == null || RepeatEvents_selectedEvents.Count == 0)
+                if (selectedEvents == null || selectedEvents.Count == 0)
                 {
                     MessageBox.Show("No Event Selected.", "Oops!", MessageBoxButtons.OK, MessageBoxIcon.Error);
                     return;
                 }
 
                 // A result of zero or below cancels the action before anything is copied.
-                int RepeatEvents_numberOfCopies = PromptForPositiveInt("Repeat Events Copies?", 1);
-                if (RepeatEvents_numberOfCopies <= 0)
+                int numberOfCopies = PromptForPositiveInt("Repeat Events Copies?", 1);
+                if (numberOfCopies <= 0)
                 {
                     MessageBox.Show("Invalid number of repetitions.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                     return;
                 }
 
-                var RepeatEvents_eventsGroupedByTrack = GroupEventsByTrack(RepeatEvents_selectedEvents);
+                var eventsGroupedByTrack = GroupEventsByTrack(selectedEvents);
 
-                foreach (var trackGroup in RepeatEvents_eventsGroupedByTrack)
+                foreach (var trackGroup in eventsGroupedByTrack)
                 {
-                    var RepeatEvents_track = trackGroup.Key;
-                    var RepeatEvents_eventsInTrack = trackGroup.Value;
+                    var track = trackGroup.Key;
+                    var eventsInTrack = trackGroup.Value;
 
                     // Copying starts at the latest end time among the track's selected events, not
                     // at the last event in list order.
-                    Timecode RepeatEvents_currentStartTime = GetMaxEndTime(RepeatEvents_eventsInTrack);
+                    Timecode currentStartTime = GetMaxEndTime(eventsInTrack);
 
-                    for (int Repeat_copyIndex = 0; Repeat_copyIndex < RepeatEvents_numberOfCopies; Repeat_copyIndex++)
+                    for (int copyIndex = 0; copyIndex < numberOfCopies; copyIndex++)
                     {
-                        foreach (var templateEvent in RepeatEvents_eventsInTrack)
+                        foreach (var templateEvent in eventsInTrack)
                         {
                             try
                             {
-                                TrackEvent newEvent = templateEvent.Copy(RepeatEvents_track, RepeatEvents_currentStartTime);
+                                TrackEvent newEvent = templateEvent.Copy(track, currentStartTime);
 
                                 // Each copy starts where the previous one ended, so gaps between
                                 // the originals are closed. Events of 2s and 3s ending at 10s,
                                 // repeated twice, go to 10, 12, 15 and 17, ending at 20.
-                                RepeatEvents_currentStartTime = newEvent.Start + newEvent.Length;
+                                currentStartTime = newEvent.Start + newEvent.Length;
 
                                 // Selection moves to the copies, so a second run repeats the
                                 // newest copies.
@@ -77,20 +77,20 @@ namespace VEGASMinitools
         /// <summary>
         /// Returns the latest Start + Length in the list. An empty list, or any error, gives 0.
         /// </summary>
-        internal static Timecode GetMaxEndTime(List<TrackEvent> RepeatEvents_GetMaxEndTime_events)
+        internal static Timecode GetMaxEndTime(List<TrackEvent> events)
         {
             try
             {
-                Timecode RepeatEvents_GetMaxEndTime_maxEndTime = Timecode.FromSeconds(0);
-                foreach (TrackEvent evt in RepeatEvents_GetMaxEndTime_events)
+                Timecode maxEndTime = Timecode.FromSeconds(0);
+                foreach (TrackEvent evt in events)
                 {
                     Timecode eventEndTime = evt.Start + evt.Length;
-                    if (eventEndTime > RepeatEvents_GetMaxEndTime_maxEndTime)
+                    if (eventEndTime > maxEndTime)
                     {
-                        RepeatEvents_GetMaxEndTime_maxEndTime = eventEndTime;
+                        maxEndTime = eventEndTime;
                     }
                 }
-                return RepeatEvents_GetMaxEndTime_maxEndTime;
+                return maxEndTime;
             }
             catch (Exception e)
             {
@@ -103,23 +103,23 @@ namespace VEGASMinitools
         /// Groups the events into lists keyed by their track. Order within each list follows the
         /// input order. On error this returns an empty dictionary, so nothing is repeated.
         /// </summary>
-        internal static Dictionary<Track, List<TrackEvent>> GroupEventsByTrack(List<TrackEvent> RepeatEvents_GroupSelectedEventsByTrack_events)
+        internal static Dictionary<Track, List<TrackEvent>> GroupEventsByTrack(List<TrackEvent> events)
         {
             try
             {
-                Dictionary<Track, List<TrackEvent>> RepeatEvents_GroupSelectedEventsByTrack_eventsGroupedByTrack = new Dictionary<Track, List<TrackEvent>>();
+                Dictionary<Track, List<TrackEvent>> eventsGroupedByTrack = new Dictionary<Track, List<TrackEvent>>();
 
-                foreach (TrackEvent evt in RepeatEvents_GroupSelectedEventsByTrack_events)
+                foreach (TrackEvent evt in events)
                 {
                     Track track = evt.Track;
-                    if (!RepeatEvents_GroupSelectedEventsByTrack_eventsGroupedByTrack.ContainsKey(track))
+                    if (!eventsGroupedByTrack.ContainsKey(track))
                     {
-                        RepeatEvents_GroupSelectedEventsByTrack_eventsGroupedByTrack[track] = new List<TrackEvent>();
+                        eventsGroupedByTrack[track] = new List<TrackEvent>();
                     }
-                    RepeatEvents_GroupSelectedEventsByTrack_eventsGroupedByTrack[track].Add(evt);
+                    eventsGroupedByTrack[track].Add(evt);
                 }
 
-                return RepeatEvents_GroupSelectedEventsByTrack_eventsGroupedByTrack;
+                return eventsGroupedByTrack;
             }
             catch (Exception e)
             {
