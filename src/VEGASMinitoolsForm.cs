@@ -117,10 +117,9 @@ namespace VEGASMinitools
             /// </summary>
             private void ApplySearchFilter(string text)
             {
-                // Focus and scroll are saved before any control is hidden or moved, because hiding
+                // The scroll offset is saved before any control is hidden or moved, because hiding
                 // the focused control or changing heights can move focus and reset the scroll
                 // offset.
-                Control oldFocus = this.FindForm()?.ActiveControl;
                 // AutoScrollPosition reads back as negative offsets but must be set with positive
                 // ones, which is why it is passed through Math.Abs when restored.
                 Point oldScroll = this.AutoScrollPosition;

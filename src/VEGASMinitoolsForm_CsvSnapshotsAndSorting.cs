@@ -242,13 +242,13 @@ private void SortPortraitEvents(Vegas vegas)
   {
     // The copy keeps the original start time on the new track, so timing is preserved while the
     // source event is removed.
-    TrackEvent newEvent = trackEvent.Copy(portraitTrack, trackEvent.Start);
+    trackEvent.Copy(portraitTrack, trackEvent.Start);
     trackEvent.Selected = true; // Select events that will be deleted
   }
 
   foreach (TrackEvent trackEvent in squareEvents)
   {
-    TrackEvent newEvent = trackEvent.Copy(squareTrack, trackEvent.Start);
+    trackEvent.Copy(squareTrack, trackEvent.Start);
     trackEvent.Selected = true; // Select events that will be deleted
   }
 
@@ -316,7 +316,7 @@ private void SortPortraitEvents(Vegas vegas)
             // Copying image events
             foreach (TrackEvent trackEvent in imageEvents)
             {
-                TrackEvent newEvent = trackEvent.Copy(picturesTrack, trackEvent.Start);
+                trackEvent.Copy(picturesTrack, trackEvent.Start);
                 trackEvent.Selected = true; // Select events that will be deleted
             }
 

@@ -246,17 +246,15 @@ namespace VEGASMinitools
         void MoveSelectedEvents(Vegas vegas)
         {
             List<TrackEvent> selectedEvents = GetSelectedEvents(vegas);
-            string num = "0.3";
-            double num1 = Convert.ToDouble(num, System.Globalization.CultureInfo.InvariantCulture);
+            string shift = "0.3";
+            double seconds = Convert.ToDouble(shift, System.Globalization.CultureInfo.InvariantCulture);
 
-            if (num1 == 0) { return; }
-            double seconds = num1 * 1.0;
+            if (seconds == 0) { return; }
             // 0.3 s becomes 300 ms, and every selected event's start moves that far later.
-            double val1 = seconds * 1000.0;
+            double milliseconds = seconds * 1000.0;
             foreach (TrackEvent sEvent in selectedEvents)
             {
-                var val2 = sEvent.Start + Timecode.FromMilliseconds(val1);
-                sEvent.Start = val2;
+                sEvent.Start = sEvent.Start + Timecode.FromMilliseconds(milliseconds);
             }
         }
 

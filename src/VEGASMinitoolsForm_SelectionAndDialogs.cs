@@ -733,15 +733,10 @@ namespace VEGASMinitools {
         /// long or shorter is set to zero or a negative length.
         /// </summary>
         private void ShrinkEventLength(Vegas vegas) {
-            List<TrackEvent> selectedEvents = GetSelectedEvents(vegas);
-
             foreach (Track track in vegas.Project.Tracks) {
                 foreach (TrackEvent trackEvent in track.Events) {
                     if (trackEvent.Selected) {
-                        Timecode newLength = trackEvent.Length;
-                        Timecode ValueToDecrement = Timecode.FromSeconds(0.1);
-                        Timecode decrementedLength = newLength - ValueToDecrement;
-                        trackEvent.Length = decrementedLength;
+                        trackEvent.Length = trackEvent.Length - Timecode.FromSeconds(0.1);
                     }
                 }
             }
@@ -752,15 +747,10 @@ namespace VEGASMinitools {
         /// end of the media.
         /// </summary>
         private void StretchEventLength(Vegas vegas) {
-            List<TrackEvent> selectedEvents = GetSelectedEvents(vegas);
-
             foreach (Track track in vegas.Project.Tracks) {
                 foreach (TrackEvent trackEvent in track.Events) {
                     if (trackEvent.Selected) {
-                        Timecode newLength = trackEvent.Length;
-                        Timecode ValueToIncrement = Timecode.FromSeconds(0.1);
-                        Timecode incrementedLength = newLength + ValueToIncrement;
-                        trackEvent.Length = incrementedLength;
+                        trackEvent.Length = trackEvent.Length + Timecode.FromSeconds(0.1);
                     }
                 }
             }
