@@ -934,7 +934,7 @@ namespace VEGASMinitools
             this.paraEvents.TabIndex = 13;
             this.paraEvents.Text = "Align Event Ends";
             this.paraEvents.UseVisualStyleBackColor = true;
-            this.paraEvents.Click += new System.EventHandler(this.orgevents1_Click);
+            this.paraEvents.Click += new System.EventHandler(this.paraEvents_Click);
             // 
             // extendEventToE
             // 
@@ -944,7 +944,7 @@ namespace VEGASMinitools
             this.extendEventToE.TabIndex = 14;
             this.extendEventToE.Text = "Extend Selected Events";
             this.extendEventToE.UseVisualStyleBackColor = true;
-            this.extendEventToE.Click += new System.EventHandler(this.orgevents6_Click);
+            this.extendEventToE.Click += new System.EventHandler(this.extendEventToE_Click);
             // 
             // speedLength
             // 
@@ -994,7 +994,7 @@ namespace VEGASMinitools
             this.grpEvents.TabIndex = 19;
             this.grpEvents.Text = "Group A/V Events";
             this.grpEvents.UseVisualStyleBackColor = true;
-            this.grpEvents.Click += new System.EventHandler(this.alone1_Click);
+            this.grpEvents.Click += new System.EventHandler(this.grpEvents_Click);
             // 
             // grpOvrEvents
             // 
@@ -1013,7 +1013,7 @@ namespace VEGASMinitools
             this.sortImages.TabIndex = 21;
             this.sortImages.Text = "Sort Image Events";
             this.sortImages.UseVisualStyleBackColor = true;
-            this.sortImages.Click += new System.EventHandler(this.orgevents3_Click);
+            this.sortImages.Click += new System.EventHandler(this.sortImages_Click);
             // 
             // deleteMEvents
             // 
@@ -1023,7 +1023,7 @@ namespace VEGASMinitools
             this.deleteMEvents.TabIndex = 22;
             this.deleteMEvents.Text = "Delete Muted Events";
             this.deleteMEvents.UseVisualStyleBackColor = true;
-            this.deleteMEvents.Click += new System.EventHandler(this.deleteevnt1_Click);
+            this.deleteMEvents.Click += new System.EventHandler(this.deleteMEvents_Click);
             // 
             // deleteHEvents
             // 
@@ -1033,7 +1033,7 @@ namespace VEGASMinitools
             this.deleteHEvents.TabIndex = 23;
             this.deleteHEvents.Text = "Delete Hidden Events";
             this.deleteHEvents.UseVisualStyleBackColor = true;
-            this.deleteHEvents.Click += new System.EventHandler(this.deleteevnt2_Click);
+            this.deleteHEvents.Click += new System.EventHandler(this.deleteHEvents_Click);
             // 
             // deleteEAudio
             // 
@@ -1043,7 +1043,7 @@ namespace VEGASMinitools
             this.deleteEAudio.TabIndex = 24;
             this.deleteEAudio.Text = "Delete Selected Audio";
             this.deleteEAudio.UseVisualStyleBackColor = true;
-            this.deleteEAudio.Click += new System.EventHandler(this.deleteevnt3_Click);
+            this.deleteEAudio.Click += new System.EventHandler(this.deleteEAudio_Click);
             // 
             // deleteELength
             // 
@@ -1053,7 +1053,7 @@ namespace VEGASMinitools
             this.deleteELength.TabIndex = 25;
             this.deleteELength.Text = "Delete Events By Length";
             this.deleteELength.UseVisualStyleBackColor = true;
-            this.deleteELength.Click += new System.EventHandler(this.deleteevnt4_Click);
+            this.deleteELength.Click += new System.EventHandler(this.deleteELength_Click);
             // 
             // label6
             // 
@@ -1163,7 +1163,7 @@ namespace VEGASMinitools
             this.addMSelection.TabIndex = 36;
             this.addMSelection.Text = "Markers In Time Selection";
             this.addMSelection.UseVisualStyleBackColor = true;
-            this.addMSelection.Click += new System.EventHandler(this.addMR1_Click);
+            this.addMSelection.Click += new System.EventHandler(this.addMSelection_Click);
             // 
             // addMatEventStart
             // 
@@ -1173,7 +1173,7 @@ namespace VEGASMinitools
             this.addMatEventStart.TabIndex = 37;
             this.addMatEventStart.Text = "Markers At Event Starts";
             this.addMatEventStart.UseVisualStyleBackColor = true;
-            this.addMatEventStart.Click += new System.EventHandler(this.addMR2_Click);
+            this.addMatEventStart.Click += new System.EventHandler(this.addMatEventStart_Click);
             // 
             // addMatEventEnd
             // 
@@ -1183,7 +1183,7 @@ namespace VEGASMinitools
             this.addMatEventEnd.TabIndex = 38;
             this.addMatEventEnd.Text = "Markers At Event Ends";
             this.addMatEventEnd.UseVisualStyleBackColor = true;
-            this.addMatEventEnd.Click += new System.EventHandler(this.addMR3_Click);
+            this.addMatEventEnd.Click += new System.EventHandler(this.addMatEventEnd_Click);
             // 
             // addRegionEvents
             // 
@@ -1193,7 +1193,7 @@ namespace VEGASMinitools
             this.addRegionEvents.TabIndex = 39;
             this.addRegionEvents.Text = "Regions On Events";
             this.addRegionEvents.UseVisualStyleBackColor = true;
-            this.addRegionEvents.Click += new System.EventHandler(this.addMR5_Click);
+            this.addRegionEvents.Click += new System.EventHandler(this.addRegionEvents_Click);
             // 
             // regionLabels
             // 
@@ -1203,7 +1203,7 @@ namespace VEGASMinitools
             this.regionLabels.TabIndex = 40;
             this.regionLabels.Text = "Region Labels";
             this.regionLabels.UseVisualStyleBackColor = true;
-            this.regionLabels.Click += new System.EventHandler(this.addMR6_Click);
+            this.regionLabels.Click += new System.EventHandler(this.regionLabels_Click);
             // 
             // midPointM
             // 
@@ -1213,7 +1213,7 @@ namespace VEGASMinitools
             this.midPointM.TabIndex = 41;
             this.midPointM.Text = "Midpoint Marker";
             this.midPointM.UseVisualStyleBackColor = true;
-            this.midPointM.Click += new System.EventHandler(this.addMR7_Click);
+            this.midPointM.Click += new System.EventHandler(this.midPointM_Click);
             // 
             // deleteSRegions
             // 
@@ -1223,7 +1223,7 @@ namespace VEGASMinitools
             this.deleteSRegions.TabIndex = 42;
             this.deleteSRegions.Text = "Delete Chosen Regions";
             this.deleteSRegions.UseVisualStyleBackColor = true;
-            this.deleteSRegions.Click += new System.EventHandler(this.addMR9_Click);
+            this.deleteSRegions.Click += new System.EventHandler(this.deleteSRegions_Click);
             // 
             // deleteMarkers
             // 
@@ -1233,7 +1233,7 @@ namespace VEGASMinitools
             this.deleteMarkers.TabIndex = 43;
             this.deleteMarkers.Text = "Delete All Markers";
             this.deleteMarkers.UseVisualStyleBackColor = true;
-            this.deleteMarkers.Click += new System.EventHandler(this.addMR10_Click);
+            this.deleteMarkers.Click += new System.EventHandler(this.deleteMarkers_Click);
             // 
             // deleteRegions
             // 
@@ -1243,7 +1243,7 @@ namespace VEGASMinitools
             this.deleteRegions.TabIndex = 44;
             this.deleteRegions.Text = "Delete All Regions";
             this.deleteRegions.UseVisualStyleBackColor = true;
-            this.deleteRegions.Click += new System.EventHandler(this.addMR11_Click);
+            this.deleteRegions.Click += new System.EventHandler(this.deleteRegions_Click);
             // 
             // exportMarkers
             // 
@@ -1433,7 +1433,7 @@ namespace VEGASMinitools
             this.bypassVFX.TabIndex = 63;
             this.bypassVFX.Text = "Bypass Video Effects";
             this.bypassVFX.UseVisualStyleBackColor = true;
-            this.bypassVFX.Click += new System.EventHandler(this.videoFX1_Click);
+            this.bypassVFX.Click += new System.EventHandler(this.bypassVFX_Click);
             // 
             // remVFX
             // 
@@ -1443,7 +1443,7 @@ namespace VEGASMinitools
             this.remVFX.TabIndex = 64;
             this.remVFX.Text = "Remove Video Effects";
             this.remVFX.UseVisualStyleBackColor = true;
-            this.remVFX.Click += new System.EventHandler(this.videoFX2_Click);
+            this.remVFX.Click += new System.EventHandler(this.remVFX_Click);
             // 
             // label10
             // 

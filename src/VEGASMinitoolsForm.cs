@@ -809,7 +809,7 @@ namespace VEGASMinitools
 			/// <summary>
 			/// Selects events on tracks below the events on the currently selected track.
 			/// </summary>
-			private void selectevents8_Click(object sender, EventArgs e)
+			private void selectBelowTrackEvents_Click(object sender, EventArgs e)
 			{
 				using (new UndoBlock("Select Below Track Events"))
 				{
@@ -822,7 +822,7 @@ namespace VEGASMinitools
 			/// <summary>
 			/// Selects events on tracks above the events on the currently selected track.
 			/// </summary>
-			private void selectevents9_Click(object sender, EventArgs e)
+			private void selectAboveTrackEvents_Click(object sender, EventArgs e)
 			{
 				using (new UndoBlock("Select Above Tracks Events"))
 				{

@@ -219,7 +219,7 @@ namespace VEGASMinitools
                 vegas.UpdateUI();
             }
         }
-        private void addMR1_Click(object sender, EventArgs e)
+        private void addMSelection_Click(object sender, EventArgs e)
         {
             using (UndoBlock undo = new UndoBlock("Add Markers To Selection"))
             {
@@ -227,7 +227,7 @@ namespace VEGASMinitools
                 vegas.UpdateUI();
             }
         }
-        private void addMR10_Click(object sender, EventArgs e)
+        private void deleteMarkers_Click(object sender, EventArgs e)
         {
             using (UndoBlock undo = new UndoBlock("Delete All Markers"))
             {
@@ -238,7 +238,7 @@ namespace VEGASMinitools
                 vegas.UpdateUI();
             }
         }
-        private void addMR11_Click(object sender, EventArgs e)
+        private void deleteRegions_Click(object sender, EventArgs e)
         {
             using (UndoBlock undo = new UndoBlock("Delete All Regions"))
             {
@@ -247,7 +247,7 @@ namespace VEGASMinitools
                 vegas.UpdateUI();
             }
         }
-        private void addMR2_Click(object sender, EventArgs e)
+        private void addMatEventStart_Click(object sender, EventArgs e)
         {
             using (UndoBlock undo = new UndoBlock("Add Markers To Event Start"))
             {
@@ -256,7 +256,7 @@ namespace VEGASMinitools
                 vegas.UpdateUI();
             }
         }
-        private void addMR3_Click(object sender, EventArgs e)
+        private void addMatEventEnd_Click(object sender, EventArgs e)
         {
             using (UndoBlock undo = new UndoBlock("Add Markers To Event End"))
             {
@@ -265,7 +265,7 @@ namespace VEGASMinitools
                 vegas.UpdateUI();
             }
         }
-        private void addMR4_Click(object sender, EventArgs e)
+        private void addMarkersWithinRegions_Click(object sender, EventArgs e)
         {
             using (UndoBlock undo = new UndoBlock("Add Markers Within Regions"))
             {
@@ -274,7 +274,7 @@ namespace VEGASMinitools
                 vegas.UpdateUI();
             }
         }
-        private void addMR5_Click(object sender, EventArgs e)
+        private void addRegionEvents_Click(object sender, EventArgs e)
         {
             using (UndoBlock undo = new UndoBlock("Add Regions On Events"))
             {
@@ -283,7 +283,7 @@ namespace VEGASMinitools
                 vegas.UpdateUI();
             }
         }
-        private void addMR6_Click(object sender, EventArgs e)
+        private void regionLabels_Click(object sender, EventArgs e)
         {
             using (UndoBlock undo = new UndoBlock("RegionLabel"))
             {
@@ -291,7 +291,7 @@ namespace VEGASMinitools
                 vegas.UpdateUI();
             }
         }
-        private void addMR7_Click(object sender, EventArgs e)
+        private void midPointM_Click(object sender, EventArgs e)
         {
             using (UndoBlock undo = new UndoBlock("Add MidPoint Marker"))
             {
@@ -299,7 +299,7 @@ namespace VEGASMinitools
                 vegas.UpdateUI();
             }
         }
-        private void addMR9_Click(object sender, EventArgs e)
+        private void deleteSRegions_Click(object sender, EventArgs e)
         {
             using (UndoBlock undo = new UndoBlock("DeleteSelectedRegions"))
             {
@@ -437,7 +437,7 @@ namespace VEGASMinitools
             ImportMarkersFromCsv(vegas);
         }
 
-        private void orgevents1_Click(object sender, EventArgs e)
+        private void paraEvents_Click(object sender, EventArgs e)
         {
             using (UndoBlock undo = new UndoBlock("Parallel Events"))
             {
@@ -445,7 +445,7 @@ namespace VEGASMinitools
                 vegas.UpdateUI();
             }
         }
-        private void orgevents2_Click(object sender, EventArgs e)
+        private void sortPortraitEvents_Click(object sender, EventArgs e)
         {
             using (UndoBlock undo = new UndoBlock("Sort Portrait Events"))
             {
@@ -453,7 +453,7 @@ namespace VEGASMinitools
                 vegas.UpdateUI();
             }
         }
-        private void orgevents3_Click(object sender, EventArgs e)
+        private void sortImages_Click(object sender, EventArgs e)
         {
             using (UndoBlock undo = new UndoBlock("Sort Image Events"))
             {

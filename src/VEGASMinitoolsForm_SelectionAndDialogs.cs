@@ -202,14 +202,14 @@ namespace VEGASMinitools {
         #endregion Remove audio stream
 
         #region organize events
-        private void orgevents4_Click(object sender, EventArgs e) {
+        private void muteHiddenEvents_Click(object sender, EventArgs e) {
             using (UndoBlock undo = new UndoBlock("Mute Hidden Events")) {
                 MuteHiddenEvents(vegas, processFullProject, selectedTracks);
                 vegas.UpdateUI();
             }
         }
 
-        private void orgevents6_Click(object sender, EventArgs e) {
+        private void extendEventToE_Click(object sender, EventArgs e) {
             using (UndoBlock undo = new UndoBlock("Extend Events To Next Event")) {
                 ExtendSelectedEvents(vegas);
                 vegas.UpdateUI();

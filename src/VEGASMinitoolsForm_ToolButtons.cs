@@ -210,7 +210,7 @@ namespace VEGASMinitools
         }
 
         // --- 5) Alone 1 ---
-        private void alone1_Click(object sender, EventArgs e)
+        private void grpEvents_Click(object sender, EventArgs e)
         {
             using (UndoBlock undo = new UndoBlock("Group A/V Events"))
             {
@@ -220,7 +220,7 @@ namespace VEGASMinitools
         }
 
         // --- 6) Alone 4 ---
-        private void alone4_Click(object sender, EventArgs e)
+        private void removeExtraSplits_Click(object sender, EventArgs e)
         {
             using (UndoBlock undo = new UndoBlock("Remove Extra Splits"))
             {
@@ -230,7 +230,7 @@ namespace VEGASMinitools
         }
 
         // --- 7) Audio FX Bypass ---
-        private void audioFX1_Click(object sender, EventArgs e)
+        private void bypassAudioFX_Click(object sender, EventArgs e)
         {
             using (UndoBlock undo = new UndoBlock("Bypass Audio Effects"))
             {
@@ -240,7 +240,7 @@ namespace VEGASMinitools
         }
 
         // --- 8) Audio FX Remove ---
-        private void audioFX2_Click(object sender, EventArgs e)
+        private void removeAudioFX_Click(object sender, EventArgs e)
         {
             using (UndoBlock undo = new UndoBlock("Remove Audio Effects"))
             {
@@ -290,7 +290,7 @@ namespace VEGASMinitools
         }
 
         // --- 13) Video FX Bypass ---
-        private void videoFX1_Click(object sender, EventArgs e)
+        private void bypassVFX_Click(object sender, EventArgs e)
         {
             using (UndoBlock undo = new UndoBlock("Bypass Video Effects"))
             {
@@ -300,7 +300,7 @@ namespace VEGASMinitools
         }
 
         // --- 14) Video FX Remove ---
-        private void videoFX2_Click(object sender, EventArgs e)
+        private void remVFX_Click(object sender, EventArgs e)
         {
             using (UndoBlock undo = new UndoBlock("Remove Video Effects"))
             {
@@ -409,7 +409,7 @@ namespace VEGASMinitools
 
 
         // --- 18) Delete Muted Events ---
-        private void deleteevnt1_Click(object sender, EventArgs e)
+        private void deleteMEvents_Click(object sender, EventArgs e)
         {
             using (UndoBlock undo = new UndoBlock("Delete Muted Events"))
             {
@@ -419,7 +419,7 @@ namespace VEGASMinitools
         }
 
         // --- 19) Delete Hidden Events ---
-        private void deleteevnt2_Click(object sender, EventArgs e)
+        private void deleteHEvents_Click(object sender, EventArgs e)
         {
             using (UndoBlock undo = new UndoBlock("Delete Hidden Events"))
             {
@@ -429,7 +429,7 @@ namespace VEGASMinitools
         }
 
         // --- Delete Audio Events ---
-        private void deleteevnt3_Click(object sender, EventArgs e)
+        private void deleteEAudio_Click(object sender, EventArgs e)
         {
             using (UndoBlock undo = new UndoBlock("Delete Audio Events"))
             {
@@ -439,7 +439,7 @@ namespace VEGASMinitools
         }
 
         // --- 20) Delete Events By Length ---
-        private void deleteevnt4_Click(object sender, EventArgs e)
+        private void deleteELength_Click(object sender, EventArgs e)
         {
             using (UndoBlock undo = new UndoBlock("Delete Events By Length"))
             {
