@@ -43,10 +43,10 @@ namespace VEGASMinitools
                                 // Keyframes is read through dynamic binding; a parameter without a
                                 // usable keyframe list throws and is skipped by the empty catch
                                 // below.
-                                dynamic kfs = par;
+                                dynamic dynamicPar = par;
                                 try
                                 {
-                                    dynamic kfList = kfs.Keyframes;
+                                    dynamic kfList = dynamicPar.Keyframes;
                                     if (kfList == null) continue;
                                     int count = kfList.Count;
                                     // With one keyframe the step would divide by zero, and with
