@@ -132,7 +132,7 @@ namespace VEGASMinitools
             lblNewTools.AutoSize = true;
             lblNewTools.BackColor = Color.Transparent;
             lblNewTools.FlatStyle = FlatStyle.Popup;
-            lblNewTools.Font = new Font("Segoe UI", 9F, FontStyle.Bold, GraphicsUnit.Point, ((byte)(0)));
+            lblNewTools.Font = new Font("Segoe UI", 9F, FontStyle.Bold, GraphicsUnit.Point, 0);
             lblNewTools.ForeColor = Color.Silver;
             lblNewTools.Location = new Point(62, yPos);
             lblNewTools.Name = "lblNewTools";
@@ -208,7 +208,7 @@ namespace VEGASMinitools
                 // them if ApplyDarkThemeToControls runs again after this method.
                 btn.BackColor = System.Drawing.Color.Gray;
                 btn.FlatStyle = FlatStyle.Popup;
-                btn.Font = new Font("Century Gothic", 9.75F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+                btn.Font = new Font("Century Gothic", 9.75F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, 0);
                 btn.ForeColor = System.Drawing.Color.Black;
                 btn.Location = new Point(14, yPos);
                 btn.Size = new Size(buttonWidth, buttonHeight);
