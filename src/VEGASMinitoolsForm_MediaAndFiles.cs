@@ -16,7 +16,7 @@ namespace VEGASMinitools
             }
 
             // Sort selected events by start time to normalize ordering based on timeline position
-            selectedEvents.Sort((a, b) => a.Start.CompareTo((object)b.Start));
+            selectedEvents.Sort((a, b) => a.Start.CompareTo(b.Start));
 
             // Show input dialog
             string baseName = ShowRenameDialog("Batch Rename Events", "Enter base name (use # for counter):", "Scene 1 - Clip ###");
