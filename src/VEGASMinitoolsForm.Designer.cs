@@ -10,7 +10,7 @@ namespace VEGASMinitools
 {
     public partial class VEGASMinitoolsForm : UserControl
     {
-        internal static void DetectLoopedEvents(ScriptPortal.Vegas.Vegas vegas)
+        internal static void DetectLoopedEvents(ScriptPortal.Vegas.Vegas DetectLoopEvents_vegas)
         {
             List<TrackEvent> looped = new List<TrackEvent>();
             List<TrackEvent> nonlooped = new List<TrackEvent>();
@@ -18,7 +18,7 @@ namespace VEGASMinitools
             bool anyLoopedEventSelected = false; // Flag to track if any looped event is selected
 
             // Collect all events in the project, separating valid playback rates, looped, non-looped events, and invalid playback rates
-            foreach (Track track in vegas.Project.Tracks)
+            foreach (Track track in DetectLoopEvents_vegas.Project.Tracks)
             {
                 foreach (TrackEvent evnt in track.Events)
                 {
@@ -72,12 +72,12 @@ namespace VEGASMinitools
                         {
                             evnt.Length = naturalDuration;
                             Region newRegion = new Region(evnt.Start, naturalDuration);
-                            vegas.Project.Regions.Add(newRegion);
+                            DetectLoopEvents_vegas.Project.Regions.Add(newRegion);
                         }
                         else
                         {
                             Region newRegion = new Region(evnt.Start, evnt.Length);
-                            vegas.Project.Regions.Add(newRegion);
+                            DetectLoopEvents_vegas.Project.Regions.Add(newRegion);
                         }
                     }
                 }
@@ -93,7 +93,7 @@ namespace VEGASMinitools
             {
                 Timecode naturalDuration = evnt.ActiveTake.Length;
                 Region newRegion = new Region(evnt.Start, naturalDuration);
-                vegas.Project.Regions.Add(newRegion);
+                DetectLoopEvents_vegas.Project.Regions.Add(newRegion);
             }
 
             // Deselect non-looped events at the end
@@ -163,14 +163,14 @@ namespace VEGASMinitools
             return true;
         }
 
-        internal static void AddCrossfade(ScriptPortal.Vegas.Vegas vegas)
+        internal static void AddCrossfade(ScriptPortal.Vegas.Vegas AddCrossfade_vegas)
         {
-            double overlapAmount = PromptForOverlapAmount();
-            if (overlapAmount >= 0)
+            double AddCrossfade_overlapAmount = PromptForOverlapAmount();
+            if (AddCrossfade_overlapAmount >= 0)
             {
-                ApplyOverlap(vegas, overlapAmount);
-                RemoveFadeInOut(vegas);
-                vegas.UpdateUI();
+                ApplyOverlap(AddCrossfade_vegas, AddCrossfade_overlapAmount);
+                RemoveFadeInOut(AddCrossfade_vegas);
+                AddCrossfade_vegas.UpdateUI();
             }
         }
 
@@ -310,9 +310,9 @@ namespace VEGASMinitools
             return amount;
         }
 
-        internal static void RemoveFadeInOut(ScriptPortal.Vegas.Vegas vegas)
+        internal static void RemoveFadeInOut(ScriptPortal.Vegas.Vegas AddCrossfade_RemoveFadeInOut_vegas)
         {
-            foreach (Track track in vegas.Project.Tracks)
+            foreach (Track track in AddCrossfade_RemoveFadeInOut_vegas.Project.Tracks)
             {
                 foreach (TrackEvent evnt in track.Events)
                 {
@@ -325,16 +325,16 @@ namespace VEGASMinitools
             }
         }
 
-        private void RemoveSelectedTransitions(ScriptPortal.Vegas.Vegas vegas)
+        private void RemoveSelectedTransitions(ScriptPortal.Vegas.Vegas TransitionToCrossfade_vegas)
         {
-            VideoEvent[] events = GetSelectedVideoEvents(vegas);
+            VideoEvent[] events = GetSelectedVideoEvents(TransitionToCrossfade_vegas);
             if (events.Length == 0)
             {
                 MessageBox.Show("No selected video events found.", "Info", MessageBoxButtons.OK, MessageBoxIcon.Information);
                 return;
             }
 
-            using (UndoBlock undo = new UndoBlock(vegas.Project, "Remove All Transitions"))
+            using (UndoBlock undo = new UndoBlock(TransitionToCrossfade_vegas.Project, "Remove All Transitions"))
             {
                 foreach (VideoEvent eachEvent in events)
                 {
@@ -344,14 +344,14 @@ namespace VEGASMinitools
             }
         }
 
-        internal static void CopyNearestEvent(ScriptPortal.Vegas.Vegas vegas)
+        internal static void CopyNearestEvent(ScriptPortal.Vegas.Vegas CopyNearestEvent_vegas)
         {
             try
             {
                 List<Track> selectedTracks = new List<Track>();
 
                 // Iterate through all tracks in the project to find selected tracks
-                foreach (Track track in vegas.Project.Tracks)
+                foreach (Track track in CopyNearestEvent_vegas.Project.Tracks)
                 {
                     if (track.Selected)
                     {
@@ -366,7 +366,7 @@ namespace VEGASMinitools
                 }
 
                 // The global timeline position of the cursor
-                Timecode cursorPosition = vegas.Transport.CursorPosition;
+                Timecode cursorPosition = CopyNearestEvent_vegas.Transport.CursorPosition;
 
                 // Iterate through the selected tracks
                 foreach (Track track in selectedTracks)
@@ -410,9 +410,9 @@ namespace VEGASMinitools
             }
         }
 
-        internal static void RemoveAudioStream(ScriptPortal.Vegas.Vegas vegas)
+        internal static void RemoveAudioStream(ScriptPortal.Vegas.Vegas RemoveAudioStream_vegas)
         {
-            foreach (Track track in vegas.Project.Tracks)
+            foreach (Track track in RemoveAudioStream_vegas.Project.Tracks)
             {
                 if (track.IsVideo())
                 {
@@ -456,62 +456,62 @@ namespace VEGASMinitools
             }
         }
 
-        internal static void ExtendSelectedEvents(ScriptPortal.Vegas.Vegas vegas)
+        internal static void ExtendSelectedEvents(ScriptPortal.Vegas.Vegas ExtendSelectedEvents_vegas)
         {
             try
             {
-                using Form form = new Form();
-                form.Text = "Extend Selected Events";
-                form.StartPosition = FormStartPosition.CenterScreen;
-                form.FormBorderStyle = FormBorderStyle.FixedDialog;
-                form.ClientSize = new Size(400, 280);
-                form.MaximizeBox = false;
-                form.MinimizeBox = false;
-                form.Font = new Font("Segoe UI", 9F);
-                Label lblPrompt = new Label();
-                lblPrompt.Text = "Extend selected events upto:";
-                lblPrompt.Location = new Point(20, 20);
-                lblPrompt.AutoSize = true;
-                form.Controls.Add(lblPrompt);
-                int startY = 50;
-                int spacing = 28;
-                RadioButton rdoCursor = new RadioButton() { Text = "Cursor Position", Location = new Point(40, startY), AutoSize = true, Checked = true };
-                RadioButton rdoTime = new RadioButton() { Text = "Custom Timecode", Location = new Point(40, startY + spacing), AutoSize = true };
-                RadioButton rdoMarker = new RadioButton() { Text = "Next Marker", Location = new Point(40, startY + spacing * 2), AutoSize = true };
-                RadioButton rdoEvent = new RadioButton() { Text = "Next Event on Same Track", Location = new Point(40, startY + spacing * 3), AutoSize = true };
-                form.Controls.Add(rdoCursor);
-                form.Controls.Add(rdoTime);
-                form.Controls.Add(rdoMarker);
-                form.Controls.Add(rdoEvent);
-                Label lblH = new Label() { Text = "H", Location = new Point(60, 175), AutoSize = true };
-                Label lblM = new Label() { Text = "M", Location = new Point(130, 175), AutoSize = true };
-                Label lblS = new Label() { Text = "S", Location = new Point(200, 175), AutoSize = true };
-                Label lblF = new Label() { Text = "F", Location = new Point(270, 175), AutoSize = true };
-                NumericUpDown numH = new NumericUpDown() { Location = new Point(75, 170), Width = 50, Minimum = 0, Maximum = 99, Enabled = false };
-                NumericUpDown numM = new NumericUpDown() { Location = new Point(145, 170), Width = 50, Minimum = 0, Maximum = 59, Enabled = false };
-                NumericUpDown numS = new NumericUpDown() { Location = new Point(215, 170), Width = 50, Minimum = 0, Maximum = 59, Enabled = false };
-                NumericUpDown numF = new NumericUpDown() { Location = new Point(285, 170), Width = 50, Minimum = 0, Maximum = Math.Max(59, (int)Math.Ceiling(vegas.Project.Video.FrameRate) - 1), Enabled = false };
-                form.Controls.Add(lblH);
-                form.Controls.Add(lblM);
-                form.Controls.Add(lblS);
-                form.Controls.Add(lblF);
-                form.Controls.Add(numH);
-                form.Controls.Add(numM);
-                form.Controls.Add(numS);
-                form.Controls.Add(numF);
-                rdoTime.CheckedChanged += (s, e) =>
+                using Form ExtendSelectedEvents_form = new Form();
+                ExtendSelectedEvents_form.Text = "Extend Selected Events";
+                ExtendSelectedEvents_form.StartPosition = FormStartPosition.CenterScreen;
+                ExtendSelectedEvents_form.FormBorderStyle = FormBorderStyle.FixedDialog;
+                ExtendSelectedEvents_form.ClientSize = new Size(400, 280);
+                ExtendSelectedEvents_form.MaximizeBox = false;
+                ExtendSelectedEvents_form.MinimizeBox = false;
+                ExtendSelectedEvents_form.Font = new Font("Segoe UI", 9F);
+                Label ExtendSelectedEvents_lblPrompt = new Label();
+                ExtendSelectedEvents_lblPrompt.Text = "Extend selected events upto:";
+                ExtendSelectedEvents_lblPrompt.Location = new Point(20, 20);
+                ExtendSelectedEvents_lblPrompt.AutoSize = true;
+                ExtendSelectedEvents_form.Controls.Add(ExtendSelectedEvents_lblPrompt);
+                int ExtendSelectedEvents_startY = 50;
+                int ExtendSelectedEvents_spacing = 28;
+                RadioButton ExtendSelectedEvents_rdoCursor = new RadioButton() { Text = "Cursor Position", Location = new Point(40, ExtendSelectedEvents_startY), AutoSize = true, Checked = true };
+                RadioButton ExtendSelectedEvents_rdoTime = new RadioButton() { Text = "Custom Timecode", Location = new Point(40, ExtendSelectedEvents_startY + ExtendSelectedEvents_spacing), AutoSize = true };
+                RadioButton ExtendSelectedEvents_rdoMarker = new RadioButton() { Text = "Next Marker", Location = new Point(40, ExtendSelectedEvents_startY + ExtendSelectedEvents_spacing * 2), AutoSize = true };
+                RadioButton ExtendSelectedEvents_rdoEvent = new RadioButton() { Text = "Next Event on Same Track", Location = new Point(40, ExtendSelectedEvents_startY + ExtendSelectedEvents_spacing * 3), AutoSize = true };
+                ExtendSelectedEvents_form.Controls.Add(ExtendSelectedEvents_rdoCursor);
+                ExtendSelectedEvents_form.Controls.Add(ExtendSelectedEvents_rdoTime);
+                ExtendSelectedEvents_form.Controls.Add(ExtendSelectedEvents_rdoMarker);
+                ExtendSelectedEvents_form.Controls.Add(ExtendSelectedEvents_rdoEvent);
+                Label ExtendSelectedEvents_lblH = new Label() { Text = "H", Location = new Point(60, 175), AutoSize = true };
+                Label ExtendSelectedEvents_lblM = new Label() { Text = "M", Location = new Point(130, 175), AutoSize = true };
+                Label ExtendSelectedEvents_lblS = new Label() { Text = "S", Location = new Point(200, 175), AutoSize = true };
+                Label ExtendSelectedEvents_lblF = new Label() { Text = "F", Location = new Point(270, 175), AutoSize = true };
+                NumericUpDown ExtendSelectedEvents_numH = new NumericUpDown() { Location = new Point(75, 170), Width = 50, Minimum = 0, Maximum = 99, Enabled = false };
+                NumericUpDown ExtendSelectedEvents_numM = new NumericUpDown() { Location = new Point(145, 170), Width = 50, Minimum = 0, Maximum = 59, Enabled = false };
+                NumericUpDown ExtendSelectedEvents_numS = new NumericUpDown() { Location = new Point(215, 170), Width = 50, Minimum = 0, Maximum = 59, Enabled = false };
+                NumericUpDown ExtendSelectedEvents_numF = new NumericUpDown() { Location = new Point(285, 170), Width = 50, Minimum = 0, Maximum = Math.Max(59, (int)Math.Ceiling(ExtendSelectedEvents_vegas.Project.Video.FrameRate) - 1), Enabled = false };
+                ExtendSelectedEvents_form.Controls.Add(ExtendSelectedEvents_lblH);
+                ExtendSelectedEvents_form.Controls.Add(ExtendSelectedEvents_lblM);
+                ExtendSelectedEvents_form.Controls.Add(ExtendSelectedEvents_lblS);
+                ExtendSelectedEvents_form.Controls.Add(ExtendSelectedEvents_lblF);
+                ExtendSelectedEvents_form.Controls.Add(ExtendSelectedEvents_numH);
+                ExtendSelectedEvents_form.Controls.Add(ExtendSelectedEvents_numM);
+                ExtendSelectedEvents_form.Controls.Add(ExtendSelectedEvents_numS);
+                ExtendSelectedEvents_form.Controls.Add(ExtendSelectedEvents_numF);
+                ExtendSelectedEvents_rdoTime.CheckedChanged += (ExtendSelectedEvents_s, ExtendSelectedEvents_e) =>
                 {
-                    bool enabled = rdoTime.Checked;
-                    numH.Enabled = numM.Enabled = numS.Enabled = numF.Enabled = enabled;
+                    bool ExtendSelectedEvents_s_enabled = ExtendSelectedEvents_rdoTime.Checked;
+                    ExtendSelectedEvents_numH.Enabled = ExtendSelectedEvents_numM.Enabled = ExtendSelectedEvents_numS.Enabled = ExtendSelectedEvents_numF.Enabled = ExtendSelectedEvents_s_enabled;
                 };
-                Button btnOK = new Button() { Text = "OK", Location = new Point(100, 215), Size = new Size(80, 30), DialogResult = DialogResult.OK };
-                Button btnCancel = new Button() { Text = "Cancel", Location = new Point(200, 215), Size = new Size(80, 30), DialogResult = DialogResult.Cancel };
-                form.Controls.Add(btnOK);
-                form.Controls.Add(btnCancel);
-                form.AcceptButton = btnOK;
-                form.CancelButton = btnCancel;
+                Button ExtendSelectedEvents_btnOK = new Button() { Text = "OK", Location = new Point(100, 215), Size = new Size(80, 30), DialogResult = DialogResult.OK };
+                Button ExtendSelectedEvents_btnCancel = new Button() { Text = "Cancel", Location = new Point(200, 215), Size = new Size(80, 30), DialogResult = DialogResult.Cancel };
+                ExtendSelectedEvents_form.Controls.Add(ExtendSelectedEvents_btnOK);
+                ExtendSelectedEvents_form.Controls.Add(ExtendSelectedEvents_btnCancel);
+                ExtendSelectedEvents_form.AcceptButton = ExtendSelectedEvents_btnOK;
+                ExtendSelectedEvents_form.CancelButton = ExtendSelectedEvents_btnCancel;
 
-                if (form.ShowDialog() != DialogResult.OK)
+                if (ExtendSelectedEvents_form.ShowDialog() != DialogResult.OK)
                     return;
 
                 // Create temporary marker if using custom timecode
@@ -519,29 +519,29 @@ namespace VEGASMinitools
                 bool tempMarkerCreated = false;
                 Timecode specifiedTimecode = null;
                 
-                if (rdoTime.Checked)
+                if (ExtendSelectedEvents_rdoTime.Checked)
                 {
                     // Get frame rate from project
-                    double frameRate = vegas.Project.Video.FrameRate;
+                    double frameRate = ExtendSelectedEvents_vegas.Project.Video.FrameRate;
                     
                     // Convert HH:MM:SS:FF to timecode
-                    double totalSec = (double)numH.Value * 3600.0
-                                    + (double)numM.Value * 60.0
-                                    + (double)numS.Value
-                                    + (double)numF.Value / frameRate;
+                    double totalSec = (double)ExtendSelectedEvents_numH.Value * 3600.0
+                                    + (double)ExtendSelectedEvents_numM.Value * 60.0
+                                    + (double)ExtendSelectedEvents_numS.Value
+                                    + (double)ExtendSelectedEvents_numF.Value / frameRate;
                     specifiedTimecode = Timecode.FromSeconds(totalSec);
                     
                     // Try to create temporary marker at specified timecode for snapping
                     try
                     {
                         tempMarker = new Marker(specifiedTimecode, "TEMP_EXTEND_MARKER");
-                        vegas.Project.Markers.Add(tempMarker);
+                        ExtendSelectedEvents_vegas.Project.Markers.Add(tempMarker);
                         tempMarkerCreated = true;
                         
                         // Try to refresh timeline to show the marker
                         try
                         {
-                            vegas.UpdateUI();
+                            ExtendSelectedEvents_vegas.UpdateUI();
                         }
                         catch
                         {
@@ -557,21 +557,21 @@ namespace VEGASMinitools
                     }
                 }
 
-                foreach (Track track in vegas.Project.Tracks)
+                foreach (Track ExtendSelectedEvents_track in ExtendSelectedEvents_vegas.Project.Tracks)
                 {
-                    foreach (TrackEvent evnt in track.Events)
+                    foreach (TrackEvent ExtendSelectedEvents_evnt in ExtendSelectedEvents_track.Events)
                     {
-                        if (!evnt.Selected)
+                        if (!ExtendSelectedEvents_evnt.Selected)
                             continue;
 
-                        Timecode targetTime = evnt.Start + evnt.Length;
+                        Timecode targetTime = ExtendSelectedEvents_evnt.Start + ExtendSelectedEvents_evnt.Length;
 
-                        if (rdoCursor.Checked)
+                        if (ExtendSelectedEvents_rdoCursor.Checked)
                         {
                             // Cursor position
-                            targetTime = vegas.Transport.CursorPosition;
+                            targetTime = ExtendSelectedEvents_vegas.Transport.CursorPosition;
                         }
-                        else if (rdoTime.Checked)
+                        else if (ExtendSelectedEvents_rdoTime.Checked)
                         {
                             // Custom timecode - use temporary marker if available
                             if (tempMarkerCreated && tempMarker != null)
@@ -584,50 +584,50 @@ namespace VEGASMinitools
                                 targetTime = specifiedTimecode;
                             }
                         }
-                        else if (rdoMarker.Checked)
+                        else if (ExtendSelectedEvents_rdoMarker.Checked)
                         {
                             // Next marker
-                            bool markerFound = false;
+                            bool ExtendSelectedEvents_markerFound = false;
 
-                            foreach (Marker marker in vegas.Project.Markers)
+                            foreach (Marker ExtendSelectedEvents_marker in ExtendSelectedEvents_vegas.Project.Markers)
                             {
-                                if (marker.Position > evnt.End)
+                                if (ExtendSelectedEvents_marker.Position > ExtendSelectedEvents_evnt.End)
                                 {
-                                    targetTime = marker.Position;
-                                    markerFound = true;
+                                    targetTime = ExtendSelectedEvents_marker.Position;
+                                    ExtendSelectedEvents_markerFound = true;
                                     break;
                                 }
                             }
 
-                            if (!markerFound)
+                            if (!ExtendSelectedEvents_markerFound)
                             {
                                 continue; // Skip this event if no marker found
                             }
                         }
-                        else if (rdoEvent.Checked)
+                        else if (ExtendSelectedEvents_rdoEvent.Checked)
                         {
                             // Next event on same track
-                            bool eventFound = false;
-                            foreach (TrackEvent nextEvent in track.Events)
+                            bool ExtendSelectedEvents_eventFound = false;
+                            foreach (TrackEvent ExtendSelectedEvents_nextEvent in ExtendSelectedEvents_track.Events)
                             {
-                                if (nextEvent.Start > evnt.Start)
+                                if (ExtendSelectedEvents_nextEvent.Start > ExtendSelectedEvents_evnt.Start)
                                 {
-                                    targetTime = nextEvent.Start;
-                                    eventFound = true;
+                                    targetTime = ExtendSelectedEvents_nextEvent.Start;
+                                    ExtendSelectedEvents_eventFound = true;
                                     break;
                                 }
                             }
 
-                            if (!eventFound)
+                            if (!ExtendSelectedEvents_eventFound)
                             {
                                 continue; // Skip this event if no next event found
                             }
                         }
 
-                        Timecode newLength = targetTime - evnt.Start;
+                        Timecode ExtendSelectedEvents_newLength = targetTime - ExtendSelectedEvents_evnt.Start;
 
-                        if (newLength > evnt.Length)
-                            evnt.Length = newLength;
+                        if (ExtendSelectedEvents_newLength > ExtendSelectedEvents_evnt.Length)
+                            ExtendSelectedEvents_evnt.Length = ExtendSelectedEvents_newLength;
                     }
                 }
 
@@ -636,7 +636,7 @@ namespace VEGASMinitools
                 {
                     try
                     {
-                        vegas.Project.Markers.Remove(tempMarker);
+                        ExtendSelectedEvents_vegas.Project.Markers.Remove(tempMarker);
                     }
                     catch
                     {
@@ -644,7 +644,7 @@ namespace VEGASMinitools
                         try
                         {
                             List<Marker> markersToRemove = new List<Marker>();
-                            foreach (Marker marker in vegas.Project.Markers)
+                            foreach (Marker marker in ExtendSelectedEvents_vegas.Project.Markers)
                             {
                                 if (marker.Label != null && marker.Label.StartsWith("TEMP_EXTEND_MARKER"))
                                 {
@@ -653,7 +653,7 @@ namespace VEGASMinitools
                             }
                             foreach (Marker markerToRemove in markersToRemove)
                             {
-                                vegas.Project.Markers.Remove(markerToRemove);
+                                ExtendSelectedEvents_vegas.Project.Markers.Remove(markerToRemove);
                             }
                         }
                         catch
@@ -666,7 +666,7 @@ namespace VEGASMinitools
                     // Update timeline after removing marker
                     try
                     {
-                        vegas.UpdateUI();
+                        ExtendSelectedEvents_vegas.UpdateUI();
                     }
                     catch
                     {
@@ -679,7 +679,7 @@ namespace VEGASMinitools
                     // Even if no marker to remove, update UI to ensure timeline is refreshed
                     try
                     {
-                        vegas.UpdateUI();
+                        ExtendSelectedEvents_vegas.UpdateUI();
                     }
                     catch
                     {
@@ -694,9 +694,9 @@ namespace VEGASMinitools
             }
         }
 
-        internal static bool IsValidValue(double value)
+        internal static bool IsValidValue(double IsValidValue_value)
         {
-            return value > 0;
+            return IsValidValue_value > 0;
         }
 
         #region Component Designer generated code

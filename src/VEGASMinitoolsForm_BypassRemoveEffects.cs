@@ -9,13 +9,13 @@ namespace VEGASMinitools
         /// Flips Bypass on each effect, so effects that were mixed stay mixed. The undo entry
         /// shares its label with the remove action.
         /// </summary>
-        private void BypassVideoEffects(Vegas vegas)
+        private void BypassVideoEffects(Vegas BypassVideoEffects_vegas)
         {
-            VideoEvent[] selectedEvents = GetSelectedVideoEvents(vegas);
+            VideoEvent[] BypassVideoEffects_selectedEvents = GetSelectedVideoEvents(BypassVideoEffects_vegas);
 
-            using (new UndoBlock(vegas.Project, "Remove Video Effects"))
+            using (new UndoBlock(BypassVideoEffects_vegas.Project, "Remove Video Effects"))
             {
-                foreach (VideoEvent videoEvent in selectedEvents)
+                foreach (VideoEvent videoEvent in BypassVideoEffects_selectedEvents)
                 {
                     ToggleEventEffectBypass(videoEvent);
                 }
@@ -33,14 +33,14 @@ namespace VEGASMinitools
             }
         }
 
-        private void RemoveVideoEffects(Vegas vegas)
+        private void RemoveVideoEffects(Vegas RemoveVideoEffects_vegas)
         {
-            VideoEvent[] selectedEvents = GetSelectedVideoEvents(vegas);
+            VideoEvent[] RemoveVideoEffects_selectedEvents = GetSelectedVideoEvents(RemoveVideoEffects_vegas);
 
             // All removals form one undo step, so a single undo restores every event.
-            using (new UndoBlock(vegas.Project, "Remove Video Effects"))
+            using (new UndoBlock(RemoveVideoEffects_vegas.Project, "Remove Video Effects"))
             {
-                foreach (VideoEvent videoEvent in selectedEvents)
+                foreach (VideoEvent videoEvent in RemoveVideoEffects_selectedEvents)
                 {
                     ClearEventEffects(videoEvent);
                 }

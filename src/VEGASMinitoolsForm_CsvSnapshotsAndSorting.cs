@@ -11,7 +11,7 @@ namespace VEGASMinitools
 {
     public partial class VEGASMinitoolsForm : UserControl
     {
-        internal static void ImportMarkersFromCsv(Vegas vegas)
+        internal static void ImportMarkersFromCsv(Vegas ImportMarkersFromCSV_vegas)
         {
             using (OpenFileDialog openFileDialog = new OpenFileDialog())
             {
@@ -63,7 +63,7 @@ namespace VEGASMinitools
                                 if (type.Equals("Marker", StringComparison.OrdinalIgnoreCase))
                                 {
                                     Marker marker = new Marker(start, label);
-                                    vegas.Project.Markers.Add(marker);
+                                    ImportMarkersFromCSV_vegas.Project.Markers.Add(marker);
                                     markerCount++;
                                 }
                                 else if (type.Equals("Region", StringComparison.OrdinalIgnoreCase))
@@ -72,12 +72,12 @@ namespace VEGASMinitools
                                     // hold anything.
                                     Timecode end = Timecode.FromString(endStr);
                                     ScriptPortal.Vegas.Region region = new ScriptPortal.Vegas.Region(start, end, label);
-                                    vegas.Project.Regions.Add(region);
+                                    ImportMarkersFromCSV_vegas.Project.Regions.Add(region);
                                     regionCount++;
                                 }
                             }
 
-                            vegas.UpdateUI();
+                            ImportMarkersFromCSV_vegas.UpdateUI();
                             MessageBox.Show(string.Format("Successfully imported {0} markers and {1} regions.", markerCount, regionCount),
                                             "Done", MessageBoxButtons.OK, MessageBoxIcon.Information);
                         }
@@ -123,11 +123,11 @@ namespace VEGASMinitools
 
             return fields.ToArray();
         }
-        internal static void AlignSelectedEventEnds(Vegas vegas)
+        internal static void AlignSelectedEventEnds(Vegas ParallelEvents_vegas)
 {
     Dictionary<Track, TrackEvent> selectedBottomEvents = new Dictionary<Track, TrackEvent>();
 
-    foreach (Track track in vegas.Project.Tracks)
+    foreach (Track track in ParallelEvents_vegas.Project.Tracks)
     {
         TrackEvent bottomMostSelectedEvent = null;
 
@@ -163,7 +163,7 @@ namespace VEGASMinitools
         // already ends furthest keeps its length.
         mEvent.Length = targetEnd - mEvent.Start;
     }
-    vegas.UpdateUI();
+    ParallelEvents_vegas.UpdateUI();
 
 }
         
@@ -189,14 +189,14 @@ namespace VEGASMinitools
 
         }
         
-private void SortPortraitEvents(Vegas vegas)
+private void SortPortraitEvents(Vegas SortPortraitEvents_vegas)
 
 {
   List<TrackEvent> portraitEvents = new List<TrackEvent>();
   List<TrackEvent> squareEvents = new List<TrackEvent>();
 
   // find portrait resolution and square resolution events
-  foreach (Track track in vegas.Project.Tracks)
+  foreach (Track track in SortPortraitEvents_vegas.Project.Tracks)
   {
     foreach (TrackEvent trackEvent in track.Events)
     {
@@ -224,18 +224,18 @@ private void SortPortraitEvents(Vegas vegas)
   // with a null track.
   if (portraitEvents.Count > 0)
   {
-    portraitTrack = vegas.Project.AddVideoTrack(); // Created at the top
+    portraitTrack = SortPortraitEvents_vegas.Project.AddVideoTrack(); // Created at the top
     portraitTrack.Name = "Portrait Events";
   }
   if (squareEvents.Count > 0)
   {
-    squareTrack = vegas.Project.AddVideoTrack(); // Created at the top
+    squareTrack = SortPortraitEvents_vegas.Project.AddVideoTrack(); // Created at the top
     squareTrack.Name = "Square Events";
   }
 
   // Clear the selection before copying. After that, only the originals marked below are selected,
   // and those are the only events the delete removes.
-  DeselectEvents(vegas);
+  DeselectEvents(SortPortraitEvents_vegas);
 
   // Copy events
   foreach (TrackEvent trackEvent in portraitEvents)
@@ -253,7 +253,7 @@ private void SortPortraitEvents(Vegas vegas)
   }
 
   // Delete selected events
-  DeleteSelectedEvents(vegas);
+  DeleteSelectedEvents(SortPortraitEvents_vegas);
 }
 
         internal static bool IsPortraitResolution(TrackEvent trackEvent)
@@ -280,12 +280,12 @@ private void SortPortraitEvents(Vegas vegas)
             return false;
         }
 
-        private void SortImageEvents(Vegas vegas)
+        private void SortImageEvents(Vegas SortImageEvents_vegas)
         {
             List<TrackEvent> imageEvents = new List<TrackEvent>();
 
             // find Image Events
-            foreach (Track track in vegas.Project.Tracks)
+            foreach (Track track in SortImageEvents_vegas.Project.Tracks)
             {
                 foreach (TrackEvent trackEvent in track.Events)
                 {
@@ -306,12 +306,12 @@ private void SortPortraitEvents(Vegas vegas)
 
             if (imageEvents.Count > 0)
             {
-                picturesTrack = vegas.Project.AddVideoTrack(); // Created at the top
+                picturesTrack = SortImageEvents_vegas.Project.AddVideoTrack(); // Created at the top
                 picturesTrack.Name = "Pictures";
             }
 
             // Deselect first so the selection afterwards marks exactly the image originals.
-            DeselectEvents(vegas);
+            DeselectEvents(SortImageEvents_vegas);
 
             // Copying image events
             foreach (TrackEvent trackEvent in imageEvents)
@@ -321,7 +321,7 @@ private void SortPortraitEvents(Vegas vegas)
             }
 
             // Keep selected audio events
-            foreach (Track track in vegas.Project.Tracks)
+            foreach (Track track in SortImageEvents_vegas.Project.Tracks)
             {
                 foreach (TrackEvent trackEvent in track.Events)
                 {
@@ -345,31 +345,31 @@ private void SortPortraitEvents(Vegas vegas)
             }
 
             // Delete selected events
-            DeleteSelectedEvents(vegas);
+            DeleteSelectedEvents(SortImageEvents_vegas);
         }
         
-        internal static bool IsImageEvent(TrackEvent trackEvent)
+        internal static bool IsImageEvent(TrackEvent SortImageEvents_IsImageEvent_trackEvent)
         {
             // Detection goes only by file extension (.jpg, .jpeg or .png, in any case). Other
             // still-image formats stay where they are.
-            return trackEvent.MediaType == MediaType.Video 
-            && (trackEvent.ActiveTake.MediaPath.EndsWith(".jpg", StringComparison.OrdinalIgnoreCase) 
-                || trackEvent.ActiveTake.MediaPath.EndsWith(".png", StringComparison.OrdinalIgnoreCase) 
-                    || trackEvent.ActiveTake.MediaPath.EndsWith(".jpeg", StringComparison.OrdinalIgnoreCase));
+            return SortImageEvents_IsImageEvent_trackEvent.MediaType == MediaType.Video 
+            && (SortImageEvents_IsImageEvent_trackEvent.ActiveTake.MediaPath.EndsWith(".jpg", StringComparison.OrdinalIgnoreCase) 
+                || SortImageEvents_IsImageEvent_trackEvent.ActiveTake.MediaPath.EndsWith(".png", StringComparison.OrdinalIgnoreCase) 
+                    || SortImageEvents_IsImageEvent_trackEvent.ActiveTake.MediaPath.EndsWith(".jpeg", StringComparison.OrdinalIgnoreCase));
                   
         }
 
-        private void SnapshotsAtMarkers(Vegas vegas)
+        private void SnapshotsAtMarkers(Vegas SnapshotsAtMarkers_vegas)
         {
             try
             {
                 // Check if the project is saved
-                if (string.IsNullOrEmpty(vegas.Project.FilePath))
+                if (string.IsNullOrEmpty(SnapshotsAtMarkers_vegas.Project.FilePath))
                 {
                     DialogResult saveProject = MessageBox.Show("The project is not saved. Do you want to save it now?", "Save Project", MessageBoxButtons.YesNo, MessageBoxIcon.Question);
                     if (saveProject == DialogResult.Yes)
                     {
-                        vegas.SaveProject();
+                        SnapshotsAtMarkers_vegas.SaveProject();
                     }
                     else
                     {
@@ -377,14 +377,14 @@ private void SortPortraitEvents(Vegas vegas)
                     }
                 }
             
-                if (!SaveSnapshots(vegas)) return;
+                if (!SaveSnapshots(SnapshotsAtMarkers_vegas)) return;
                 DialogResult snap = MessageBox.Show("Snapshots saved successfully. Do you want to import them into the project?", "Import Snapshots", MessageBoxButtons.YesNo, MessageBoxIcon.Question);
                 if (snap == DialogResult.Yes)
                 {
-                    AddSnapshotsBin(vegas);
+                    AddSnapshotsBin(SnapshotsAtMarkers_vegas);
                     // AddSnapshotsBin sets the snapshotsBin field, so it must run before this call
                     // reads it.
-                    ImportSnapshots(vegas, snapshotsBin);
+                    ImportSnapshots(SnapshotsAtMarkers_vegas, snapshotsBin);
                 }
             }
             catch (Exception ex)
@@ -567,27 +567,27 @@ private void SortPortraitEvents(Vegas vegas)
                 return false;
             }
         }
-        internal static void RegionsToMarkers(Vegas vegas)
+        internal static void RegionsToMarkers(Vegas RegionsToMarkers_vegas)
         {
             try
             {
-                if (vegas == null)
+                if (RegionsToMarkers_vegas == null)
                 {
-                    throw new ArgumentNullException("vegas", "Vegas object cannot be null.");
+                    throw new ArgumentNullException("RegionsToMarkers_vegas", "Vegas object cannot be null.");
                 }
             
                 List<ScriptPortal.Vegas.Region> convertedRegions = new List<ScriptPortal.Vegas.Region>();
-                foreach (ScriptPortal.Vegas.Region region in vegas.Project.Regions)
+                foreach (ScriptPortal.Vegas.Region region in RegionsToMarkers_vegas.Project.Regions)
                 {
                     try
                     {
                         Marker markerStart = new Marker(region.Position, region.Label + " (Start)");
-                        vegas.Project.Markers.Add(markerStart);
+                        RegionsToMarkers_vegas.Project.Markers.Add(markerStart);
 
                         // The end marker goes at Position + Length. For example, a region at 5s
                         // lasting 3s gives markers at 5s and 8s.
                         Marker markerEnd = new Marker(region.Position + region.Length, region.Label + " (End)");
-                        vegas.Project.Markers.Add(markerEnd);
+                        RegionsToMarkers_vegas.Project.Markers.Add(markerEnd);
                         convertedRegions.Add(region);
                     }
                     catch (Exception ex)
@@ -600,7 +600,7 @@ private void SortPortraitEvents(Vegas vegas)
                 {
                     // Only the regions whose markers were both added are removed after the loop; a
                     // region whose markers failed stays.
-                    foreach (ScriptPortal.Vegas.Region region in convertedRegions) vegas.Project.Regions.Remove(region);
+                    foreach (ScriptPortal.Vegas.Region region in convertedRegions) RegionsToMarkers_vegas.Project.Regions.Remove(region);
                 }
                 catch (Exception ex)
                 {
@@ -613,25 +613,25 @@ private void SortPortraitEvents(Vegas vegas)
             }
         }
         
-        private void CreateTextAtMarkers(Vegas vegas)
+        private void CreateTextAtMarkers(Vegas CreateTextAtMarkers_vegas)
         {
-            bool projectHasAudio = vegas.Project.Tracks.Any(track => track.IsAudio());
-            PlugInNode textGenerator = vegas.Generators.GetChildByName("Titles & Text");
+            bool projectHasAudio = CreateTextAtMarkers_vegas.Project.Tracks.Any(CreateTextAtMarkers_track => CreateTextAtMarkers_track.IsAudio());
+            PlugInNode textGenerator = CreateTextAtMarkers_vegas.Generators.GetChildByName("Titles & Text");
             if (textGenerator == null)
             {
                 MessageBox.Show("Text generator plug-in not found.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;
             }
 
-            VideoTrack newTrack = vegas.Project.AddVideoTrack();
+            VideoTrack newTrack = CreateTextAtMarkers_vegas.Project.AddVideoTrack();
             int textEventCount = 0;
 
             // Marker lengths come from the order of this list. Each text event runs until the next
             // marker in the list.
-            List<Marker> markers = vegas.Project.Markers.ToList();
+            List<Marker> markers = CreateTextAtMarkers_vegas.Project.Markers.ToList();
 
             // The length is captured once, so the events added in the loop do not change it.
-            Timecode projectLength = vegas.Project.Length;
+            Timecode projectLength = CreateTextAtMarkers_vegas.Project.Length;
 
             for (int i = 0; i < markers.Count; i++)
             {
@@ -662,16 +662,16 @@ private void SortPortraitEvents(Vegas vegas)
                 textEventCount++;
             }
 
-            vegas.UpdateUI();
+            CreateTextAtMarkers_vegas.UpdateUI();
             MessageBox.Show(string.Format("Added {0} text events successfully!", textEventCount), "Information", MessageBoxButtons.OK, MessageBoxIcon.Information);
             
             if (projectHasAudio && textEventCount == 0)
             {
-                vegas.Project.AddVideoTrack();
+                CreateTextAtMarkers_vegas.Project.AddVideoTrack();
             }
             
-            MatchEventLength(vegas);
-            vegas.UpdateUI();
+            MatchEventLength(CreateTextAtMarkers_vegas);
+            CreateTextAtMarkers_vegas.UpdateUI();
         }
 
         internal static double AskDistanceSeconds()
@@ -746,11 +746,11 @@ private void SortPortraitEvents(Vegas vegas)
             }
         }
 
-        private void AddGapsToTracks(Vegas vegas)
+        private void AddGapsToTracks(Vegas AddGaps_vegas)
         {
             try
             {
-                List<TrackEvent> events = GetSelectedEvents(vegas);
+                List<TrackEvent> events = GetSelectedEvents(AddGaps_vegas);
                 // Selected events are only checked for presence. The gap is then applied to every
                 // track in the project.
                 if (events == null || events.Count == 0)
@@ -769,7 +769,7 @@ private void SortPortraitEvents(Vegas vegas)
 
                 Timecode spaceAmount = Timecode.FromSeconds(gapSeconds);
 
-                foreach (Track track in vegas.Project.Tracks)
+                foreach (Track track in AddGaps_vegas.Project.Tracks)
                 {
                     // Each track is handled separately, so an error in one track is reported and
                     // the rest still get their gaps.

@@ -16,7 +16,7 @@ namespace VEGASMinitools
         /// </summary>
         private struct SmartTrackCondenseState
         {
-            public Vegas vegas;
+            public Vegas SmartTrackCondense_vegas;
         }
 
         // Helper methods
@@ -131,14 +131,14 @@ namespace VEGASMinitools
         /// forming one unit. It shuffles the units and lays them end to end from the start of the
         /// first unit found.
         /// </summary>
-        static void ShuffleSelectedEventGroups(Vegas vegas)
+        static void ShuffleSelectedEventGroups(Vegas ShuffleEvents_vegas)
         {
             try
             {
                 List<List<TrackEvent>> selectedEvents = new List<List<TrackEvent>>();
                 List<Timecode> eventPositions = new List<Timecode>();
 
-                foreach (Track track in vegas.Project.Tracks)
+                foreach (Track track in ShuffleEvents_vegas.Project.Tracks)
                 {
                     foreach (TrackEvent evt in track.Events)
                     {
@@ -241,7 +241,7 @@ namespace VEGASMinitools
         /// Cuts every event at every event boundary so overlapping parts become separate events,
         /// then mutes and deletes the pieces that are hidden and removes tracks left empty.
         /// </summary>
-        private void DeleteHiddenEvents(Vegas vegas)
+        private void DeleteHiddenEvents(Vegas DeleteHiddenEvents_vegas)
         {
             // These fields carry the dialog's choice into MuteHiddenEvents below, so they are
             // reset on every run.
@@ -272,7 +272,7 @@ namespace VEGASMinitools
                     AutoSize = true
                 };
 
-                CheckedListBox chkTracks = new CheckedListBox()
+                CheckedListBox DeleteHiddenEvents_chkTracks = new CheckedListBox()
                 {
                     Location = new System.Drawing.Point(40, 80),
                     Size = new System.Drawing.Size(320, 140),
@@ -280,33 +280,33 @@ namespace VEGASMinitools
                     CheckOnClick = true
                 };
 
-                rbSelected.CheckedChanged += (s, e) => chkTracks.Enabled = rbSelected.Checked;
+                rbSelected.CheckedChanged += (DeleteHiddenEvents_s, DeleteHiddenEvents_e) => DeleteHiddenEvents_chkTracks.Enabled = rbSelected.Checked;
 
                 // Populate tracks
-                foreach (Track track in vegas.Project.Tracks)
+                foreach (Track track in DeleteHiddenEvents_vegas.Project.Tracks)
                 {
                     if (track.IsVideo())
                     {
                         // The displayed fallback name is 1-based, but the prefix before the colon
                         // is the 0-based index that gets parsed back later.
                         string trackName = string.IsNullOrEmpty(track.Name) ? $"Track {track.Index + 1}" : track.Name;
-                        int itemIndex = chkTracks.Items.Add($"{track.Index}: {trackName}");
+                        int itemIndex = DeleteHiddenEvents_chkTracks.Items.Add($"{track.Index}: {trackName}");
                         if (track.Selected)
                         {
-                            chkTracks.SetItemChecked(itemIndex, true);
+                            DeleteHiddenEvents_chkTracks.SetItemChecked(itemIndex, true);
                         }
                     }
                 }
 
                 // OK and Cancel buttons
-                Button okButton = new Button()
+                Button DeleteHiddenEvents_okButton = new Button()
                 {
                     Text = "OK",
                     Location = new System.Drawing.Point(190, 250),
                     DialogResult = DialogResult.OK
                 };
 
-                Button cancelButton = new Button()
+                Button DeleteHiddenEvents_cancelButton = new Button()
                 {
                     Text = "Cancel",
                     Location = new System.Drawing.Point(280, 250),
@@ -315,12 +315,12 @@ namespace VEGASMinitools
 
                 optionsForm.Controls.Add(rbFullProject);
                 optionsForm.Controls.Add(rbSelected);
-                optionsForm.Controls.Add(chkTracks);
-                optionsForm.Controls.Add(okButton);
-                optionsForm.Controls.Add(cancelButton);
+                optionsForm.Controls.Add(DeleteHiddenEvents_chkTracks);
+                optionsForm.Controls.Add(DeleteHiddenEvents_okButton);
+                optionsForm.Controls.Add(DeleteHiddenEvents_cancelButton);
 
-                optionsForm.AcceptButton = okButton;
-                optionsForm.CancelButton = cancelButton;
+                optionsForm.AcceptButton = DeleteHiddenEvents_okButton;
+                optionsForm.CancelButton = DeleteHiddenEvents_cancelButton;
 
                 if (optionsForm.ShowDialog() == DialogResult.OK)
                 {
@@ -328,12 +328,12 @@ namespace VEGASMinitools
 
                     if (!processFullProject)
                     {
-                        foreach (string itemText in chkTracks.CheckedItems)
+                        foreach (string itemText in DeleteHiddenEvents_chkTracks.CheckedItems)
                         {
                             // Only the text before the first colon is parsed, so a track name
                             // containing colons does not affect the index.
                             int trackIndex = int.Parse(itemText.Split(':')[0]);
-                            selectedTracks.Add(vegas.Project.Tracks[trackIndex]);
+                            selectedTracks.Add(DeleteHiddenEvents_vegas.Project.Tracks[trackIndex]);
                         }
 
                         // Check if no tracks were selected
@@ -358,38 +358,38 @@ namespace VEGASMinitools
                 if (processFullProject)
                 {
                     // Full project processing (all tracks)
-                    SelectAllEvents(vegas);
+                    SelectAllEvents(DeleteHiddenEvents_vegas);
                     // Markers at both the starts and the ends of events are needed so that every
                     // region where one event covers another becomes its own piece after the split.
-                    AddMarkersToEventStart(vegas);
-                    AddMarkersToEventEnd(vegas);
-                    SplitAtMarkersHelper(vegas);
+                    AddMarkersToEventStart(DeleteHiddenEvents_vegas);
+                    AddMarkersToEventEnd(DeleteHiddenEvents_vegas);
+                    SplitAtMarkersHelper(DeleteHiddenEvents_vegas);
                 }
                 else
                 {
                     // Selected tracks processing
-                    DeselectAllEvents(vegas);
-                    SelectEventsOnTracks(vegas, selectedTracks);
-                    AddMarkersToEventStart(vegas);
-                    AddMarkersToEventEnd(vegas);
+                    DeselectAllEvents(DeleteHiddenEvents_vegas);
+                    SelectEventsOnTracks(DeleteHiddenEvents_vegas, selectedTracks);
+                    AddMarkersToEventStart(DeleteHiddenEvents_vegas);
+                    AddMarkersToEventEnd(DeleteHiddenEvents_vegas);
                     // Everything is selected again before splitting, so the cut points from the
                     // chosen tracks also divide events on other tracks.
-                    SelectAllEvents(vegas);
-                    SplitAtMarkersHelper(vegas);
+                    SelectAllEvents(DeleteHiddenEvents_vegas);
+                    SplitAtMarkersHelper(DeleteHiddenEvents_vegas);
                 }
 
                 // The markers were only cut points. Clearing them removes every project marker,
                 // including any that existed before the run.
-                vegas.Project.Markers.Clear();
+                DeleteHiddenEvents_vegas.Project.Markers.Clear();
 
-                MuteHiddenEvents(vegas, processFullProject, selectedTracks);
+                MuteHiddenEvents(DeleteHiddenEvents_vegas, processFullProject, selectedTracks);
                 // Hidden pieces are muted first and then deleted by mute state, so the deletion
                 // step only acts on what MuteHiddenEvents flagged.
-                DeleteMutedEvents(vegas);
+                DeleteMutedEvents(DeleteHiddenEvents_vegas);
 
-                DeleteEmptyTracks(vegas);
+                DeleteEmptyTracks(DeleteHiddenEvents_vegas);
 
-                vegas.UpdateUI();
+                DeleteHiddenEvents_vegas.UpdateUI();
             }
             catch (Exception ex)
             {
@@ -433,12 +433,12 @@ namespace VEGASMinitools
         /// Removes selected, unlocked audio events after confirmation, then cleans up empty tracks.
         /// Locked events are counted in the initial check but are never deleted.
         /// </summary>
-        private void DeleteSelectedAudioEvents(Vegas vegas)
+        private void DeleteSelectedAudioEvents(Vegas DeleteAudioEvents_vegas)
         {
             bool hasSelectedAudio = false;
 
             // Check if there are any selected audio events
-            foreach (Track track in vegas.Project.Tracks)
+            foreach (Track track in DeleteAudioEvents_vegas.Project.Tracks)
             {
                 foreach (TrackEvent evt in track.Events)
                 {
@@ -474,7 +474,7 @@ namespace VEGASMinitools
             int deletedCount = 0;
 
             // Delete selected and unlocked audio events
-            foreach (Track track in vegas.Project.Tracks)
+            foreach (Track track in DeleteAudioEvents_vegas.Project.Tracks)
             {
                 // Events are collected first and removed afterward, because removing from
                 // track.Events while enumerating it would invalidate the loop.
@@ -494,9 +494,9 @@ namespace VEGASMinitools
                     deletedCount++;
                 }
 
-                DeleteEmptyTracks(vegas);
-                RemoveEmptyAudioTracks(vegas);
-                vegas.UpdateUI();
+                DeleteEmptyTracks(DeleteAudioEvents_vegas);
+                RemoveEmptyAudioTracks(DeleteAudioEvents_vegas);
+                DeleteAudioEvents_vegas.UpdateUI();
             }
 
             string message = "Deleted " + deletedCount.ToString() + " selected audio events along with empty tracks";
@@ -507,11 +507,11 @@ namespace VEGASMinitools
         /// Deletes selected events whose length is at or below a whole-second limit taken from the
         /// user. Cancelling the prompt returns -1, which is rejected here.
         /// </summary>
-        private void DeleteEventsShorterThanLimit(Vegas vegas)
+        private void DeleteEventsShorterThanLimit(Vegas DeleteEventsByLength_vegas)
         {
             try
             {
-                List<TrackEvent> selectedEvents = GetSelectedEvents(vegas);
+                List<TrackEvent> selectedEvents = GetSelectedEvents(DeleteEventsByLength_vegas);
                 if (selectedEvents == null || selectedEvents.Count == 0)
                 {
                     MessageBox.Show("No events selected.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -526,7 +526,7 @@ namespace VEGASMinitools
                 }
 
                 int selectedCount = 0;
-                foreach (Track track in vegas.Project.Tracks)
+                foreach (Track track in DeleteEventsByLength_vegas.Project.Tracks)
                 {
                     foreach (TrackEvent evt in track.Events)
                     {
@@ -541,7 +541,7 @@ namespace VEGASMinitools
                     return;
                 }
 
-                foreach (Track track in vegas.Project.Tracks)
+                foreach (Track track in DeleteEventsByLength_vegas.Project.Tracks)
                 {
                     List<TrackEvent> toDelete = new List<TrackEvent>();
                     foreach (TrackEvent evt in track.Events)
@@ -639,10 +639,10 @@ namespace VEGASMinitools
         /// Tracks are collected first and then removed, so the Tracks collection is not changed
         /// while it is being enumerated.
         /// </summary>
-        static void DeleteMuteTracks(Vegas vegas)
+        static void DeleteMuteTracks(Vegas DeleteMuteTracks_vegas)
         {
             List<Track> tracksToRemove = new List<Track>();
-            foreach (Track track in vegas.Project.Tracks)
+            foreach (Track track in DeleteMuteTracks_vegas.Project.Tracks)
             {
                 if (track.Mute)
                 {
@@ -652,7 +652,7 @@ namespace VEGASMinitools
 
             foreach (Track track in tracksToRemove)
             {
-                vegas.Project.Tracks.Remove(track);
+                DeleteMuteTracks_vegas.Project.Tracks.Remove(track);
             }
         }
 
@@ -660,11 +660,11 @@ namespace VEGASMinitools
         /// Splits the track list into zones of consecutive non-adjustment tracks, working from the
         /// bottom, and condenses each zone without moving events across an adjustment track.
         /// </summary>
-        void SmartCondenseTracks(Vegas vegas)
+        void SmartCondenseTracks(Vegas SmartTrackCondense_vegas)
         {
             SmartTrackCondenseState state;
-            state.vegas = vegas;
-            Tracks allTracks = state.vegas.Project.Tracks;
+            state.SmartTrackCondense_vegas = SmartTrackCondense_vegas;
+            Tracks allTracks = state.SmartTrackCondense_vegas.Project.Tracks;
             int idxPZ = allTracks.Count - 1;
             // The loop stops at index 0, so track 0 never starts a zone, although the scan below
             // can extend a zone up to it. For example, with tracks 0–5 and an adjustment track at
@@ -685,7 +685,7 @@ namespace VEGASMinitools
         /* Zone processor – operates on an existing track range          */
         void CondenseZone(int start, int end, ref SmartTrackCondenseState state)
         {
-            Tracks allTracks = state.vegas.Project.Tracks;
+            Tracks allTracks = state.SmartTrackCondense_vegas.Project.Tracks;
             // Sources go from the bottom of the zone upward. The top track of the zone only ever
             // receives events.
             int srcIdx = end;                     // bottom track in this zone
@@ -717,7 +717,7 @@ namespace VEGASMinitools
 
                 /* if source now empty, delete it */
                 if (source.Events.Count == 0)
-                    state.vegas.Project.Tracks.Remove(source);
+                    state.SmartTrackCondense_vegas.Project.Tracks.Remove(source);
                 srcIdx--;
             }
         }
@@ -725,7 +725,7 @@ namespace VEGASMinitools
         /* search upward within [zoneStart .. fromIndex] for clean track */
         Track FindUpperCleanTrack(int fromIndex, int zoneStart, ref SmartTrackCondenseState state)
         {
-            Tracks all = state.vegas.Project.Tracks;
+            Tracks all = state.SmartTrackCondense_vegas.Project.Tracks;
             for (int i = fromIndex; i >= zoneStart; i--)
             {
                 Track t = all[i];
@@ -756,7 +756,7 @@ namespace VEGASMinitools
         /// </summary>
         static bool HasOverlapAboveSource(TrackEvent ev, Track source, ref SmartTrackCondenseState state)
         {
-            Tracks all = state.vegas.Project.Tracks;
+            Tracks all = state.SmartTrackCondense_vegas.Project.Tracks;
             int from = all.IndexOf(source);          // source index
             for (int i = from - 1; i >= 0; i--)                        // every higher track
                 foreach (TrackEvent other in all[i].Events)
@@ -768,11 +768,11 @@ namespace VEGASMinitools
         /// <summary>
         /// Returns true if otherEvent lies entirely within the period of videoEvent.
         /// </summary>
-        static bool IsCoveredBy(TrackEvent videoEvent, TrackEvent otherEvent)
+        static bool IsCoveredBy(TrackEvent IsCovered_videoEvent, TrackEvent IsCovered_otherEvent)
         {
             // The bounds are inclusive, so an event with exactly the same start and end as the
             // other counts as covered.
-            return otherEvent.Start >= videoEvent.Start && otherEvent.End <= videoEvent.End;
+            return IsCovered_otherEvent.Start >= IsCovered_videoEvent.Start && IsCovered_otherEvent.End <= IsCovered_videoEvent.End;
         }
     }
 }

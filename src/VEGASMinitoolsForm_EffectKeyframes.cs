@@ -95,40 +95,40 @@ namespace VEGASMinitools
             }
         }
 
-        private void LoopKeyframes(Vegas vegas)
+        private void LoopKeyframes(Vegas OFXKeysLoop_vegas)
         {
             // A null result means the prompt produced no count, and nothing is changed.
-            int? loops = PromptLoopCount("Loop Effects");
-            if (loops == null) return;
-            int loopsValue = loops.Value;
+            int? OFXKeysLoop_loops = PromptLoopCount("Loop Effects");
+            if (OFXKeysLoop_loops == null) return;
+            int OFXKeysLoop_loopsValue = OFXKeysLoop_loops.Value;
 
-            foreach (Track track in vegas.Project.Tracks)
+            foreach (Track OFXKeysLoop_track in OFXKeysLoop_vegas.Project.Tracks)
             {
-                if (!track.IsVideo()) continue;
-                foreach (VideoEvent evt in track.Events)
+                if (!OFXKeysLoop_track.IsVideo()) continue;
+                foreach (VideoEvent OFXKeysLoop_evt in OFXKeysLoop_track.Events)
                 {
-                    if (!evt.Selected) continue;
-                    double lenMs = evt.Length.ToMilliseconds();
-                    foreach (Effect eff in evt.Effects)
+                    if (!OFXKeysLoop_evt.Selected) continue;
+                    double OFXKeysLoop_lenMs = OFXKeysLoop_evt.Length.ToMilliseconds();
+                    foreach (Effect OFXKeysLoop_eff in OFXKeysLoop_evt.Effects)
                     {
-                        if (eff.PlugIn == null) continue;
-                        if (!eff.PlugIn.IsOFX)
+                        if (OFXKeysLoop_eff.PlugIn == null) continue;
+                        if (!OFXKeysLoop_eff.PlugIn.IsOFX)
                         {
                             // Non-OFX effects take the Keyframes-collection path; the event length
                             // is passed so the final keyframe can be placed exactly at the end.
-                            LoopDxtKeyframes(eff, loopsValue, lenMs, evt.Length);
+                            LoopDxtKeyframes(OFXKeysLoop_eff, OFXKeysLoop_loopsValue, OFXKeysLoop_lenMs, OFXKeysLoop_evt.Length);
                             continue;
                         }
-                        OFXEffect ofx;
-                        try { ofx = eff.OFXEffect; } catch { continue; }
-                        if (ofx == null) continue;
-                        foreach (OFXParameter par in ofx.Parameters)
+                        OFXEffect OFXKeysLoop_ofx;
+                        try { OFXKeysLoop_ofx = OFXKeysLoop_eff.OFXEffect; } catch { continue; }
+                        if (OFXKeysLoop_ofx == null) continue;
+                        foreach (OFXParameter OFXKeysLoop_par in OFXKeysLoop_ofx.Parameters)
                         {
-                            if (!par.IsAnimated) continue;
-                            string parType = par.ParameterType.ToString();
+                            if (!OFXKeysLoop_par.IsAnimated) continue;
+                            string OFXKeysLoop_parType = OFXKeysLoop_par.ParameterType.ToString();
                             // These parameter types are skipped before any keyframes are rebuilt.
-                            if (parType == "Page" || parType == "PushButton" || parType == "Group") continue;
-                            BuildAlternatingKeyframes(par, loopsValue, lenMs, ref _dummyFound);
+                            if (OFXKeysLoop_parType == "Page" || OFXKeysLoop_parType == "PushButton" || OFXKeysLoop_parType == "Group") continue;
+                            BuildAlternatingKeyframes(OFXKeysLoop_par, OFXKeysLoop_loopsValue, OFXKeysLoop_lenMs, ref _dummyFound);
                         }
                     }
                 }

@@ -243,9 +243,9 @@ namespace VEGASMinitools
             }
         }
 
-        void MoveSelectedEvents(Vegas vegas)
+        void MoveSelectedEvents(Vegas MoveSelectedEventsPvt_vegas)
         {
-            List<TrackEvent> selectedEvents = GetSelectedEvents(vegas);
+            List<TrackEvent> selectedEvents = GetSelectedEvents(MoveSelectedEventsPvt_vegas);
             string shift = "0.3";
             double seconds = Convert.ToDouble(shift, System.Globalization.CultureInfo.InvariantCulture);
 

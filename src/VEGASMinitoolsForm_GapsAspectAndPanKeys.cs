@@ -12,27 +12,27 @@ namespace VEGASMinitools
 {
     public partial class VEGASMinitoolsForm : UserControl
 {
-        private void CloseGaps(Vegas vegas)
+        private void CloseGaps(Vegas CloseGaps_vegas)
         {
             try
             {
-                List<TrackEvent> selectedEvents = GetSelectedEvents(vegas);
+                List<TrackEvent> CloseGaps_selectedEvents = GetSelectedEvents(CloseGaps_vegas);
                 // The selection only gates the action. Gaps are then closed on every track, not
                 // just the ones holding selected events.
-                if (selectedEvents == null || selectedEvents.Count == 0)
+                if (CloseGaps_selectedEvents == null || CloseGaps_selectedEvents.Count == 0)
                 {
                     MessageBox.Show("No Event Selected.", "Oops!", MessageBoxButtons.OK, MessageBoxIcon.Error);
                     return;
                 }
 
-                foreach (Track track in vegas.Project.Tracks)
+                foreach (Track CloseGaps_track in CloseGaps_vegas.Project.Tracks)
                 {
-                    CloseGapsInTrack(track);
+                    CloseGapsInTrack(CloseGaps_track);
                 }
             }
-            catch (Exception ex)
+            catch (Exception CloseGaps_ex)
             {
-                MessageBox.Show("An error occurred: " + ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show("An error occurred: " + CloseGaps_ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
 
@@ -158,33 +158,33 @@ namespace VEGASMinitools
                 vegas.Project.Video.FrameRate = fpsValue;
             }
         }
-        private void MatchOutputAspect(Vegas vegas)
+        private void MatchOutputAspect(Vegas MatchOutputAspect_vegas)
         {
             // Use the shared helper for selected events
-            List<TrackEvent> selectedEvents = GetSelectedEvents(vegas);
+            List<TrackEvent> MatchOutputAspect_selectedEvents = GetSelectedEvents(MatchOutputAspect_vegas);
             // Only null is rejected here, so an empty selection goes on. All video events in the
             // project are then used if none are selected.
-            if (selectedEvents == null)
+            if (MatchOutputAspect_selectedEvents == null)
             {
                 MessageBox.Show("No Event Selected.", "Upps!", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;
             }
 
             // Project dimensions and pixel aspect
-            int projW = vegas.Project.Video.Width;
-            int projH = vegas.Project.Video.Height;
-            double projPixelAspect = vegas.Project.Video.PixelAspectRatio;
+            int projW = MatchOutputAspect_vegas.Project.Video.Width;
+            int projH = MatchOutputAspect_vegas.Project.Video.Height;
+            double projPixelAspect = MatchOutputAspect_vegas.Project.Video.PixelAspectRatio;
             // The output aspect counts the project pixel aspect. A 1920 by 1080 project with
             // square pixels gives about 1.778.
             double dAspectOut = (projPixelAspect * projW) / projH;
 
             List<VideoEvent> videoEvents = new List<VideoEvent>();
-            AddSelectedVideoEvents(vegas, videoEvents);
+            AddSelectedVideoEvents(MatchOutputAspect_vegas, videoEvents);
 
             // If no selected video events, fallback to all video events in the project
             if (videoEvents.Count == 0)
             {
-                AddAllVideoEvents(vegas, videoEvents);
+                AddAllVideoEvents(MatchOutputAspect_vegas, videoEvents);
             }
 
             foreach (VideoEvent event1 in videoEvents)
@@ -281,9 +281,9 @@ namespace VEGASMinitools
             // already changed in place.
             keyframe = kf;
         }
-        internal static void ChangeEventDuration(Vegas vegas)
+        internal static void ChangeEventDuration(Vegas ChangeEventDuration_vegas)
         {
-            List<TrackEvent> selectedEvents = new List<TrackEvent>();
+            List<TrackEvent> ChangeEventDuration_selectedEvents = new List<TrackEvent>();
 
 
             // The outer finally always refreshes the UI, including on the early returns and on any
@@ -293,34 +293,34 @@ namespace VEGASMinitools
                 try // Inner try for the main script logic
                 {
                     // --- Step 1: Find Selected Events ---
-                    foreach (Track track in vegas.Project.Tracks)
+                    foreach (Track ChangeEventDuration_track in ChangeEventDuration_vegas.Project.Tracks)
                     {
                         try // Inner try for track events
                         {
-                            foreach (TrackEvent ev in track.Events)
+                            foreach (TrackEvent ChangeEventDuration_ev in ChangeEventDuration_track.Events)
                             {
                                 try // Inner try for individual event check
                                 {
-                                    if (ev.Selected)
+                                    if (ChangeEventDuration_ev.Selected)
                                     {
-                                        selectedEvents.Add(ev);
+                                        ChangeEventDuration_selectedEvents.Add(ChangeEventDuration_ev);
                                     }
                                 }
-                                catch (Exception evEx)
+                                catch (Exception ChangeEventDuration_evEx)
                                 {
-                                    MessageBox.Show("Error checking event: " + evEx.Message, "Script Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                                    MessageBox.Show("Error checking event: " + ChangeEventDuration_evEx.Message, "Script Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                                     // Continue to next event even if one fails
                                 }
                             }
                         }
-                        catch (Exception trackEx)
+                        catch (Exception ChangeEventDuration_trackEx)
                         {
-                            MessageBox.Show("Error checking track: " + trackEx.Message, "Script Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                            MessageBox.Show("Error checking track: " + ChangeEventDuration_trackEx.Message, "Script Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                             // Continue to next track even if one fails
                         }
                     }
 
-                    if (selectedEvents.Count == 0)
+                    if (ChangeEventDuration_selectedEvents.Count == 0)
                     {
                         MessageBox.Show("Please select at least one event.", "No Event Selected", MessageBoxButtons.OK, MessageBoxIcon.Information);
                         // Explicitly return here to exit, the finally block will still execute.
@@ -328,40 +328,40 @@ namespace VEGASMinitools
                     }
 
                     // --- Step 2: Ask User for Target Duration ---
-                    string userInput = "";
-                    using (Form prompt = new Form())
+                    string ChangeEventDuration_userInput = "";
+                    using (Form ChangeEventDuration_prompt = new Form())
                     {
-                        prompt.Width = 300;
-                        prompt.Height = 150;
-                        prompt.Text = "Set Event Length (Seconds)";
-                        prompt.StartPosition = FormStartPosition.CenterScreen;
+                        ChangeEventDuration_prompt.Width = 300;
+                        ChangeEventDuration_prompt.Height = 150;
+                        ChangeEventDuration_prompt.Text = "Set Event Length (Seconds)";
+                        ChangeEventDuration_prompt.StartPosition = FormStartPosition.CenterScreen;
 
-                        Label textLabel = new Label() { Left = 50, Top = 20, Width = 200, Text = "Enter desired event length in seconds:" };
-                        TextBox inputBox = new TextBox() { Left = 50, Top = 50, Width = 200, Text = "10" };
-                        Button confirmation = new Button() { Text = "Ok", Left = 100, Width = 100, Top = 80, DialogResult = DialogResult.OK };
+                        Label ChangeEventDuration_textLabel = new Label() { Left = 50, Top = 20, Width = 200, Text = "Enter desired event length in seconds:" };
+                        TextBox ChangeEventDuration_inputBox = new TextBox() { Left = 50, Top = 50, Width = 200, Text = "10" };
+                        Button ChangeEventDuration_confirmation = new Button() { Text = "Ok", Left = 100, Width = 100, Top = 80, DialogResult = DialogResult.OK };
 
-                        confirmation.Click += (s, ev) => { prompt.Close(); };
-                        prompt.Controls.Add(confirmation);
-                        prompt.Controls.Add(textLabel);
-                        prompt.Controls.Add(inputBox);
-                        prompt.AcceptButton = confirmation;
+                        ChangeEventDuration_confirmation.Click += (ChangeEventDuration_s, ChangeEventDuration_ev) => { ChangeEventDuration_prompt.Close(); };
+                        ChangeEventDuration_prompt.Controls.Add(ChangeEventDuration_confirmation);
+                        ChangeEventDuration_prompt.Controls.Add(ChangeEventDuration_textLabel);
+                        ChangeEventDuration_prompt.Controls.Add(ChangeEventDuration_inputBox);
+                        ChangeEventDuration_prompt.AcceptButton = ChangeEventDuration_confirmation;
 
                         // The OK button's DialogResult ends the dialog with OK. Closing the window
                         // any other way counts as a cancel.
-                        if (prompt.ShowDialog() != DialogResult.OK)
+                        if (ChangeEventDuration_prompt.ShowDialog() != DialogResult.OK)
                         {
                             MessageBox.Show("Operation cancelled by user.", "Script Cancelled", MessageBoxButtons.OK, MessageBoxIcon.Information);
                             // Explicitly return here to exit, the finally block will still execute.
                             return;
                         }
-                        userInput = inputBox.Text;
+                        ChangeEventDuration_userInput = ChangeEventDuration_inputBox.Text;
                     }
 
-                    double targetSeconds;
+                    double ChangeEventDuration_targetSeconds;
                     // The input is parsed with the current culture, unlike the FPS parse, so the
                     // decimal separator follows the system settings. Zero and negative values are
                     // rejected, which keeps the rate division defined.
-                    if (!double.TryParse(userInput, out targetSeconds) || targetSeconds <= 0)
+                    if (!double.TryParse(ChangeEventDuration_userInput, out ChangeEventDuration_targetSeconds) || ChangeEventDuration_targetSeconds <= 0)
                     {
                         MessageBox.Show("Invalid input. Please enter a positive number for seconds.", "Input Error", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                         // Explicitly return here to exit, the finally block will still execute.
@@ -371,101 +371,101 @@ namespace VEGASMinitools
                     // --- Step 3: Apply Duration Change via Speed ---
                     using (new UndoBlock("Adjust Event Length via Speed Change"))
                     {
-                        int processedCount = 0;
+                        int ChangeEventDuration_processedCount = 0;
 
-                        Timecode targetDuration = Timecode.FromSeconds(targetSeconds);
+                        Timecode ChangeEventDuration_targetDuration = Timecode.FromSeconds(ChangeEventDuration_targetSeconds);
 
-                        foreach (TrackEvent ev in selectedEvents)
+                        foreach (TrackEvent ChangeEventDuration_ev in ChangeEventDuration_selectedEvents)
                         {
                             try // Inner try for each event's processing
                             {
-                                Timecode originalDuration = ev.Length;
+                                Timecode ChangeEventDuration_originalDuration = ChangeEventDuration_ev.Length;
 
                                 // This defaults to zero so that events without media still get the
                                 // speed change.
-                                Timecode mediaNativeDuration = Timecode.FromNanos(0);
-                                if (ev.ActiveTake != null && ev.ActiveTake.Media != null)
+                                Timecode ChangeEventDuration_mediaNativeDuration = Timecode.FromNanos(0);
+                                if (ChangeEventDuration_ev.ActiveTake != null && ChangeEventDuration_ev.ActiveTake.Media != null)
                                 {
-                                    mediaNativeDuration = ev.ActiveTake.Media.Length;
+                                    ChangeEventDuration_mediaNativeDuration = ChangeEventDuration_ev.ActiveTake.Media.Length;
                                 }
 
                                 // Calculate the required PlaybackRate to achieve the target duration.
-                                double requiredPlaybackRate = ev.PlaybackRate * originalDuration.Nanos / targetDuration.Nanos;
+                                double ChangeEventDuration_requiredPlaybackRate = ChangeEventDuration_ev.PlaybackRate * ChangeEventDuration_originalDuration.Nanos / ChangeEventDuration_targetDuration.Nanos;
 
                                 // --- Apply Elastique mode to audio events before setting PlaybackRate ---
-                                if (ev.IsAudio())
+                                if (ChangeEventDuration_ev.IsAudio())
                                 {
-                                    AudioEvent audioEvent = (AudioEvent)ev;
-                                    if (requiredPlaybackRate < 1.0f) // If slowing down
+                                    AudioEvent ChangeEventDuration_audioEvent = (AudioEvent)ChangeEventDuration_ev;
+                                    if (ChangeEventDuration_requiredPlaybackRate < 1.0f) // If slowing down
                                     {
-                                        audioEvent.ElastiqueAttribute = ElastiqueStretchAttributes.Pro;
-                                        audioEvent.ClassicAttribute = ClassicStretchAttributes.A01;
+                                        ChangeEventDuration_audioEvent.ElastiqueAttribute = ElastiqueStretchAttributes.Pro;
+                                        ChangeEventDuration_audioEvent.ClassicAttribute = ClassicStretchAttributes.A01;
                                     }
                                     else // If speeding up
                                     {
-                                        audioEvent.ElastiqueAttribute = ElastiqueStretchAttributes.Pro;
+                                        ChangeEventDuration_audioEvent.ElastiqueAttribute = ElastiqueStretchAttributes.Pro;
                                     }
                                 }
 
                                 // Set the playback rate for time-stretching (this will show 'SR').
                                 // This modifies the playback speed without altering the original media's length.
-                                ev.PlaybackRate = requiredPlaybackRate;
+                                ChangeEventDuration_ev.PlaybackRate = ChangeEventDuration_requiredPlaybackRate;
 
                                 // Set the event's length to the target duration.
-                                ev.Length = targetDuration;
+                                ChangeEventDuration_ev.Length = ChangeEventDuration_targetDuration;
 
                                 // Warn the user if the event is extended beyond its media length
-                                if (targetDuration.Nanos > mediaNativeDuration.Nanos && mediaNativeDuration.Nanos > 0)
+                                if (ChangeEventDuration_targetDuration.Nanos > ChangeEventDuration_mediaNativeDuration.Nanos && ChangeEventDuration_mediaNativeDuration.Nanos > 0)
                                 {
-                                    string message = "Event '" + ev.Name + "' (Index: " + ev.Index + ") is being extended beyond its original media length (" + mediaNativeDuration.ToString() + "). This may affect quality (stretching or repeating frames/audio).";
-                                    MessageBox.Show(message, "Warning: Media Stretched", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                                    string ChangeEventDuration_message = "Event '" + ChangeEventDuration_ev.Name + "' (Index: " + ChangeEventDuration_ev.Index + ") is being extended beyond its original media length (" + ChangeEventDuration_mediaNativeDuration.ToString() + "). This may affect quality (stretching or repeating frames/audio).";
+                                    MessageBox.Show(ChangeEventDuration_message, "Warning: Media Stretched", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                                 }
 
-                                processedCount++;
+                                ChangeEventDuration_processedCount++;
                             }
-                            catch (Exception ex)
+                            catch (Exception ChangeEventDuration_ex)
                             {
-                                MessageBox.Show("Error adjusting event length for '" + ev.Name + "': " + ex.Message, "Adjustment Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                                MessageBox.Show("Error adjusting event length for '" + ChangeEventDuration_ev.Name + "': " + ChangeEventDuration_ex.Message, "Adjustment Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                                 // Continue to next event even if one fails
                             }
                         }
-                        MessageBox.Show(processedCount + " events' length successfully adjusted via speed change.", "Script Complete", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                        MessageBox.Show(ChangeEventDuration_processedCount + " events' length successfully adjusted via speed change.", "Script Complete", MessageBoxButtons.OK, MessageBoxIcon.Information);
                     }
                 }
-                catch (Exception ex)
+                catch (Exception ChangeEventDuration_ex)
                 {
-                    MessageBox.Show("An unexpected error occurred during script execution: " + ex.Message, "Script Execution Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    MessageBox.Show("An unexpected error occurred during script execution: " + ChangeEventDuration_ex.Message, "Script Execution Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
             }
             finally
             {
                 // This block is guaranteed to execute before the method returns,
                 // whether due to a return statement, an exception, or normal completion.
-                vegas.UpdateUI();
+                ChangeEventDuration_vegas.UpdateUI();
             }
         }
-        private void ResizeMediaGenerators(Vegas vegas)
+        private void ResizeMediaGenerators(Vegas ResizeMediaGenerator_vegas)
         {
             try
             {
-                List<TrackEvent> selectedEvents = GetSelectedEvents(vegas);
+                List<TrackEvent> selectedEvents = GetSelectedEvents(ResizeMediaGenerator_vegas);
                 if (selectedEvents == null)
                 {
                     MessageBox.Show("No Event Selected.", "Oops!", MessageBoxButtons.OK, MessageBoxIcon.Error);
                     return;
                 }
 
-                Size projResize = new Size(vegas.Project.Video.Width, vegas.Project.Video.Height);
-                double projPixelAspect = vegas.Project.Video.PixelAspectRatio;
+                Size projResize = new Size(ResizeMediaGenerator_vegas.Project.Video.Width, ResizeMediaGenerator_vegas.Project.Video.Height);
+                double projPixelAspect = ResizeMediaGenerator_vegas.Project.Video.PixelAspectRatio;
                 List<VideoEvent> videoEvents = new List<VideoEvent>();
 
                 // 1. Add explicitly selected video events
-                AddSelectedVideoEvents(vegas, videoEvents);
+                AddSelectedVideoEvents(ResizeMediaGenerator_vegas, videoEvents);
 
                 // 2. If no selected video events, find all video and add
                 if (videoEvents.Count == 0)
                 {
-                    AddVideoEventsSafely(vegas, videoEvents);
+                    AddVideoEventsSafely(ResizeMediaGenerator_vegas, videoEvents);
                 }
 
                 foreach (VideoEvent event1 in videoEvents)
@@ -528,62 +528,62 @@ namespace VEGASMinitools
                 MessageBox.Show("Error adding video events: " + ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
-        private void ProcessLine(Vegas vegas, string line)
+        private void ProcessLine(Vegas ProcessLine_vegas, string ProcessLine_line)
         {
             try
             {
-                line = NormalizeSpaces(line);
+                ProcessLine_line = NormalizeSpaces(ProcessLine_line);
                 // The line must have exactly one hyphen between the start and end times. A hyphen
                 // inside either time makes the count wrong and the line is rejected.
-                string[] parts = line.Split('-');
-                if (parts.Length != 2)
+                string[] ProcessLine_parts = ProcessLine_line.Split('-');
+                if (ProcessLine_parts.Length != 2)
                 {
-                    MessageBox.Show("Line format is incorrect: " + line + "\nExpected format: MM:SS or MM:SS:XX");
+                    MessageBox.Show("Line format is incorrect: " + ProcessLine_line + "\nExpected format: MM:SS or MM:SS:XX");
                     return;
                 }
 
-                string startStr = EnsureFourPairs(parts[0].Trim());
-                string endStr = EnsureFourPairs(parts[1].Trim());
+                string ProcessLine_startStr = EnsureFourPairs(ProcessLine_parts[0].Trim());
+                string ProcessLine_endStr = EnsureFourPairs(ProcessLine_parts[1].Trim());
 
-                if (startStr == null || endStr == null)
+                if (ProcessLine_startStr == null || ProcessLine_endStr == null)
                 {
-                    MessageBox.Show("Invalid timecode format: " + line);
+                    MessageBox.Show("Invalid timecode format: " + ProcessLine_line);
                     return;
                 }
 
-                Timecode startTime = Timecode.FromString(startStr);
-                Timecode endTime = Timecode.FromString(endStr);
+                Timecode ProcessLine_startTime = Timecode.FromString(ProcessLine_startStr);
+                Timecode ProcessLine_endTime = Timecode.FromString(ProcessLine_endStr);
 
                 // An end equal to the start passes this check and gives a region of zero length.
-                if (endTime < startTime)
+                if (ProcessLine_endTime < ProcessLine_startTime)
                 {
-                    MessageBox.Show("End time must be greater than start time: " + line);
+                    MessageBox.Show("End time must be greater than start time: " + ProcessLine_line);
                     return;
                 }
 
-                Region newRegion = new Region(startTime, endTime - startTime);
-                vegas.Project.Regions.Add(newRegion);
+                Region ProcessLine_newRegion = new Region(ProcessLine_startTime, ProcessLine_endTime - ProcessLine_startTime);
+                ProcessLine_vegas.Project.Regions.Add(ProcessLine_newRegion);
             }
-            catch (FormatException ex)
+            catch (FormatException ProcessLine_ex)
             {
-                MessageBox.Show("Error processing line: " + line + " - " + ex.Message);
+                MessageBox.Show("Error processing line: " + ProcessLine_line + " - " + ProcessLine_ex.Message);
             }
         }
-        internal static string NormalizeSpaces(string input)
+        internal static string NormalizeSpaces(string ProcessLine_NormalizeSpaces_input)
         {
             // Runs of whitespace, including tabs, become one space, so spacing around the hyphen
             // does not matter before splitting.
-            return Regex.Replace(input.Trim(), @"\s+", " ");
+            return Regex.Replace(ProcessLine_NormalizeSpaces_input.Trim(), @"\s+", " ");
         }
         internal static string PromptForTimecodes()
         {
-            using (Form form = new Form())
+            using (Form PromptForTimecodes_form = new Form())
             {
-                form.Text = "Enter Timecodes in MM:SS or MM:SS:XX format";
-                form.StartPosition = FormStartPosition.CenterScreen;
-                form.Size = new Size(400, 300);
+                PromptForTimecodes_form.Text = "Enter Timecodes in MM:SS or MM:SS:XX format";
+                PromptForTimecodes_form.StartPosition = FormStartPosition.CenterScreen;
+                PromptForTimecodes_form.Size = new Size(400, 300);
 
-                TextBox textBox = new TextBox()
+                TextBox PromptForTimecodes_textBox = new TextBox()
                 {
                     Multiline = true,
                     Width = 360,
@@ -592,36 +592,36 @@ namespace VEGASMinitools
                     Location = new Point(10, 10)
                 };
 
-                Button okButton = new Button()
+                Button PromptForTimecodes_okButton = new Button()
                 {
                     Text = "OK",
                     Location = new Point(100, 220)
                 };
-                okButton.Click += (sender, e) =>
+                PromptForTimecodes_okButton.Click += (PromptForTimecodes_sender, PromptForTimecodes_e) =>
                 {
                     // This sets OK explicitly, because the OK button, unlike Cancel, has no
                     // DialogResult of its own.
-                    form.DialogResult = DialogResult.OK;
-                    form.Close();
+                    PromptForTimecodes_form.DialogResult = DialogResult.OK;
+                    PromptForTimecodes_form.Close();
                 };
 
-                Button cancelButton = new Button()
+                Button PromptForTimecodes_cancelButton = new Button()
                 {
                     Text = "Cancel",
                     DialogResult = DialogResult.Cancel,
                     Location = new Point(200, 220)
                 };
 
-                form.Controls.Add(textBox);
-                form.Controls.Add(okButton);
-                form.Controls.Add(cancelButton);
-                form.CancelButton = cancelButton;
+                PromptForTimecodes_form.Controls.Add(PromptForTimecodes_textBox);
+                PromptForTimecodes_form.Controls.Add(PromptForTimecodes_okButton);
+                PromptForTimecodes_form.Controls.Add(PromptForTimecodes_cancelButton);
+                PromptForTimecodes_form.CancelButton = PromptForTimecodes_cancelButton;
 
-                DialogResult dialogResult = form.ShowDialog();
+                DialogResult PromptForTimecodes_dialogResult = PromptForTimecodes_form.ShowDialog();
 
                 // A null result means cancel, which is different from an empty string when OK is
                 // pressed on an empty box.
-                return dialogResult == DialogResult.OK ? textBox.Text : null;
+                return PromptForTimecodes_dialogResult == DialogResult.OK ? PromptForTimecodes_textBox.Text : null;
             }
         }
         /// <summary>
@@ -666,67 +666,67 @@ namespace VEGASMinitools
             }
             if (!found) MessageBox.Show("No valid Pan/Crop keyframes found.", "Info", MessageBoxButtons.OK, MessageBoxIcon.Information);
         }
-        private void LoopPanKeys(Vegas vegas)
+        private void LoopPanKeys(Vegas PanKeysLoop_vegas)
         {
             // Any value PromptLoopCount returns is used as it is. A count of 0 gives a single
             // keyframe, and the divisor on the duration line becomes zero.
-            int? loopCount = PromptLoopCount("Pan/Crop Loop Count");
-            if (!loopCount.HasValue) return;
-            int loopValue = loopCount.Value;
+            int? PanKeysLoop_loopCount = PromptLoopCount("Pan/Crop Loop Count");
+            if (!PanKeysLoop_loopCount.HasValue) return;
+            int PanKeysLoop_loopValue = PanKeysLoop_loopCount.Value;
 
-            foreach (Track track in vegas.Project.Tracks)
+            foreach (Track PanKeysLoop_track in PanKeysLoop_vegas.Project.Tracks)
             {
-                if (!track.IsVideo()) continue;
+                if (!PanKeysLoop_track.IsVideo()) continue;
 
-                foreach (TrackEvent ev in track.Events)
+                foreach (TrackEvent PanKeysLoop_ev in PanKeysLoop_track.Events)
                 {
-                    if (!ev.Selected) continue;
+                    if (!PanKeysLoop_ev.Selected) continue;
 
                     // This is a direct cast, not an "as" cast. A selected event on a video track
                     // that is not a VideoEvent throws here.
-                    VideoEvent videoEvent = (VideoEvent)ev;
-                    VideoMotionKeyframes keyframes = videoEvent.VideoMotion.Keyframes;
+                    VideoEvent PanKeysLoop_videoEvent = (VideoEvent)PanKeysLoop_ev;
+                    VideoMotionKeyframes PanKeysLoop_keyframes = PanKeysLoop_videoEvent.VideoMotion.Keyframes;
 
-                    if (keyframes.Count < 2) continue;
+                    if (PanKeysLoop_keyframes.Count < 2) continue;
 
                     // The copy is placed on the same track at the same start only to hold the
                     // original keyframes, and it is removed again after the new keyframes are
                     // built.
-                    VideoEvent eventCopy = (VideoEvent)videoEvent.Copy(track, videoEvent.Start);
-                    VideoMotionKeyframes copyKeyframes = eventCopy.VideoMotion.Keyframes;
+                    VideoEvent PanKeysLoop_eventCopy = (VideoEvent)PanKeysLoop_videoEvent.Copy(PanKeysLoop_track, PanKeysLoop_videoEvent.Start);
+                    VideoMotionKeyframes PanKeysLoop_copyKeyframes = PanKeysLoop_eventCopy.VideoMotion.Keyframes;
 
-                    VideoMotionKeyframe originalKf1 = copyKeyframes[0];
-                    VideoMotionKeyframe originalKf2 = copyKeyframes[1];
+                    VideoMotionKeyframe PanKeysLoop_originalKf1 = PanKeysLoop_copyKeyframes[0];
+                    VideoMotionKeyframe PanKeysLoop_originalKf2 = PanKeysLoop_copyKeyframes[1];
                     // The copy made above exists so the first two keyframes survive this Clear;
                     // they are read from the copy, whose keyframes are not cleared.
-                    keyframes.Clear();
+                    PanKeysLoop_keyframes.Clear();
 
                     // With N loops there are 2N+1 keyframes that alternate first, second, first
                     // and so on, so the result always starts and ends on the first keyframe. For
                     // example, 3 loops give 7 keyframes.
-                    int totalFrames = loopValue * 2 + 1;
+                    int PanKeysLoop_totalFrames = PanKeysLoop_loopValue * 2 + 1;
                     // The spacing is the event length over the 6 gaps between 7 keyframes. A 12000
                     // ms event with 3 loops puts keys every 2000 ms, from 0 to 12000.
-                    double durationMillis = videoEvent.Length.ToMilliseconds() / (totalFrames - 1);
+                    double PanKeysLoop_durationMillis = PanKeysLoop_videoEvent.Length.ToMilliseconds() / (PanKeysLoop_totalFrames - 1);
 
-                    for (int i = 0; i < totalFrames; i++)
+                    for (int PanKeysLoop_i = 0; PanKeysLoop_i < PanKeysLoop_totalFrames; PanKeysLoop_i++)
                     {
-                        VideoMotionKeyframe currentTemplate = (i % 2 == 0) ? originalKf1 : originalKf2;
-                        Timecode keyframeTime = Timecode.FromMilliseconds(durationMillis * i);
-                        VideoMotionKeyframe newKf = new VideoMotionKeyframe(vegas.Project, keyframeTime);
+                        VideoMotionKeyframe PanKeysLoop_currentTemplate = (PanKeysLoop_i % 2 == 0) ? PanKeysLoop_originalKf1 : PanKeysLoop_originalKf2;
+                        Timecode PanKeysLoop_keyframeTime = Timecode.FromMilliseconds(PanKeysLoop_durationMillis * PanKeysLoop_i);
+                        VideoMotionKeyframe PanKeysLoop_newKf = new VideoMotionKeyframe(PanKeysLoop_vegas.Project, PanKeysLoop_keyframeTime);
 
                         // The keyframe is added to the collection before its bounds, center,
                         // rotation, type and smoothness are copied onto it from the template.
-                        keyframes.Add(newKf);
+                        PanKeysLoop_keyframes.Add(PanKeysLoop_newKf);
 
-                        newKf.Bounds = currentTemplate.Bounds;
-                        newKf.Center = currentTemplate.Center;
-                        newKf.Rotation = currentTemplate.Rotation;
-                        newKf.Type = currentTemplate.Type;
-                        newKf.Smoothness = currentTemplate.Smoothness;
+                        PanKeysLoop_newKf.Bounds = PanKeysLoop_currentTemplate.Bounds;
+                        PanKeysLoop_newKf.Center = PanKeysLoop_currentTemplate.Center;
+                        PanKeysLoop_newKf.Rotation = PanKeysLoop_currentTemplate.Rotation;
+                        PanKeysLoop_newKf.Type = PanKeysLoop_currentTemplate.Type;
+                        PanKeysLoop_newKf.Smoothness = PanKeysLoop_currentTemplate.Smoothness;
                     }
 
-                    track.Events.Remove(eventCopy);
+                    PanKeysLoop_track.Events.Remove(PanKeysLoop_eventCopy);
                 }
             }
         }

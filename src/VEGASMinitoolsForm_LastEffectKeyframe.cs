@@ -4,8 +4,8 @@ using System.Windows.Forms;
 
 namespace VEGASMinitools {
 	public partial class VEGASMinitoolsForm : UserControl {
-		private void MoveLastKeyframesToEventEnd(Vegas vegas) {
-			var events = this.GetSelectedEvents(vegas);
+		private void MoveLastKeyframesToEventEnd(Vegas SetLastKeyOFX_vegas) {
+			var events = this.GetSelectedEvents(SetLastKeyOFX_vegas);
 
 			if (events == null || events.Count == 0) {
 				MessageBox.Show("No Event Selected.", "Oops!", MessageBoxButtons.OK, MessageBoxIcon.Hand);
@@ -14,7 +14,7 @@ namespace VEGASMinitools {
 
 			// The selection is only used to decide whether to warn; the work itself walks every
 			// video track and re-checks each event's Selected flag.
-			foreach (Track track in vegas.Project.Tracks) {
+			foreach (Track track in SetLastKeyOFX_vegas.Project.Tracks) {
 				if (!track.IsVideo()) continue;
 
 				foreach (VideoEvent even in track.Events) {

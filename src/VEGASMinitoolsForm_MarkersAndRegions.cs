@@ -719,13 +719,13 @@ namespace VEGASMinitools
 
                         // A spacing of zero or below would never move position forward, so this
                         // loop relies on AskDistanceSeconds returning a positive value or -1.
-                        Timecode spacing = Timecode.FromSeconds(markerDistance);
+                        Timecode marker_Spacing = Timecode.FromSeconds(markerDistance);
                         
                         // The first marker inside the region is one spacing after its start,
                         // because the start marker is added just above. The strict < keeps a
                         // marker off the region end. Example: region 0s to 10s, spacing 3s,
                         // markers at 0, 3, 6 and 9.
-                        for (Timecode position = regionStart + spacing; position < regionEnd; position = position + spacing)
+                        for (Timecode position = regionStart + marker_Spacing; position < regionEnd; position = position + marker_Spacing)
                         {
                             Marker marker = new Marker(position);
                             vegas.Project.Markers.Add(marker);
@@ -828,9 +828,9 @@ namespace VEGASMinitools
             // All existing regions are removed before the loop region is added, so afterwards the
             // project holds only this one region.
             vegas.Project.Regions.Clear();
-            Timecode start = vegas.Transport.LoopRegionStart;
-            Timecode length = vegas.Transport.LoopRegionLength;
-            ScriptPortal.Vegas.Region region = new ScriptPortal.Vegas.Region(start, length);
+            Timecode loop_Region_Start = vegas.Transport.LoopRegionStart;
+            Timecode loop_Region_Length = vegas.Transport.LoopRegionLength;
+            ScriptPortal.Vegas.Region region = new ScriptPortal.Vegas.Region(loop_Region_Start, loop_Region_Length);
             vegas.Project.Regions.Add(region);
         }
         
@@ -838,7 +838,7 @@ namespace VEGASMinitools
         {
             try
             {
-                List<TrackEvent> events = GetSelectedEvents(vegas);
+                List<TrackEvent> selected_Tracks_Events = GetSelectedEvents(vegas);
                 int markerCount = vegas.Project.Markers.Count;
 
                 if (markerCount == 0)
@@ -847,7 +847,7 @@ namespace VEGASMinitools
                     return;
                 }
 
-                if (events == null || events.Count == 0)
+                if (selected_Tracks_Events == null || selected_Tracks_Events.Count == 0)
                 {
                     MessageBox.Show("No events selected.", "No Selection", MessageBoxButtons.OK, MessageBoxIcon.Information);
                     return;

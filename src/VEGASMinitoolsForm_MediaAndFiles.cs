@@ -7,80 +7,80 @@ namespace VEGASMinitools
         /// counter, or adding " N" when there is no #, all in one undo block.
         /// </summary>
         void BatchRenameEvents(ScriptPortal.Vegas.Vegas vegas) {
-            var selectedEvents = GetSelectedEvents(vegas);
+            var BatchRenameEvents_selectedEvents = GetSelectedEvents(vegas);
 
-            if (selectedEvents == null || selectedEvents.Count == 0)
+            if (BatchRenameEvents_selectedEvents == null || BatchRenameEvents_selectedEvents.Count == 0)
             {
                 System.Windows.Forms.MessageBox.Show("No events selected. Please select at least one event to rename.", "Rename Events", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Warning);
                 return;
             }
 
             // Sort selected events by start time to normalize ordering based on timeline position
-            selectedEvents.Sort((a, b) => a.Start.CompareTo(b.Start));
+            BatchRenameEvents_selectedEvents.Sort((BatchRenameEvents_a, BatchRenameEvents_b) => BatchRenameEvents_a.Start.CompareTo(BatchRenameEvents_b.Start));
 
             // Show input dialog
-            string baseName = ShowRenameDialog("Batch Rename Events", "Enter base name (use # for counter):", "Scene 1 - Clip ###");
+            string BatchRenameEvents_baseName = ShowRenameDialog("Batch Rename Events", "Enter base name (use # for counter):", "Scene 1 - Clip ###");
             // Cancel returns null and an empty box returns an empty string; both stop here before
             // any undo block is opened.
-            if (string.IsNullOrEmpty(baseName)) return;
+            if (string.IsNullOrEmpty(BatchRenameEvents_baseName)) return;
 
-            using (System.IDisposable undo = new ScriptPortal.Vegas.UndoBlock("Batch Rename Events"))
+            using (System.IDisposable BatchRenameEvents_undo = new ScriptPortal.Vegas.UndoBlock("Batch Rename Events"))
             {
                 try
                 {
-                    int counter = 1;
+                    int BatchRenameEvents_counter = 1;
 
                     // Calculate padding based on number of '#' characters in the name
-                    int paddingLength = 0;
+                    int BatchRenameEvents_paddingLength = 0;
 
                     // The padding width is the total count of # in the whole name, not the length
                     // of one run.
-                    foreach (char c in baseName)
+                    foreach (char BatchRenameEvents_c in BatchRenameEvents_baseName)
                     {
-                        if (c == '#')
-                            paddingLength++;
+                        if (BatchRenameEvents_c == '#')
+                            BatchRenameEvents_paddingLength++;
                     }
 
-                    foreach (var evt in selectedEvents)
+                    foreach (var BatchRenameEvents_evt in BatchRenameEvents_selectedEvents)
                     {
-                        string finalName;
+                        string BatchRenameEvents_finalName;
 
                         // Apply zero-padding if # characters are present
-                        if (paddingLength > 0)
+                        if (BatchRenameEvents_paddingLength > 0)
                         {
                             // With "Scene 1 - Clip ###" the 7th event becomes "Scene 1 - Clip
                             // 007". PadLeft never cuts, so the 1000th becomes "Clip 1000".
-                            string padded = counter.ToString().PadLeft(paddingLength, '0');
-                            string placeholder = new string('#', paddingLength);
+                            string BatchRenameEvents_padded = BatchRenameEvents_counter.ToString().PadLeft(BatchRenameEvents_paddingLength, '0');
+                            string BatchRenameEvents_placeholder = new string('#', BatchRenameEvents_paddingLength);
                             // Replace looks for one contiguous run of exactly that many #, so the
                             // # must sit together for the counter to appear; "Clip ##" with
                             // counter 3 gives "Clip 03".
-                            finalName = baseName.Replace(placeholder, padded);
+                            BatchRenameEvents_finalName = BatchRenameEvents_baseName.Replace(BatchRenameEvents_placeholder, BatchRenameEvents_padded);
                         }
                         else
                         {
                             // Simply append counter with space
-                            finalName = baseName + " " + counter.ToString();
+                            BatchRenameEvents_finalName = BatchRenameEvents_baseName + " " + BatchRenameEvents_counter.ToString();
                         }
 
-                        evt.Name = finalName;
+                        BatchRenameEvents_evt.Name = BatchRenameEvents_finalName;
 
-                        if (evt.ActiveTake != null)
+                        if (BatchRenameEvents_evt.ActiveTake != null)
                         {
                             // The active take gets the same name so the take label matches the
                             // event name; events without a take keep only the event name.
-                            evt.ActiveTake.Name = finalName;
+                            BatchRenameEvents_evt.ActiveTake.Name = BatchRenameEvents_finalName;
                         }
 
-                        counter++;
+                        BatchRenameEvents_counter++;
                     }
 
                     vegas.UpdateUI();
-                    System.Windows.Forms.MessageBox.Show($"Successfully renamed {selectedEvents.Count} events.", "Done", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Information);
+                    System.Windows.Forms.MessageBox.Show($"Successfully renamed {BatchRenameEvents_selectedEvents.Count} events.", "Done", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Information);
                 }
-                catch (System.Exception ex)
+                catch (System.Exception BatchRenameEvents_ex)
                 {
-                    System.Windows.Forms.MessageBox.Show("Error renaming events: " + ex.Message, "Error", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
+                    System.Windows.Forms.MessageBox.Show("Error renaming events: " + BatchRenameEvents_ex.Message, "Error", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
                 }
             }
         }
@@ -133,64 +133,64 @@ namespace VEGASMinitools
                 try
                 {
                     // Collect all takes and media files used in the timeline
-                    var usedMedia = new System.Collections.Generic.HashSet<ScriptPortal.Vegas.Media>();
+                    var CleanUnusedMedia_usedMedia = new System.Collections.Generic.HashSet<ScriptPortal.Vegas.Media>();
 
-                    foreach (var track in vegas.Project.Tracks)
+                    foreach (var CleanUnusedMedia_track in vegas.Project.Tracks)
                     {
-                        foreach (var evt in track.Events)
+                        foreach (var CleanUnusedMedia_evt in CleanUnusedMedia_track.Events)
                         {
                             // Add media from events and their takes
-                            if (evt.ActiveTake?.Media != null)
+                            if (CleanUnusedMedia_evt.ActiveTake?.Media != null)
                             {
-                                usedMedia.Add(evt.ActiveTake.Media);
+                                CleanUnusedMedia_usedMedia.Add(CleanUnusedMedia_evt.ActiveTake.Media);
                             }
                             // Every take is checked, not only the active one, so media held by an
                             // inactive take counts as used and stays in the pool.
-                            foreach (var take in evt.Takes)
+                            foreach (var CleanUnusedMedia_take in CleanUnusedMedia_evt.Takes)
                             {
-                                if (take.Media != null)
+                                if (CleanUnusedMedia_take.Media != null)
                                 {
-                                    usedMedia.Add(take.Media);
+                                    CleanUnusedMedia_usedMedia.Add(CleanUnusedMedia_take.Media);
                                 }
                             }
                         }
                     }
 
                     // Determine unused media in the project pool
-                    var unusedMedia = new System.Collections.Generic.List<ScriptPortal.Vegas.Media>();
+                    var CleanUnusedMedia_unusedMedia = new System.Collections.Generic.List<ScriptPortal.Vegas.Media>();
                     // Unused items are collected into a separate list first and removed
                     // afterwards, so the media pool is never changed while it is being enumerated.
-                    foreach (ScriptPortal.Vegas.Media media in vegas.Project.MediaPool)
+                    foreach (ScriptPortal.Vegas.Media CleanUnusedMedia_media in vegas.Project.MediaPool)
                     {
-                        if (!usedMedia.Contains(media))
+                        if (!CleanUnusedMedia_usedMedia.Contains(CleanUnusedMedia_media))
                         {
-                            unusedMedia.Add(media);
+                            CleanUnusedMedia_unusedMedia.Add(CleanUnusedMedia_media);
                         }
                     }
 
                     // Report and clean unused media
-                    int unusedCount = unusedMedia.Count;
-                    if (unusedCount == 0)
+                    int CleanUnusedMedia_unusedCount = CleanUnusedMedia_unusedMedia.Count;
+                    if (CleanUnusedMedia_unusedCount == 0)
                     {
                         System.Windows.Forms.MessageBox.Show("No unused media files found in the project pool.", "Clean Unused Media", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Information);
                         return;
                     }
 
-                    var confirm = System.Windows.Forms.MessageBox.Show($"Found {unusedCount} unused media files. Do you want to remove them from the project pool?", "Confirm Clean", System.Windows.Forms.MessageBoxButtons.YesNo, System.Windows.Forms.MessageBoxIcon.Question);
+                    var CleanUnusedMedia_confirm = System.Windows.Forms.MessageBox.Show($"Found {CleanUnusedMedia_unusedCount} unused media files. Do you want to remove them from the project pool?", "Confirm Clean", System.Windows.Forms.MessageBoxButtons.YesNo, System.Windows.Forms.MessageBoxIcon.Question);
                     // Only an explicit Yes removes anything; No or closing the box leaves the pool
                     // untouched inside the undo block.
-                    if (confirm == System.Windows.Forms.DialogResult.Yes)
+                    if (CleanUnusedMedia_confirm == System.Windows.Forms.DialogResult.Yes)
                     {
-                        foreach (var media in unusedMedia)
+                        foreach (var CleanUnusedMedia_media in CleanUnusedMedia_unusedMedia)
                         {
-                            vegas.Project.MediaPool.Remove(media);
+                            vegas.Project.MediaPool.Remove(CleanUnusedMedia_media);
                         }
-                        System.Windows.Forms.MessageBox.Show($"{unusedCount} unused media files removed.", "Done", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Information);
+                        System.Windows.Forms.MessageBox.Show($"{CleanUnusedMedia_unusedCount} unused media files removed.", "Done", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Information);
                     }
                 }
-                catch (System.Exception ex)
+                catch (System.Exception CleanUnusedMedia_ex)
                 {
-                    System.Windows.Forms.MessageBox.Show("Error cleaning unused media: " + ex.Message, "Error", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
+                    System.Windows.Forms.MessageBox.Show("Error cleaning unused media: " + CleanUnusedMedia_ex.Message, "Error", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
                 }
             }
         }
@@ -611,22 +611,22 @@ namespace VEGASMinitools
         internal static void ManageMostlyUsedFiles(ScriptPortal.Vegas.Vegas vegas) {
             using (new ScriptPortal.Vegas.UndoBlock("Manage Mostly Used Files"))
             {
-                string userFolder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.UserProfile);
-                string folderPath = System.IO.Path.Combine(userFolder, "Documents", "VEGAS", "Mostly Used Files");
+                string MostlyUsedFiles_userFolder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.UserProfile);
+                string MostlyUsedFiles_folderPath = System.IO.Path.Combine(MostlyUsedFiles_userFolder, "Documents", "VEGAS", "Mostly Used Files");
 
                 try
                 {
-                    if (!System.IO.Directory.Exists(folderPath))
+                    if (!System.IO.Directory.Exists(MostlyUsedFiles_folderPath))
                     {
-                        System.IO.Directory.CreateDirectory(folderPath);
+                        System.IO.Directory.CreateDirectory(MostlyUsedFiles_folderPath);
                     }
 
-                    var supportedExtensions = new[] { ".mp4", ".mp3", ".wav", ".mov", ".MP4", ".jpeg", ".jpg", ".png", ".veg" };
+                    var MostlyUsedFiles_supportedExtensions = new[] { ".mp4", ".mp3", ".wav", ".mov", ".MP4", ".jpeg", ".jpg", ".png", ".veg" };
                     // The extension is lowercased before matching, so "CLIP.MP4" or "photo.PNG" is
                     // listed.
-                    var files = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Where(System.IO.Directory.GetFiles(folderPath), file => System.Linq.Enumerable.Contains(supportedExtensions, System.IO.Path.GetExtension(file).ToLower())));
+                    var MostlyUsedFiles_files = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Where(System.IO.Directory.GetFiles(MostlyUsedFiles_folderPath), MostlyUsedFiles_file => System.Linq.Enumerable.Contains(MostlyUsedFiles_supportedExtensions, System.IO.Path.GetExtension(MostlyUsedFiles_file).ToLower())));
 
-                    using var form = new System.Windows.Forms.Form
+                    using var MostlyUsedFiles_form = new System.Windows.Forms.Form
                     {
                         Text = "Mostly Used Files",
                         Width = 300,
@@ -634,107 +634,107 @@ namespace VEGASMinitools
                         StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen
                     };
 
-                    var checkedListBox = new System.Windows.Forms.CheckedListBox
+                    var MostlyUsedFiles_checkedListBox = new System.Windows.Forms.CheckedListBox
                     {
                         Dock = System.Windows.Forms.DockStyle.Fill,
                         CheckOnClick = true
                     };
 
-                    foreach (var file in files)
+                    foreach (var MostlyUsedFiles_file in MostlyUsedFiles_files)
                     {
-                        checkedListBox.Items.Add(System.IO.Path.GetFileName(file));
+                        MostlyUsedFiles_checkedListBox.Items.Add(System.IO.Path.GetFileName(MostlyUsedFiles_file));
                     }
 
-                    var importButton = new System.Windows.Forms.Button
+                    var MostlyUsedFiles_importButton = new System.Windows.Forms.Button
                     {
                         Text = "I M P O R T",
                         Dock = System.Windows.Forms.DockStyle.Bottom,
                         Height = 30
                     };
-                    importButton.Click += (sender, e) =>
+                    MostlyUsedFiles_importButton.Click += (MostlyUsedFiles_sender, MostlyUsedFiles_e) =>
                     {
                         try
                         {
                             // Checked names are joined to the library folder, so the list must
                             // hold bare file names.
-                            ImportSelectedFiles(vegas, folderPath, checkedListBox.CheckedItems);
+                            ImportSelectedFiles(vegas, MostlyUsedFiles_folderPath, MostlyUsedFiles_checkedListBox.CheckedItems);
                         }
-                        catch (System.Exception ex)
+                        catch (System.Exception MostlyUsedFiles_ex)
                         {
-                            System.Windows.Forms.MessageBox.Show("Error importing selected files: " + ex.Message, "Error", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
+                            System.Windows.Forms.MessageBox.Show("Error importing selected files: " + MostlyUsedFiles_ex.Message, "Error", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
                         }
                         finally
                         {
                             // The window closes after an import whether it succeeded or failed.
-                            form.Close();
+                            MostlyUsedFiles_form.Close();
                         }
                     };
 
-                    var loadButton = new System.Windows.Forms.Button
+                    var MostlyUsedFiles_loadButton = new System.Windows.Forms.Button
                     {
                         Text = "Load Files",
                         Dock = System.Windows.Forms.DockStyle.Bottom,
                         Height = 30
                     };
-                    loadButton.Click += (sender, e) =>
+                    MostlyUsedFiles_loadButton.Click += (MostlyUsedFiles_sender, MostlyUsedFiles_e) =>
                     {
                         try
                         {
-                            var openFileDialog = new System.Windows.Forms.OpenFileDialog
+                            var MostlyUsedFiles_openFileDialog = new System.Windows.Forms.OpenFileDialog
                             {
                                 Multiselect = true,
                                 Filter = "Supported Files|*.mp4;*.mp3;*.wav;*.mov;*.MP4;*.jpeg;*.jpg;*.png;*.veg"
                             };
 
-                            if (openFileDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                            if (MostlyUsedFiles_openFileDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                             {
-                                foreach (string filePath in openFileDialog.FileNames)
+                                foreach (string MostlyUsedFiles_filePath in MostlyUsedFiles_openFileDialog.FileNames)
                                 {
-                                    string destinationPath = System.IO.Path.Combine(folderPath, System.IO.Path.GetFileName(filePath));
+                                    string MostlyUsedFiles_destinationPath = System.IO.Path.Combine(MostlyUsedFiles_folderPath, System.IO.Path.GetFileName(MostlyUsedFiles_filePath));
                                     // A file with the same name already in the library is
                                     // overwritten by the new one.
-                                    System.IO.File.Copy(filePath, destinationPath, true);
-                                    checkedListBox.Items.Add(System.IO.Path.GetFileName(destinationPath));
+                                    System.IO.File.Copy(MostlyUsedFiles_filePath, MostlyUsedFiles_destinationPath, true);
+                                    MostlyUsedFiles_checkedListBox.Items.Add(System.IO.Path.GetFileName(MostlyUsedFiles_destinationPath));
                                 }
                             }
                         }
-                        catch (System.Exception ex)
+                        catch (System.Exception MostlyUsedFiles_ex)
                         {
-                            System.Windows.Forms.MessageBox.Show("Error loading files: " + ex.Message, "Error", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
+                            System.Windows.Forms.MessageBox.Show("Error loading files: " + MostlyUsedFiles_ex.Message, "Error", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
                         }
                     };
 
-                    var removeButton = new System.Windows.Forms.Button
+                    var MostlyUsedFiles_removeButton = new System.Windows.Forms.Button
                     {
                         Text = "Remove Files",
                         Dock = System.Windows.Forms.DockStyle.Bottom,
                         Height = 30
                     };
-                    removeButton.Click += (sender, e) =>
+                    MostlyUsedFiles_removeButton.Click += (MostlyUsedFiles_sender, MostlyUsedFiles_e) =>
                     {
                         try
                         {
                             // Files are deleted from disk before their entries are removed from
                             // the list.
-                            RemoveSelectedFiles(folderPath, checkedListBox.CheckedItems);
+                            RemoveSelectedFiles(MostlyUsedFiles_folderPath, MostlyUsedFiles_checkedListBox.CheckedItems);
 
                             // Remove files from the list box after deletion
-                            foreach (string file in System.Linq.Enumerable.ToList(System.Linq.Enumerable.OfType<string>(checkedListBox.CheckedItems)))
+                            foreach (string MostlyUsedFiles_file in System.Linq.Enumerable.ToList(System.Linq.Enumerable.OfType<string>(MostlyUsedFiles_checkedListBox.CheckedItems)))
                             {
-                                checkedListBox.Items.Remove(file);
+                                MostlyUsedFiles_checkedListBox.Items.Remove(MostlyUsedFiles_file);
                             }
                         }
-                        catch (System.Exception ex)
+                        catch (System.Exception MostlyUsedFiles_ex)
                         {
-                            System.Windows.Forms.MessageBox.Show("Error removing files: " + ex.Message, "Error", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
+                            System.Windows.Forms.MessageBox.Show("Error removing files: " + MostlyUsedFiles_ex.Message, "Error", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
                         }
                     };
 
-                    form.Controls.Add(checkedListBox);
-                    form.Controls.Add(importButton);
-                    form.Controls.Add(loadButton);
-                    form.Controls.Add(removeButton);
-                    form.ShowDialog();
+                    MostlyUsedFiles_form.Controls.Add(MostlyUsedFiles_checkedListBox);
+                    MostlyUsedFiles_form.Controls.Add(MostlyUsedFiles_importButton);
+                    MostlyUsedFiles_form.Controls.Add(MostlyUsedFiles_loadButton);
+                    MostlyUsedFiles_form.Controls.Add(MostlyUsedFiles_removeButton);
+                    MostlyUsedFiles_form.ShowDialog();
                 }
                 catch (System.Exception ex)
                 {
@@ -768,37 +768,37 @@ namespace VEGASMinitools
         /// Windows has associated with .veg files.
         /// </summary>
         internal static void OpenNestedProjects(ScriptPortal.Vegas.Vegas vegas) {
-            var project = vegas.Project;
-            var mediaPool = project.MediaPool;
-            var nestedProjects = new System.Collections.Generic.List<string>();
+            var OpenNests_project = vegas.Project;
+            var OpenNests_mediaPool = OpenNests_project.MediaPool;
+            var OpenNests_nestedProjects = new System.Collections.Generic.List<string>();
 
             // Collect nested projects
-            foreach (ScriptPortal.Vegas.Media media in mediaPool)
+            foreach (ScriptPortal.Vegas.Media OpenNests_media in OpenNests_mediaPool)
             {
-                string filePath = media.FilePath;
-                if (!string.IsNullOrEmpty(filePath) && filePath.EndsWith(".veg", System.StringComparison.OrdinalIgnoreCase))
+                string OpenNests_filePath = OpenNests_media.FilePath;
+                if (!string.IsNullOrEmpty(OpenNests_filePath) && OpenNests_filePath.EndsWith(".veg", System.StringComparison.OrdinalIgnoreCase))
                 {
-                    nestedProjects.Add(System.IO.Path.GetFileNameWithoutExtension(filePath));
+                    OpenNests_nestedProjects.Add(System.IO.Path.GetFileNameWithoutExtension(OpenNests_filePath));
                 }
             }
 
             // The first pass only decides whether any nested project exists, so the user gets a
             // message instead of nothing happening.
-            if (nestedProjects.Count == 0)
+            if (OpenNests_nestedProjects.Count == 0)
             {
                 System.Windows.Forms.MessageBox.Show("No Nested Project Found?", "Info", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Information);
                 return;
             }
 
             // Open each nested project
-            foreach (ScriptPortal.Vegas.Media media in mediaPool)
+            foreach (ScriptPortal.Vegas.Media OpenNests_media in OpenNests_mediaPool)
             {
-                string filePath = media.FilePath;
-                if (!string.IsNullOrEmpty(filePath) && filePath.EndsWith(".veg", System.StringComparison.OrdinalIgnoreCase))
+                string OpenNests_filePath = OpenNests_media.FilePath;
+                if (!string.IsNullOrEmpty(OpenNests_filePath) && OpenNests_filePath.EndsWith(".veg", System.StringComparison.OrdinalIgnoreCase))
                 {
                     // Each .veg pool entry is opened once per pool entry, so a file listed twice
                     // in the pool is opened twice.
-                    System.Diagnostics.Process.Start(filePath);
+                    System.Diagnostics.Process.Start(OpenNests_filePath);
                 }
             }
         }

@@ -9,40 +9,40 @@ namespace VEGASMinitools
     public partial class VEGASMinitoolsForm : UserControl
     {
         // >>>>>>>>>>>>>> The MAIN Program Function <<<<<<<<<<<<<<<
-        void ResetPanCrop(Vegas vegas)
+        void ResetPanCrop(Vegas ResetPanCrop_vegas)
         {
             // The list is used only as a null check. The loops below scan each track's own events
             // and check Selected.
-            List<TrackEvent> events = GetSelectedEvents(vegas);
+            List<TrackEvent> events = GetSelectedEvents(ResetPanCrop_vegas);
             if (events == null)
             {
                 MessageBox.Show("No Event Selected.", "Upps!", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;
             }
-            foreach (Track track in vegas.Project.Tracks)
+            foreach (Track ResetPanCrop_track in ResetPanCrop_vegas.Project.Tracks)
             {
-                if (track.IsVideo())
+                if (ResetPanCrop_track.IsVideo())
                 {
                     // Every event on a video track is cast to VideoEvent.
-                    foreach (VideoEvent eve in track.Events)
+                    foreach (VideoEvent ResetPanCrop_eve in ResetPanCrop_track.Events)
                     {
-                        if (eve.Selected)
+                        if (ResetPanCrop_eve.Selected)
                         {
                             // Width and height come from the active take's video stream, so the
                             // reset bounds match the source media frame, not the project frame.
-                            VideoStream vStream = (VideoStream)eve.ActiveTake.Media.Streams.GetItemByMediaType(MediaType.Video,eve.ActiveTake.StreamIndex);
+                            VideoStream vStream = (VideoStream)ResetPanCrop_eve.ActiveTake.Media.Streams.GetItemByMediaType(MediaType.Video,ResetPanCrop_eve.ActiveTake.StreamIndex);
                             int width  = vStream.Width;
                             int height = vStream.Height;
                             
                             // Clear existing keyframes
-                            eve.VideoMotion.Keyframes.Clear();
+                            ResetPanCrop_eve.VideoMotion.Keyframes.Clear();
 
                             // Create a new keyframe at time 0
                             VideoMotionKeyframe keyframe = new VideoMotionKeyframe(Timecode.FromFrames(0)); // time = 0
                             // The keyframe is added to the collection before its bounds are set.
                             // The bounds are then written back through the keyframe, which is
                             // already in the list.
-                            eve.VideoMotion.Keyframes.Add(keyframe);
+                            ResetPanCrop_eve.VideoMotion.Keyframes.Add(keyframe);
 
                             // Set full-frame bounds
                             VideoMotionBounds bounds = keyframe.Bounds;
@@ -60,39 +60,39 @@ namespace VEGASMinitools
                 }
             }
         }
-        void SetLastKeyframeToEventEnd(Vegas vegas)
+        void SetLastKeyframeToEventEnd(Vegas SetLastKeyPAN_vegas)
         {
-            List<TrackEvent> events = GetSelectedEvents(vegas);
-            if (events == null)
+            List<TrackEvent> SetLastKeyPAN_events = GetSelectedEvents(SetLastKeyPAN_vegas);
+            if (SetLastKeyPAN_events == null)
             {
                 MessageBox.Show("No Event Selected.", "Upps!", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;
             }
-            foreach (Track track in vegas.Project.Tracks)
+            foreach (Track SetLastKeyPAN_track in SetLastKeyPAN_vegas.Project.Tracks)
             {
-                if (track.IsVideo())
+                if (SetLastKeyPAN_track.IsVideo())
                 {
-                    foreach (VideoEvent vEvent in track.Events)
+                    foreach (VideoEvent SetLastKeyPAN_vEvent in SetLastKeyPAN_track.Events)
                     {
-                        if (vEvent.Selected)
+                        if (SetLastKeyPAN_vEvent.Selected)
                         {
                             // The last keyframe is moved only when there are at least two. A
                             // single keyframe at time 0 is left where it is.
-                            if (vEvent.VideoMotion.Keyframes.Count > 1)
+                            if (SetLastKeyPAN_vEvent.VideoMotion.Keyframes.Count > 1)
                             {
-                                var lastKeyframe = vEvent.VideoMotion.Keyframes[vEvent.VideoMotion.Keyframes.Count - 1];
+                                var lastKeyframe = SetLastKeyPAN_vEvent.VideoMotion.Keyframes[SetLastKeyPAN_vEvent.VideoMotion.Keyframes.Count - 1];
                                 // Keyframe positions are relative to the event start, so setting
                                 // it to Length places the last keyframe at the event's end.
-                                lastKeyframe.Position = vEvent.Length;
+                                lastKeyframe.Position = SetLastKeyPAN_vEvent.Length;
                             }
                         }
                     }
                 }
             }
         }
-        internal static void SwapPanCropKeyframes(Vegas vegas)
+        internal static void SwapPanCropKeyframes(Vegas PanKeysSwap_vegas)
         {
-            foreach (Track track in vegas.Project.Tracks)
+            foreach (Track track in PanKeysSwap_vegas.Project.Tracks)
             {
                 if (!track.IsVideo())
                 {
@@ -142,7 +142,7 @@ namespace VEGASMinitools
                 {
                     // This throw is caught by the outer catch below and shown as an unexpected
                     // error.
-                    throw new ArgumentNullException("vegas", "Vegas object cannot be null.");
+                    throw new ArgumentNullException("AddMarkersToSelection_vegas", "Vegas object cannot be null.");
                 }
 
                 // The project's own regions are set aside while the selection region is the only
@@ -262,42 +262,42 @@ namespace VEGASMinitools
                 MessageBox.Show("Error adding counter labels: " + ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
-        internal static void AddFilenameRegionLabels(Vegas vegas)
+        internal static void AddFilenameRegionLabels(Vegas RegionLabel_AddFilenameLabels_vegas)
         {
-            int count = 1;
+            int RegionLabel_count = 1;
             try
             {
-                foreach (Region region in vegas.Project.Regions)
+                foreach (Region RegionLabel_region in RegionLabel_AddFilenameLabels_vegas.Project.Regions)
                 {
-                    int eventCount = 0;
-                    string filename = string.Empty;
+                    int RegionLabel_eventCount = 0;
+                    string RegionLabel_filename = string.Empty;
                     try
                     {
-                        foreach (Track track in vegas.Project.Tracks)
+                        foreach (Track RegionLabel_track in RegionLabel_AddFilenameLabels_vegas.Project.Tracks)
                         {
-                            foreach (TrackEvent trackEvent in track.Events)
+                            foreach (TrackEvent RegionLabel_trackEvent in RegionLabel_track.Events)
                             {
                                 try
                                 {
                                     // An event counts only if it covers the whole region, starting
                                     // at or before the region start and ending at or after the
                                     // region end. Events that only partly overlap are ignored.
-                                    if (trackEvent.Start <= region.Position && trackEvent.End >= region.Position + region.Length)
+                                    if (RegionLabel_trackEvent.Start <= RegionLabel_region.Position && RegionLabel_trackEvent.End >= RegionLabel_region.Position + RegionLabel_region.Length)
                                     {
-                                        eventCount++;
-                                        if (eventCount == 1) // Only take the first event
+                                        RegionLabel_eventCount++;
+                                        if (RegionLabel_eventCount == 1) // Only take the first event
                                         {
-                                            Take take = trackEvent.ActiveTake;
-                                            if (take != null)
+                                            Take RegionLabel_take = RegionLabel_trackEvent.ActiveTake;
+                                            if (RegionLabel_take != null)
                                             {
-                                                string rawFilename = take.Media.FilePath;
-                                                if (File.Exists(rawFilename))
+                                                string RegionLabel_rawFilename = RegionLabel_take.Media.FilePath;
+                                                if (File.Exists(RegionLabel_rawFilename))
                                                 {
-                                                    filename = Path.GetFileNameWithoutExtension(rawFilename);
+                                                    RegionLabel_filename = Path.GetFileNameWithoutExtension(RegionLabel_rawFilename);
                                                 }
                                                 else
                                                 {
-                                                    MessageBox.Show("File not found: " + rawFilename, "Warning", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                                                    MessageBox.Show("File not found: " + RegionLabel_rawFilename, "Warning", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                                                 }
                                             }
                                         }
@@ -310,20 +310,20 @@ namespace VEGASMinitools
                                         }
                                     }
                                 }
-                                catch (Exception innerEx)
+                                catch (Exception RegionLabel_innerEx)
                                 {
-                                    MessageBox.Show("Error processing track event: " + innerEx.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                                    MessageBox.Show("Error processing track event: " + RegionLabel_innerEx.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                                 }
                             }
-                            if (eventCount > 1)
+                            if (RegionLabel_eventCount > 1)
                             {
                                 break; // Stop scanning tracks if multiple events are found
                             }
                         }
                     }
-                    catch (Exception trackEx)
+                    catch (Exception RegionLabel_trackEx)
                     {
-                        MessageBox.Show("Error processing tracks: " + trackEx.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        MessageBox.Show("Error processing tracks: " + RegionLabel_trackEx.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                     }
 
                     try
@@ -331,47 +331,47 @@ namespace VEGASMinitools
                         // A region gets a filename label only when exactly one event covers it.
                         // With several covering events the label is left unchanged. With none, a
                         // counter label is used, but only if the region has no label yet.
-                        if (eventCount == 1)
+                        if (RegionLabel_eventCount == 1)
                         {
                             // The filename stays empty if the media file is missing or the take is
                             // null, so a single covering event with no file on disk clears the
                             // label.
-                            region.Label = filename;
+                            RegionLabel_region.Label = RegionLabel_filename;
                         }
-                        else if (eventCount > 1)
+                        else if (RegionLabel_eventCount > 1)
                         {
                             // N here is the 1-based position of the region in Project.Regions.
-                            MessageBox.Show($"Region-{count} skipped: Multiple events found.", "Info", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                            MessageBox.Show($"Region-{RegionLabel_count} skipped: Multiple events found.", "Info", MessageBoxButtons.OK, MessageBoxIcon.Information);
                         }
                         else
                         {
                             // Set default label only if no label is set
-                            if (string.IsNullOrEmpty(region.Label))
+                            if (string.IsNullOrEmpty(RegionLabel_region.Label))
                             {
-                                region.Label = $"Region-{count}";
+                                RegionLabel_region.Label = $"Region-{RegionLabel_count}";
                             }
                         }
                     }
-                    catch (Exception labelEx)
+                    catch (Exception RegionLabel_labelEx)
                     {
-                        MessageBox.Show("Error setting region label: " + labelEx.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        MessageBox.Show("Error setting region label: " + RegionLabel_labelEx.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                     }
                     // The counter goes up for every region, including skipped ones, so the
                     // "Region-N" numbers follow region order rather than the number of labels
                     // actually written.
-                    count++;
+                    RegionLabel_count++;
                 }
             }
-            catch (Exception ex)
+            catch (Exception RegionLabel_ex)
             {
-                MessageBox.Show("Error processing regions: " + ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show("Error processing regions: " + RegionLabel_ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
-        internal static void ClearRegionLabels(Vegas vegas)
+        internal static void ClearRegionLabels(Vegas RegionLabel_ClearRegionLabels_vegas)
         {
             try
             {
-                foreach (Region region in vegas.Project.Regions)
+                foreach (Region region in RegionLabel_ClearRegionLabels_vegas.Project.Regions)
                 {
                     region.Label = "";
                 }
@@ -654,10 +654,10 @@ namespace VEGASMinitools
             MessageBox.Show("Events copied to markers successfully", "Success", MessageBoxButtons.OK, MessageBoxIcon.Information);
         }
 
-        internal static void ExportMarkersToCsv(Vegas vegas)
+        internal static void ExportMarkersToCsv(Vegas ExportMarkersToCSV_vegas)
         {
             // Export goes ahead if there is at least one marker or at least one region.
-            if (vegas.Project.Markers.Count == 0 && vegas.Project.Regions.Count == 0)
+            if (ExportMarkersToCSV_vegas.Project.Markers.Count == 0 && ExportMarkersToCSV_vegas.Project.Regions.Count == 0)
             {
                 MessageBox.Show("No markers or regions found in the project.", "Export Markers", MessageBoxButtons.OK, MessageBoxIcon.Information);
                 return;
@@ -674,32 +674,32 @@ namespace VEGASMinitools
 
                 try
                 {
-                    StringBuilder sb = new StringBuilder();
-                    sb.AppendLine("Type,Position,Length,Name");
+                    StringBuilder ExportMarkersToCSV_sb = new StringBuilder();
+                    ExportMarkersToCSV_sb.AppendLine("Type,Position,Length,Name");
 
                     // --- Standard Markers ---
-                    foreach (Marker marker in vegas.Project.Markers)
+                    foreach (Marker ExportMarkersToCSV_marker in ExportMarkersToCSV_vegas.Project.Markers)
                     {
-                        sb.AppendLine(
-                            $"Marker,{marker.Position.ToString()},00:00:00:00,\"{marker.Label.Replace("\"", "\"\"")}\""
+                        ExportMarkersToCSV_sb.AppendLine(
+                            $"Marker,{ExportMarkersToCSV_marker.Position.ToString()},00:00:00:00,\"{ExportMarkersToCSV_marker.Label.Replace("\"", "\"\"")}\""
                         );
                     }
 
                     // --- Regions ---
-                    foreach (Region region in vegas.Project.Regions)
+                    foreach (Region ExportMarkersToCSV_region in ExportMarkersToCSV_vegas.Project.Regions)
                     {
-                        sb.AppendLine(
-                            $"Region,{region.Position.ToString()},{region.Length.ToString()},\"{region.Label.Replace("\"", "\"\"")}\""
+                        ExportMarkersToCSV_sb.AppendLine(
+                            $"Region,{ExportMarkersToCSV_region.Position.ToString()},{ExportMarkersToCSV_region.Length.ToString()},\"{ExportMarkersToCSV_region.Label.Replace("\"", "\"\"")}\""
                         );
                     }
 
                     // The whole file is built in memory and written in one call, which overwrites
                     // any existing file at the chosen path. The text is written as UTF-8.
-                    File.WriteAllText(dialog.FileName, sb.ToString(), Encoding.UTF8);
+                    File.WriteAllText(dialog.FileName, ExportMarkersToCSV_sb.ToString(), Encoding.UTF8);
 
                     // The counts are read again from the project after writing, and they match the
                     // rows written.
-                    MessageBox.Show($"Exported {vegas.Project.Markers.Count} markers and {vegas.Project.Regions.Count} regions.", "Done", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                    MessageBox.Show($"Exported {ExportMarkersToCSV_vegas.Project.Markers.Count} markers and {ExportMarkersToCSV_vegas.Project.Regions.Count} regions.", "Done", MessageBoxButtons.OK, MessageBoxIcon.Information);
                 }
                 catch (Exception ex)
                 {

@@ -15,130 +15,130 @@ namespace VEGASMinitools
         /// Builds a single text summary of the project and shows it in a message box. A null host
         /// or project shows an error instead, and any exception is reported rather than thrown.
         /// </summary>
-        void ShowProjectInfo(Vegas vegas)
+        void ShowProjectInfo(Vegas MyProjectInfo_vegas)
         {
             try
             {
-                if (vegas != null && vegas.Project != null)
+                if (MyProjectInfo_vegas != null && MyProjectInfo_vegas.Project != null)
                 {
-                    int totalVideoEvents, totalAudioEvents,
-                        selectedVideoEvents, selectedAudioEvents;
-                    int totalImageEvents, selectedImageEvents;
-                    int totalNestedProjects = 0;
-                    int totalMedia, totalVideoMedia, totalAudioMedia,
-                        totalImageMedia, totalGeneratedMedia;
+                    int MyProjectInfo_totalVideoEvents, MyProjectInfo_totalAudioEvents,
+                        MyProjectInfo_selectedVideoEvents, MyProjectInfo_selectedAudioEvents;
+                    int MyProjectInfo_totalImageEvents, MyProjectInfo_selectedImageEvents;
+                    int MyProjectInfo_totalNestedProjects = 0;
+                    int MyProjectInfo_totalMedia, MyProjectInfo_totalVideoMedia, MyProjectInfo_totalAudioMedia,
+                        MyProjectInfo_totalImageMedia, MyProjectInfo_totalGeneratedMedia;
 
                     // Count events
-                    CountEvents(vegas, out totalVideoEvents, out totalAudioEvents,
-                        out selectedVideoEvents, out selectedAudioEvents);
+                    CountEvents(MyProjectInfo_vegas, out MyProjectInfo_totalVideoEvents, out MyProjectInfo_totalAudioEvents,
+                        out MyProjectInfo_selectedVideoEvents, out MyProjectInfo_selectedAudioEvents);
 
                     // Count image events
-                    CountImageEvents(vegas, out totalImageEvents, out selectedImageEvents);
+                    CountImageEvents(MyProjectInfo_vegas, out MyProjectInfo_totalImageEvents, out MyProjectInfo_selectedImageEvents);
 
                     // Count total tracks by type
-                    int audioTrackCount = CountTracksByMediaType(vegas, MediaType.Audio);
-                    int videoTrackCount = CountTracksByMediaType(vegas, MediaType.Video);
+                    int MyProjectInfo_audioTrackCount = CountTracksByMediaType(MyProjectInfo_vegas, MediaType.Audio);
+                    int MyProjectInfo_videoTrackCount = CountTracksByMediaType(MyProjectInfo_vegas, MediaType.Video);
 
                     // Get project resolution
-                    string projectResolution = vegas.Project.Video.Width.ToString() + " x " +
-                                              vegas.Project.Video.Height.ToString();
+                    string MyProjectInfo_projectResolution = MyProjectInfo_vegas.Project.Video.Width.ToString() + " x " +
+                                              MyProjectInfo_vegas.Project.Video.Height.ToString();
 
                     // Get project frame rate and resolution
-                    System.Text.StringBuilder infoBuilder = new System.Text.StringBuilder();
-                    infoBuilder.AppendLine(Path.GetFileName(vegas.Project.FilePath));
+                    System.Text.StringBuilder MyProjectInfo_infoBuilder = new System.Text.StringBuilder();
+                    MyProjectInfo_infoBuilder.AppendLine(Path.GetFileName(MyProjectInfo_vegas.Project.FilePath));
                     // This reads the creation time of the project file on disk, so it is left out
                     // while the project has not been saved yet and has no file path.
-                    if (!string.IsNullOrEmpty(vegas.Project.FilePath)) infoBuilder.AppendLine(File.GetCreationTime(vegas.Project.FilePath).ToString());
+                    if (!string.IsNullOrEmpty(MyProjectInfo_vegas.Project.FilePath)) MyProjectInfo_infoBuilder.AppendLine(File.GetCreationTime(MyProjectInfo_vegas.Project.FilePath).ToString());
                     // The string already contains leading "\n" characters, and AppendLine adds
                     // another break after them, which leaves blank lines between the groups.
-                    infoBuilder.AppendLine(string.Format("\n{0}\n@ {1} fps", projectResolution,
-                        vegas.Project.Video.FrameRate));
-                    infoBuilder.AppendLine(string.Format("\n{0} @ {1} Pixel Ratio",
-                        vegas.Project.Video.FieldOrder, vegas.Project.Video.PixelAspectRatio));
+                    MyProjectInfo_infoBuilder.AppendLine(string.Format("\n{0}\n@ {1} fps", MyProjectInfo_projectResolution,
+                        MyProjectInfo_vegas.Project.Video.FrameRate));
+                    MyProjectInfo_infoBuilder.AppendLine(string.Format("\n{0} @ {1} Pixel Ratio",
+                        MyProjectInfo_vegas.Project.Video.FieldOrder, MyProjectInfo_vegas.Project.Video.PixelAspectRatio));
 
                     // Calculate total media duration
-                    double totalDurationMs = vegas.Project.Length.ToMilliseconds();
-                    TimeSpan totalDuration = TimeSpan.FromMilliseconds(totalDurationMs);
+                    double MyProjectInfo_totalDurationMs = MyProjectInfo_vegas.Project.Length.ToMilliseconds();
+                    TimeSpan MyProjectInfo_totalDuration = TimeSpan.FromMilliseconds(MyProjectInfo_totalDurationMs);
                     // The "h" format shows only the hours part, which wraps after 24. A project
                     // lasting 25 hours shows as 1:0:0.
-                    string durationFormatted = totalDuration.ToString(@"h\:m\:s");
+                    string MyProjectInfo_durationFormatted = MyProjectInfo_totalDuration.ToString(@"h\:m\:s");
 
                     // Append media duration and frames to the info builder
-                    infoBuilder.AppendLine(string.Format("\nDuration: {0}\nFrames: {1}", durationFormatted,
-                        vegas.Project.Length.FrameCount));
+                    MyProjectInfo_infoBuilder.AppendLine(string.Format("\nDuration: {0}\nFrames: {1}", MyProjectInfo_durationFormatted,
+                        MyProjectInfo_vegas.Project.Length.FrameCount));
 
-                    infoBuilder.AppendLine(string.Format("\nVideo Tracks: {0}", videoTrackCount));
-                    infoBuilder.AppendLine(string.Format("Audio Tracks: {0}", audioTrackCount));
+                    MyProjectInfo_infoBuilder.AppendLine(string.Format("\nVideo Tracks: {0}", MyProjectInfo_videoTrackCount));
+                    MyProjectInfo_infoBuilder.AppendLine(string.Format("Audio Tracks: {0}", MyProjectInfo_audioTrackCount));
 
-                    infoBuilder.AppendLine(string.Format("\nVideo Events: {0}", totalVideoEvents));
-                    infoBuilder.AppendLine(string.Format("Selected: {0}", selectedVideoEvents));
+                    MyProjectInfo_infoBuilder.AppendLine(string.Format("\nVideo Events: {0}", MyProjectInfo_totalVideoEvents));
+                    MyProjectInfo_infoBuilder.AppendLine(string.Format("Selected: {0}", MyProjectInfo_selectedVideoEvents));
 
-                    infoBuilder.AppendLine(string.Format("\nAudio Events: {0}", totalAudioEvents));
-                    infoBuilder.AppendLine(string.Format("Selected: {0}", selectedAudioEvents));
+                    MyProjectInfo_infoBuilder.AppendLine(string.Format("\nAudio Events: {0}", MyProjectInfo_totalAudioEvents));
+                    MyProjectInfo_infoBuilder.AppendLine(string.Format("Selected: {0}", MyProjectInfo_selectedAudioEvents));
 
-                    infoBuilder.AppendLine(string.Format("\nImages Events: {0}", totalImageEvents));
-                    infoBuilder.AppendLine(string.Format("Selected: {0}", selectedImageEvents));
+                    MyProjectInfo_infoBuilder.AppendLine(string.Format("\nImages Events: {0}", MyProjectInfo_totalImageEvents));
+                    MyProjectInfo_infoBuilder.AppendLine(string.Format("Selected: {0}", MyProjectInfo_selectedImageEvents));
 
                     // Keep track of unique project names to avoid counting duplicates
-                    List<string> uniqueProjectNames = new List<string>();
+                    List<string> MyProjectInfo_uniqueProjectNames = new List<string>();
 
                     // Loop through each track and event to count nested projects without duplicates
-                    foreach (Track track in vegas.Project.Tracks)
+                    foreach (Track MyProjectInfo_track in MyProjectInfo_vegas.Project.Tracks)
                     {
-                        foreach (TrackEvent ev in track.Events)
+                        foreach (TrackEvent MyProjectInfo_ev in MyProjectInfo_track.Events)
                         {
                             // Check if the event's ActiveTake corresponds to a nested .veg project
-                            string fileExtension = ev.ActiveTake != null && ev.ActiveTake.MediaPath != null
-                                                                 ? Path.GetExtension(ev.ActiveTake.MediaPath)
+                            string MyProjectInfo_fileExtension = MyProjectInfo_ev.ActiveTake != null && MyProjectInfo_ev.ActiveTake.MediaPath != null
+                                                                 ? Path.GetExtension(MyProjectInfo_ev.ActiveTake.MediaPath)
                                                                  : string.Empty;
 
                             // Only .veg media counts as a nested project, compared
                             // case-insensitively. A duplicate is one that has the same file name
                             // without extension, so same-named projects in different folders count
                             // once.
-                            if (!string.IsNullOrEmpty(fileExtension) && fileExtension.ToLower() == ".veg")
+                            if (!string.IsNullOrEmpty(MyProjectInfo_fileExtension) && MyProjectInfo_fileExtension.ToLower() == ".veg")
                             {
-                                string projectName = Path.GetFileNameWithoutExtension(ev.ActiveTake.MediaPath);
+                                string MyProjectInfo_projectName = Path.GetFileNameWithoutExtension(MyProjectInfo_ev.ActiveTake.MediaPath);
 
                                 // Check if this is a new unique nested project
-                                if (!uniqueProjectNames.Contains(projectName))
+                                if (!MyProjectInfo_uniqueProjectNames.Contains(MyProjectInfo_projectName))
                                 {
-                                    uniqueProjectNames.Add(projectName);
-                                    totalNestedProjects++;
+                                    MyProjectInfo_uniqueProjectNames.Add(MyProjectInfo_projectName);
+                                    MyProjectInfo_totalNestedProjects++;
                                 }
                             }
                         }
                     }
 
                     // Append the total number of nested projects to the infoBuilder
-                    infoBuilder.AppendLine(string.Format("\nNested Projects: {0}", totalNestedProjects));
+                    MyProjectInfo_infoBuilder.AppendLine(string.Format("\nNested Projects: {0}", MyProjectInfo_totalNestedProjects));
 
-                    infoBuilder.AppendLine(string.Format("\nMarkers: {0}", vegas.Project.Markers.Count));
-                    infoBuilder.AppendLine(string.Format("Regions: {0}", vegas.Project.Regions.Count));
+                    MyProjectInfo_infoBuilder.AppendLine(string.Format("\nMarkers: {0}", MyProjectInfo_vegas.Project.Markers.Count));
+                    MyProjectInfo_infoBuilder.AppendLine(string.Format("Regions: {0}", MyProjectInfo_vegas.Project.Regions.Count));
 
                     // Count media types
-                    CountMediaTypes(vegas, out totalMedia, out totalVideoMedia,
-                        out totalAudioMedia, out totalImageMedia, out totalGeneratedMedia);
+                    CountMediaTypes(MyProjectInfo_vegas, out MyProjectInfo_totalMedia, out MyProjectInfo_totalVideoMedia,
+                        out MyProjectInfo_totalAudioMedia, out MyProjectInfo_totalImageMedia, out MyProjectInfo_totalGeneratedMedia);
 
-                    infoBuilder.AppendLine(string.Format("\nTotal Media: {0}", totalMedia));
-                    infoBuilder.AppendLine(string.Format("Video Media: {0}", totalVideoMedia));
-                    infoBuilder.AppendLine(string.Format("Audio Media: {0}", totalAudioMedia));
-                    infoBuilder.AppendLine(string.Format("Image Media: {0}", totalImageMedia));
-                    infoBuilder.AppendLine(string.Format("Generated Media: {0}", totalGeneratedMedia));
+                    MyProjectInfo_infoBuilder.AppendLine(string.Format("\nTotal Media: {0}", MyProjectInfo_totalMedia));
+                    MyProjectInfo_infoBuilder.AppendLine(string.Format("Video Media: {0}", MyProjectInfo_totalVideoMedia));
+                    MyProjectInfo_infoBuilder.AppendLine(string.Format("Audio Media: {0}", MyProjectInfo_totalAudioMedia));
+                    MyProjectInfo_infoBuilder.AppendLine(string.Format("Image Media: {0}", MyProjectInfo_totalImageMedia));
+                    MyProjectInfo_infoBuilder.AppendLine(string.Format("Generated Media: {0}", MyProjectInfo_totalGeneratedMedia));
 
-                    string message = infoBuilder.ToString();
+                    string MyProjectInfo_message = MyProjectInfo_infoBuilder.ToString();
 
                     // Display the information
-                    MessageBox.Show(message, "Project Information", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                    MessageBox.Show(MyProjectInfo_message, "Project Information", MessageBoxButtons.OK, MessageBoxIcon.Information);
                 }
                 else
                 {
                     MessageBox.Show("Vegas or Vegas Project is null.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
             }
-            catch (Exception ex)
+            catch (Exception MyProjectInfo_ex)
             {
-                MessageBox.Show("An error occurred: " + ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show("An error occurred: " + MyProjectInfo_ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
 
@@ -361,7 +361,7 @@ namespace VEGASMinitools
             catch { return false; }
         }
 
-        void ShowSpeedLengthDialog(Vegas vegas)
+        void ShowSpeedLengthDialog(Vegas SpeedLength_vegas)
         {
             using (Form form = new Form())
             {
@@ -370,37 +370,37 @@ namespace VEGASMinitools
                 form.FormBorderStyle = FormBorderStyle.FixedDialog;
                 form.StartPosition = FormStartPosition.CenterScreen;
 
-                FlowLayoutPanel panel = new FlowLayoutPanel { Dock = DockStyle.Fill, FlowDirection = FlowDirection.TopDown, Padding = new Padding(10) };
+                FlowLayoutPanel SpeedLength_panel = new FlowLayoutPanel { Dock = DockStyle.Fill, FlowDirection = FlowDirection.TopDown, Padding = new Padding(10) };
 
                 // The check boxes and the rate input are stored in fields because ApplyResetRate
                 // and ApplyCustomRate read them when a button is clicked.
                 setEventLengthCheckBox = new CheckBox { Text = "Set Event Length", Checked = true, AutoSize = true };
-                panel.Controls.Add(setEventLengthCheckBox);
+                SpeedLength_panel.Controls.Add(setEventLengthCheckBox);
 
                 resetOffsetCheckBox = new CheckBox { Text = "Reset All Trims (Full Media)", Checked = false, AutoSize = true };
-                panel.Controls.Add(resetOffsetCheckBox);
+                SpeedLength_panel.Controls.Add(resetOffsetCheckBox);
 
-                panel.Controls.Add(CreateButton("Double Playback Rate", (s, e) => RunUnifiedProcess(ev => ApplyRate(ev, 2.0, true))));
-                panel.Controls.Add(CreateButton("Half Playback Rate", (s, e) => RunUnifiedProcess(ev => ApplyRate(ev, 0.5, true))));
-                panel.Controls.Add(CreateButton("Fast Rate (+0.1)", (s, e) => RunUnifiedProcess(ev => ApplyRate(ev, 0.1, false))));
-                panel.Controls.Add(CreateButton("Slow Rate (-0.1)", (s, e) => RunUnifiedProcess(ev => ApplyRate(ev, -0.1, false))));
+                SpeedLength_panel.Controls.Add(CreateButton("Double Playback Rate", (s, e) => RunUnifiedProcess(SpeedLength_ev => ApplyRate(SpeedLength_ev, 2.0, true))));
+                SpeedLength_panel.Controls.Add(CreateButton("Half Playback Rate", (s, e) => RunUnifiedProcess(SpeedLength_ev => ApplyRate(SpeedLength_ev, 0.5, true))));
+                SpeedLength_panel.Controls.Add(CreateButton("Fast Rate (+0.1)", (s, e) => RunUnifiedProcess(SpeedLength_ev => ApplyRate(SpeedLength_ev, 0.1, false))));
+                SpeedLength_panel.Controls.Add(CreateButton("Slow Rate (-0.1)", (s, e) => RunUnifiedProcess(SpeedLength_ev => ApplyRate(SpeedLength_ev, -0.1, false))));
                 // The length steps of ±100 ms change only the event length, not the playback rate.
-                panel.Controls.Add(CreateButton("Stretch Length (+0.1s)", (s, e) => RunUnifiedProcess(ev => { ev.Length += Timecode.FromMilliseconds(100); })));
-                panel.Controls.Add(CreateButton("Shrink Length (-0.1s)", (s, e) => RunUnifiedProcess(ev => { ev.Length -= Timecode.FromMilliseconds(100); })));
+                SpeedLength_panel.Controls.Add(CreateButton("Stretch Length (+0.1s)", (s, e) => RunUnifiedProcess(SpeedLength_ev => { SpeedLength_ev.Length += Timecode.FromMilliseconds(100); })));
+                SpeedLength_panel.Controls.Add(CreateButton("Shrink Length (-0.1s)", (s, e) => RunUnifiedProcess(SpeedLength_ev => { SpeedLength_ev.Length -= Timecode.FromMilliseconds(100); })));
 
-                Label lbl = new Label { Text = "Custom Rate (%):", Margin = new Padding(0, 10, 0, 0) };
-                panel.Controls.Add(lbl);
+                Label SpeedLength_lbl = new Label { Text = "Custom Rate (%):", Margin = new Padding(0, 10, 0, 0) };
+                SpeedLength_panel.Controls.Add(SpeedLength_lbl);
 
                 customRateInput = new NumericUpDown { Minimum = 5, Maximum = 400, Value = 100, Width = 250 };
-                panel.Controls.Add(customRateInput);
+                SpeedLength_panel.Controls.Add(customRateInput);
 
-                panel.Controls.Add(CreateButton("Apply Custom % Rate", (s, e) => RunUnifiedProcess(ev => ApplyCustomRate(ev))));
+                SpeedLength_panel.Controls.Add(CreateButton("Apply Custom % Rate", (s, e) => RunUnifiedProcess(SpeedLength_ev => ApplyCustomRate(SpeedLength_ev))));
 
-                Button resetBtn = CreateButton("Reset Playback Rate", (s, e) => RunUnifiedProcess(ev => ApplyResetRate(ev)));
-                resetBtn.Width = 250; resetBtn.Height = 40; resetBtn.Margin = new Padding(0, 10, 0, 0);
-                panel.Controls.Add(resetBtn);
+                Button SpeedLength_resetBtn = CreateButton("Reset Playback Rate", (s, e) => RunUnifiedProcess(SpeedLength_ev => ApplyResetRate(SpeedLength_ev)));
+                SpeedLength_resetBtn.Width = 250; SpeedLength_resetBtn.Height = 40; SpeedLength_resetBtn.Margin = new Padding(0, 10, 0, 0);
+                SpeedLength_panel.Controls.Add(SpeedLength_resetBtn);
 
-                form.Controls.Add(panel);
+                form.Controls.Add(SpeedLength_panel);
                 form.ShowDialog();
             }
         }

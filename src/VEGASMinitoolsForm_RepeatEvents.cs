@@ -11,49 +11,49 @@ namespace VEGASMinitools
         /// Repeats each track's selected events back to back after the last of them, as many times
         /// as requested. Copies go on the same track.
         /// </summary>
-        private void RepeatEvents(Vegas vegas)
+        private void RepeatEvents(Vegas RepeatEvents_vegas)
         {
             try
             {
-                var selectedEvents = GetSelectedEvents(vegas);
+                var RepeatEvents_selectedEvents = GetSelectedEvents(RepeatEvents_vegas);
 
-                if (selectedEvents == null || selectedEvents.Count == 0)
+                if (RepeatEvents_selectedEvents == null || RepeatEvents_selectedEvents.Count == 0)
                 {
                     MessageBox.Show("No Event Selected.", "Oops!", MessageBoxButtons.OK, MessageBoxIcon.Error);
                     return;
                 }
 
                 // A result of zero or below cancels the action before anything is copied.
-                int numberOfCopies = PromptForPositiveInt("Repeat Events Copies?", 1);
-                if (numberOfCopies <= 0)
+                int RepeatEvents_numberOfCopies = PromptForPositiveInt("Repeat Events Copies?", 1);
+                if (RepeatEvents_numberOfCopies <= 0)
                 {
                     MessageBox.Show("Invalid number of repetitions.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                     return;
                 }
 
-                var eventsGroupedByTrack = GroupEventsByTrack(selectedEvents);
+                var RepeatEvents_eventsGroupedByTrack = GroupEventsByTrack(RepeatEvents_selectedEvents);
 
-                foreach (var trackGroup in eventsGroupedByTrack)
+                foreach (var trackGroup in RepeatEvents_eventsGroupedByTrack)
                 {
-                    var track = trackGroup.Key;
-                    var eventsInTrack = trackGroup.Value;
+                    var RepeatEvents_track = trackGroup.Key;
+                    var RepeatEvents_eventsInTrack = trackGroup.Value;
 
                     // Copying starts at the latest end time among the track's selected events, not
                     // at the last event in list order.
-                    Timecode currentStartTime = GetMaxEndTime(eventsInTrack);
+                    Timecode RepeatEvents_currentStartTime = GetMaxEndTime(RepeatEvents_eventsInTrack);
 
-                    for (int copyIndex = 0; copyIndex < numberOfCopies; copyIndex++)
+                    for (int Repeat_copyIndex = 0; Repeat_copyIndex < RepeatEvents_numberOfCopies; Repeat_copyIndex++)
                     {
-                        foreach (var templateEvent in eventsInTrack)
+                        foreach (var templateEvent in RepeatEvents_eventsInTrack)
                         {
                             try
                             {
-                                TrackEvent newEvent = templateEvent.Copy(track, currentStartTime);
+                                TrackEvent newEvent = templateEvent.Copy(RepeatEvents_track, RepeatEvents_currentStartTime);
 
                                 // Each copy starts where the previous one ended, so gaps between
                                 // the originals are closed. Events of 2s and 3s ending at 10s,
                                 // repeated twice, go to 10, 12, 15 and 17, ending at 20.
-                                currentStartTime = newEvent.Start + newEvent.Length;
+                                RepeatEvents_currentStartTime = newEvent.Start + newEvent.Length;
 
                                 // Selection moves to the copies, so a second run repeats the
                                 // newest copies.
@@ -77,20 +77,20 @@ namespace VEGASMinitools
         /// <summary>
         /// Returns the latest Start + Length in the list. An empty list, or any error, gives 0.
         /// </summary>
-        internal static Timecode GetMaxEndTime(List<TrackEvent> events)
+        internal static Timecode GetMaxEndTime(List<TrackEvent> RepeatEvents_GetMaxEndTime_events)
         {
             try
             {
-                Timecode maxEndTime = Timecode.FromSeconds(0);
-                foreach (TrackEvent evt in events)
+                Timecode RepeatEvents_GetMaxEndTime_maxEndTime = Timecode.FromSeconds(0);
+                foreach (TrackEvent evt in RepeatEvents_GetMaxEndTime_events)
                 {
                     Timecode eventEndTime = evt.Start + evt.Length;
-                    if (eventEndTime > maxEndTime)
+                    if (eventEndTime > RepeatEvents_GetMaxEndTime_maxEndTime)
                     {
-                        maxEndTime = eventEndTime;
+                        RepeatEvents_GetMaxEndTime_maxEndTime = eventEndTime;
                     }
                 }
-                return maxEndTime;
+                return RepeatEvents_GetMaxEndTime_maxEndTime;
             }
             catch (Exception e)
             {

@@ -10,9 +10,9 @@ namespace VEGASMinitools
         /// effects are handled per animated parameter, other effects through the effect's own
         /// keyframe list.
         /// </summary>
-        private void SwapTwoKeyframesOnEvent(Vegas vegas)
+        private void SwapTwoKeyframesOnEvent(Vegas SwapTwoKeyframesOnEvent_vegas)
         {
-            var selectedEvents = GetSelectedEvents(vegas);
+            var selectedEvents = GetSelectedEvents(SwapTwoKeyframesOnEvent_vegas);
 
             // This check covers any selected event, but only video events are changed below.
             if (selectedEvents == null || selectedEvents.Count == 0)
@@ -21,7 +21,7 @@ namespace VEGASMinitools
                 return;
             }
 
-            foreach (Track track in vegas.Project.Tracks)
+            foreach (Track track in SwapTwoKeyframesOnEvent_vegas.Project.Tracks)
             {
                 if (!track.IsVideo()) continue;
                 foreach (VideoEvent videoEvent in track.Events)

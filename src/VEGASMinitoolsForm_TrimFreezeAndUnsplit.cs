@@ -66,45 +66,45 @@ namespace VEGASMinitools
         {
             try
             {
-                using (Form form = new Form())
+                using (Form AddGaps_GetGapDuration_form = new Form())
                 {
-                    Label gapLabel = new Label();
-                    NumericUpDown gapTextBox = new NumericUpDown();
-                    Button okButton = new Button();
-                    Button cancelButton = new Button();
+                    Label AddGaps_GetGapDuration_gapLabel = new Label();
+                    NumericUpDown AddGaps_GetGapDuration_gapTextBox = new NumericUpDown();
+                    Button AddGaps_GetGapDuration_okButton = new Button();
+                    Button AddGaps_GetGapDuration_cancelButton = new Button();
 
-                    form.Text = "Add Gap Between Events";
-                    gapLabel.Text = "Enter Gap Duration (Seconds):";
-                    gapTextBox.Minimum = 1;
-                    gapTextBox.Maximum = 100;
-                    gapTextBox.Value = 1;
+                    AddGaps_GetGapDuration_form.Text = "Add Gap Between Events";
+                    AddGaps_GetGapDuration_gapLabel.Text = "Enter Gap Duration (Seconds):";
+                    AddGaps_GetGapDuration_gapTextBox.Minimum = 1;
+                    AddGaps_GetGapDuration_gapTextBox.Maximum = 100;
+                    AddGaps_GetGapDuration_gapTextBox.Value = 1;
 
-                    okButton.Text = "OK";
-                    cancelButton.Text = "Cancel";
-                    okButton.DialogResult = DialogResult.OK;
-                    cancelButton.DialogResult = DialogResult.Cancel;
+                    AddGaps_GetGapDuration_okButton.Text = "OK";
+                    AddGaps_GetGapDuration_cancelButton.Text = "Cancel";
+                    AddGaps_GetGapDuration_okButton.DialogResult = DialogResult.OK;
+                    AddGaps_GetGapDuration_cancelButton.DialogResult = DialogResult.Cancel;
 
-                    gapLabel.SetBounds(10, 10, 200, 20);
-                    gapTextBox.SetBounds(10, 40, 155, 20);
-                    okButton.SetBounds(10, 70, 75, 23);
-                    cancelButton.SetBounds(90, 70, 75, 23);
-                    gapLabel.AutoSize = true;
-                    form.ClientSize = new Size(220, 100);
-                    form.Controls.AddRange(new Control[] { gapLabel, gapTextBox, okButton, cancelButton });
+                    AddGaps_GetGapDuration_gapLabel.SetBounds(10, 10, 200, 20);
+                    AddGaps_GetGapDuration_gapTextBox.SetBounds(10, 40, 155, 20);
+                    AddGaps_GetGapDuration_okButton.SetBounds(10, 70, 75, 23);
+                    AddGaps_GetGapDuration_cancelButton.SetBounds(90, 70, 75, 23);
+                    AddGaps_GetGapDuration_gapLabel.AutoSize = true;
+                    AddGaps_GetGapDuration_form.ClientSize = new Size(220, 100);
+                    AddGaps_GetGapDuration_form.Controls.AddRange(new Control[] { AddGaps_GetGapDuration_gapLabel, AddGaps_GetGapDuration_gapTextBox, AddGaps_GetGapDuration_okButton, AddGaps_GetGapDuration_cancelButton });
                     // The width is set again after the controls are added because the AutoSize
                     // label has only now taken its real width; the dialog is kept at least 180
                     // wide.
-                    form.ClientSize = new Size(Math.Max(180, gapLabel.Right + 10), form.ClientSize.Height);
-                    form.FormBorderStyle = FormBorderStyle.FixedDialog;
-                    form.StartPosition = FormStartPosition.CenterScreen;
-                    form.MinimizeBox = false;
-                    form.MaximizeBox = false;
-                    form.AcceptButton = okButton;
+                    AddGaps_GetGapDuration_form.ClientSize = new Size(Math.Max(180, AddGaps_GetGapDuration_gapLabel.Right + 10), AddGaps_GetGapDuration_form.ClientSize.Height);
+                    AddGaps_GetGapDuration_form.FormBorderStyle = FormBorderStyle.FixedDialog;
+                    AddGaps_GetGapDuration_form.StartPosition = FormStartPosition.CenterScreen;
+                    AddGaps_GetGapDuration_form.MinimizeBox = false;
+                    AddGaps_GetGapDuration_form.MaximizeBox = false;
+                    AddGaps_GetGapDuration_form.AcceptButton = AddGaps_GetGapDuration_okButton;
 
-                    DialogResult result = form.ShowDialog();
-                    if (result == DialogResult.OK)
+                    DialogResult AddGaps_GetGapDuration_result = AddGaps_GetGapDuration_form.ShowDialog();
+                    if (AddGaps_GetGapDuration_result == DialogResult.OK)
                     {
-                        return (double)gapTextBox.Value;
+                        return (double)AddGaps_GetGapDuration_gapTextBox.Value;
                     }
                     else
                     {
@@ -112,9 +112,9 @@ namespace VEGASMinitools
                     }
                 }
             }
-            catch (Exception ex)
+            catch (Exception AddGaps_GetGapDuration_ex)
             {
-                MessageBox.Show("An error occurred while getting gap duration: " + ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show("An error occurred while getting gap duration: " + AddGaps_GetGapDuration_ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return double.NaN;
             }
 
@@ -125,45 +125,45 @@ namespace VEGASMinitools
         /// Trims the selected events by splitting them at markers placed inside their starts and
         /// ends, then deletes the short leftover pieces.
         /// </summary>
-        void TrimSelectedEvents(Vegas vegas)
+        void TrimSelectedEvents(Vegas TrimEvents_vegas)
         {
-            List<TrackEvent> selectedEvents = GetSelectedEvents(vegas);
-            if (selectedEvents == null || selectedEvents.Count == 0)
+            List<TrackEvent> TrimEvents_selectedEvents = GetSelectedEvents(TrimEvents_vegas);
+            if (TrimEvents_selectedEvents == null || TrimEvents_selectedEvents.Count == 0)
             {
                 MessageBox.Show("No Event Selected.", "Oops!", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;
             }
 
-            double secondsValueStart = PromptForSeconds("Trimming Event's Start (Seconds):", "Trim Event");
-            double secondsValueEnd = PromptForSeconds("Trimming Event's End (Seconds):", "Trim Event");
+            double TrimEvents_secondsValueStart = PromptForSeconds("Trimming Event's Start (Seconds):", "Trim Event");
+            double TrimEvents_secondsValueEnd = PromptForSeconds("Trimming Event's End (Seconds):", "Trim Event");
             // Only the case where both values are exactly zero stops early; when neither is
             // positive, no markers are added but the split and marker clearing below still run.
-            if (secondsValueStart == 0 && secondsValueEnd == 0)
+            if (TrimEvents_secondsValueStart == 0 && TrimEvents_secondsValueEnd == 0)
             {
                 MessageBox.Show("No trimming needed as both values are zero.", "Info", MessageBoxButtons.OK, MessageBoxIcon.Information);
                 return;
             }
-            if (secondsValueStart > 0 || secondsValueEnd > 0)
+            if (TrimEvents_secondsValueStart > 0 || TrimEvents_secondsValueEnd > 0)
             {
-                AddTrimMarkers(selectedEvents, vegas, secondsValueStart, secondsValueEnd);
+                AddTrimMarkers(TrimEvents_selectedEvents, TrimEvents_vegas, TrimEvents_secondsValueStart, TrimEvents_secondsValueEnd);
             }
             // Splitting uses every marker in the project, and the next line clears all project
             // markers, not only the ones added here.
-            SplitAtMarkers(vegas);
-            vegas.Project.Markers.Clear();
+            SplitAtMarkers(TrimEvents_vegas);
+            TrimEvents_vegas.Project.Markers.Clear();
 
-            vegas.UpdateUI();
+            TrimEvents_vegas.UpdateUI();
 
             // The removal threshold is the larger trim in milliseconds. Example: start 2 s and end
             // 0.5 s give 2000 ms, so every event 2000 ms or shorter is removed.
-            double maxValue = Math.Max(secondsValueStart, secondsValueEnd);
-            double removingEventsValue = maxValue * 1000;
+            double TrimEvents_maxValue = Math.Max(TrimEvents_secondsValueStart, TrimEvents_secondsValueEnd);
+            double TrimEvents_removingEventsValue = TrimEvents_maxValue * 1000;
 
             // This removal covers every track in the project, so unselected events at or under the
             // threshold are deleted too.
-            RemoveShortEvents(vegas, removingEventsValue);
+            RemoveShortEvents(TrimEvents_vegas, TrimEvents_removingEventsValue);
 
-            vegas.UpdateUI();
+            TrimEvents_vegas.UpdateUI();
         }
 
         /// <summary>
@@ -246,46 +246,46 @@ namespace VEGASMinitools
         /// Holds the last frame of each selected video event by making its velocity envelope run at
         /// normal speed up to 1 ms before the end and drop to 0 at the end.
         /// </summary>
-        void FreezeLastFrame(Vegas vegas)
+        void FreezeLastFrame(Vegas FreezeLastFrame_vegas)
         {
-            List<TrackEvent> selectedEvents = GetSelectedEvents(vegas);
+            List<TrackEvent> FreezeLastFrame_selectedEvents = GetSelectedEvents(FreezeLastFrame_vegas);
 
-            if (selectedEvents == null)
+            if (FreezeLastFrame_selectedEvents == null)
             {
                 MessageBox.Show("No Event Selected.", "Upps!", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;
             }
 
-            foreach (Track track in vegas.Project.Tracks)
+            foreach (Track FreezeLastFrame_track in FreezeLastFrame_vegas.Project.Tracks)
             {
-                if (!track.IsVideo())
+                if (!FreezeLastFrame_track.IsVideo())
                 {
                     continue;
                 }
 
-                foreach (TrackEvent evnt in track.Events)
+                foreach (TrackEvent FreezeLastFrame_evnt in FreezeLastFrame_track.Events)
                 {
-                    if (!evnt.Selected)
+                    if (!FreezeLastFrame_evnt.Selected)
                     {
                         continue;
                     }
 
                     // The cast holds because only video tracks reach this point.
-                    VideoEvent vEvent = (VideoEvent)evnt;
+                    VideoEvent FreezeLastFrame_vEvent = (VideoEvent)FreezeLastFrame_evnt;
 
-                    Envelope vEnv = GetOrCreateVelocityEnvelope(vEvent);
+                    Envelope FreezeLastFrame_vEnv = GetOrCreateVelocityEnvelope(FreezeLastFrame_vEvent);
 
                     // Existing velocity points are cleared first, so any earlier speed changes on
                     // the event are lost.
-                    ResetVelocityEnvelopePoints(vEnv);
+                    ResetVelocityEnvelopePoints(FreezeLastFrame_vEnv);
 
                     // The point 1 ms before the end keeps the speed at 1 right up to the end, so
                     // the drop to 0 happens only at the very end.
-                    Timecode timeInEvent = vEvent.Length - Timecode.FromMilliseconds(1);
+                    Timecode FreezeLastFrame_timeInEvent = FreezeLastFrame_vEvent.Length - Timecode.FromMilliseconds(1);
 
-                    AddVelocityPoint(vEnv, timeInEvent, 1);
+                    AddVelocityPoint(FreezeLastFrame_vEnv, FreezeLastFrame_timeInEvent, 1);
 
-                    AddVelocityPoint(vEnv, vEvent.Length, 0);
+                    AddVelocityPoint(FreezeLastFrame_vEnv, FreezeLastFrame_vEvent.Length, 0);
                 }
             }
         }
@@ -485,83 +485,83 @@ namespace VEGASMinitools
         /// first one when they are back to back, share one media, together cover exactly that
         /// media's length, and all play at rate 1.
         /// </summary>
-        internal static void UnSplitEvents(Vegas vegas)
+        internal static void UnSplitEvents(Vegas UnSplitEvents_vegas)
         {
             try
             {
-                List<TrackEvent> selectedEvents = new List<TrackEvent>();
+                List<TrackEvent> UnSplitEvents_selectedEvents = new List<TrackEvent>();
 
 
-                foreach (Track track in vegas.Project.Tracks)
+                foreach (Track UnSplitEvents_track in UnSplitEvents_vegas.Project.Tracks)
                 {
-                    foreach (TrackEvent evnt in track.Events)
+                    foreach (TrackEvent UnSplitEvents_evnt in UnSplitEvents_track.Events)
                     {
-                        if (evnt.Selected)
+                        if (UnSplitEvents_evnt.Selected)
                         {
-                            selectedEvents.Add(evnt);
+                            UnSplitEvents_selectedEvents.Add(UnSplitEvents_evnt);
                         }
                     }
                 }
 
-                if (selectedEvents.Count > 0)
+                if (UnSplitEvents_selectedEvents.Count > 0)
                 {
                     // The work runs once for every selected event, so a track with several
                     // selected pieces is checked again after its first merge.
-                    foreach (TrackEvent selectedEvent in selectedEvents)
+                    foreach (TrackEvent UnSplitEvents_selectedEvent in UnSplitEvents_selectedEvents)
                     {
                         try
                         {
-                            Track track = selectedEvent.Track;
-                            List<TrackEvent> eventsOnSameTrack = new List<TrackEvent>();
+                            Track UnSplitEvents_track = UnSplitEvents_selectedEvent.Track;
+                            List<TrackEvent> UnSplitEvents_eventsOnSameTrack = new List<TrackEvent>();
 
-                            foreach (TrackEvent evnt in track.Events)
+                            foreach (TrackEvent UnSplitEvents_evnt in UnSplitEvents_track.Events)
                             {
-                                if (evnt.Selected)
+                                if (UnSplitEvents_evnt.Selected)
                                 {
-                                    eventsOnSameTrack.Add(evnt);
+                                    UnSplitEvents_eventsOnSameTrack.Add(UnSplitEvents_evnt);
                                 }
                             }
 
                             // The list is sorted in place. When sorting fails an empty list comes
                             // back, indexing it throws, and the catch below reports the error for
                             // this event.
-                            List<TrackEvent> sortedEvents = SortEventsByStartTime(eventsOnSameTrack);
+                            List<TrackEvent> UnSplitEvents_sortedEvents = SortEventsByStartTime(UnSplitEvents_eventsOnSameTrack);
 
-                            TrackEvent firstEvent = sortedEvents[0];
-                            TrackEvent lastEvent = sortedEvents[sortedEvents.Count - 1];
+                            TrackEvent UnSplitEvents_firstEvent = UnSplitEvents_sortedEvents[0];
+                            TrackEvent UnSplitEvents_lastEvent = UnSplitEvents_sortedEvents[UnSplitEvents_sortedEvents.Count - 1];
 
-                            bool miniCheck = AreEventsContiguous(sortedEvents);
-                            if (miniCheck)
+                            bool UnSplitEvents_miniCheck = AreEventsContiguous(UnSplitEvents_sortedEvents);
+                            if (UnSplitEvents_miniCheck)
                             {
-                                Media mediaForComparison = firstEvent.ActiveTake.Media;
+                                Media UnSplitEvents_mediaForComparison = UnSplitEvents_firstEvent.ActiveTake.Media;
 
-                                bool sameMedia = AreEventsSameMedia(eventsOnSameTrack, mediaForComparison);
+                                bool UnSplitEvents_sameMedia = AreEventsSameMedia(UnSplitEvents_eventsOnSameTrack, UnSplitEvents_mediaForComparison);
                                 // The pieces must add up exactly to the full media length.
                                 // Example: pieces 0–2 s, 2–5 s and 5–9 s of a 9 s clip sum to 9 s
                                 // and pass.
-                                bool sameLength = AreEventsSameLength(eventsOnSameTrack, mediaForComparison.Length);
-                                bool samePlaybackRate = AreEventsSamePlaybackRate(eventsOnSameTrack);
+                                bool UnSplitEvents_sameLength = AreEventsSameLength(UnSplitEvents_eventsOnSameTrack, UnSplitEvents_mediaForComparison.Length);
+                                bool UnSplitEvents_samePlaybackRate = AreEventsSamePlaybackRate(UnSplitEvents_eventsOnSameTrack);
 
-                                if (sameMedia && sameLength && samePlaybackRate)
+                                if (UnSplitEvents_sameMedia && UnSplitEvents_sameLength && UnSplitEvents_samePlaybackRate)
                                 {
-                                    Timecode splitPoint = lastEvent.End;
+                                    Timecode UnSplitEvents_splitPoint = UnSplitEvents_lastEvent.End;
                                     // The first event is stretched to the last event's end; with
                                     // the example above its length becomes 9 s before the other
                                     // pieces are removed.
-                                    Timecode capturedSplitPointLength = splitPoint - firstEvent.Start;
-                                    firstEvent.Length = capturedSplitPointLength;
+                                    Timecode UnSplitEvents_capturedSplitPointLength = UnSplitEvents_splitPoint - UnSplitEvents_firstEvent.Start;
+                                    UnSplitEvents_firstEvent.Length = UnSplitEvents_capturedSplitPointLength;
 
-                                    for (int i = 1; i < sortedEvents.Count; i++)
+                                    for (int UnSplitEvents_i = 1; UnSplitEvents_i < UnSplitEvents_sortedEvents.Count; UnSplitEvents_i++)
                                     {
-                                        track.Events.Remove(sortedEvents[i]);
+                                        UnSplitEvents_track.Events.Remove(UnSplitEvents_sortedEvents[UnSplitEvents_i]);
                                     }
                                 }
                             }
 
                         }
-                        catch (Exception ex)
+                        catch (Exception UnSplitEvents_ex)
                         {
-                            MessageBox.Show("Error processing events on track: " + ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                            MessageBox.Show("Error processing events on track: " + UnSplitEvents_ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                         }
 
                     }
@@ -571,7 +571,7 @@ namespace VEGASMinitools
                     MessageBox.Show("No selected events found.", "Info", MessageBoxButtons.OK, MessageBoxIcon.Information);
                 }
 
-                vegas.UpdateUI();
+                UnSplitEvents_vegas.UpdateUI();
             }
             catch (Exception ex)
             {
@@ -693,14 +693,14 @@ namespace VEGASMinitools
         /// Changes the bypass state of every effect on the selected audio events inside a single
         /// undo step.
         /// </summary>
-        void BypassAudioEffects(Vegas vegas)
+        void BypassAudioEffects(Vegas BypassAudioEffects_vegas)
         {
-            AudioEvent[] selectedAudioEvents = GetSelectedAudioEvents(vegas);
-            using (UndoBlock undo = new UndoBlock(vegas.Project, "Remove Audio Effects"))
+            AudioEvent[] BypassAudioEffects_selectedAudioEvents = GetSelectedAudioEvents(BypassAudioEffects_vegas);
+            using (UndoBlock undo = new UndoBlock(BypassAudioEffects_vegas.Project, "Remove Audio Effects"))
             {
-                foreach (AudioEvent audioEvent in selectedAudioEvents)
+                foreach (AudioEvent BypassAudioEffects_audioEvent in BypassAudioEffects_selectedAudioEvents)
                 {
-                    BypassAudioFX(audioEvent);
+                    BypassAudioFX(BypassAudioEffects_audioEvent);
                 }
             }
         }
@@ -717,14 +717,14 @@ namespace VEGASMinitools
         /// Removes every effect from the selected audio events inside one undo step, so a single
         /// undo restores them all.
         /// </summary>
-        void RemoveAudioEffects(Vegas vegas)
+        void RemoveAudioEffects(Vegas RemoveAudioEffects_vegas)
         {
-            AudioEvent[] selectedAudioEvents = GetSelectedAudioEvents(vegas);
-            using (UndoBlock undo = new UndoBlock(vegas.Project, "Remove Audio Effects"))
+            AudioEvent[] RemoveAudioEffects_selectedAudioEvents = GetSelectedAudioEvents(RemoveAudioEffects_vegas);
+            using (UndoBlock undo = new UndoBlock(RemoveAudioEffects_vegas.Project, "Remove Audio Effects"))
             {
-                foreach (AudioEvent audioEvent in selectedAudioEvents)
+                foreach (AudioEvent RemoveAudioEffects_audioEvent in RemoveAudioEffects_selectedAudioEvents)
                 {
-                    ClearAudioFX(audioEvent);
+                    ClearAudioFX(RemoveAudioEffects_audioEvent);
                 }
             }
         }
